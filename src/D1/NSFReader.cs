@@ -1,0 +1,451 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace TORTEZA.NSFReader
+{
+    public partial class NSFReader
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetToFieldFromNoteDoc(Domino.NotesDocument p_objCurrentDoc)
+        {
+            string strReturnValue = string.Empty;
+            string newVar = string.Empty;
+            string struserEmail = string.Empty;
+            string varNodeEmailID = string.Empty;
+            string strReceipentList = string.Empty;
+            bool blnCheckCN = false;
+            int varNodeEmailIDCount = 0;
+            try
+            {
+                struserEmail = (((object[])(p_objCurrentDoc.GetItemValue("InetSendTo")))[0] as string);
+                varNodeEmailIDCount = ((object[])(p_objCurrentDoc.GetItemValue("InetSendTo"))).Length;
+                varNodeEmailID = string.Empty;
+                if (((object[])(p_objCurrentDoc.GetItemValue("SendTo"))).Length > 0)
+                {
+                    newVar = (((object[])(p_objCurrentDoc.GetItemValue("SendTo")))[0] as string);
+                    if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                    {
+                        for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("SendTo"))).Length; i++)
+                        {
+                            varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("SendTo")))[i] as string;
+
+                            if (!(varNodeEmailID == null))
+                            {
+                                if (!varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("<") && varNodeEmailID.Contains(">"))
+                                {
+                                    if (varNodeEmailID.Contains("%"))
+                                    {
+                                        string[] arr_Email = varNodeEmailID.Split('<');
+                                        varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
+                                        varNodeEmailID = arr_Email[0] + varNodeEmailID;
+                                    }
+
+                                    strReceipentList += varNodeEmailID + ";";
+                                }
+                                else
+                                {
+                                    varNodeEmailID = getFormattedID(varNodeEmailID);
+                                    if (ReadNSF.m_objSMTPAddrCls != null)
+                                    {
+                                        varNodeEmailID = ReadNSF.m_objSMTPAddrCls.getContactSMTP(varNodeEmailID);
+                                    }
+
+
+                                    if (varNodeEmailID.Contains("CN=")) blnCheckCN = true;
+                                    varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(varNodeEmailID);
+                                    if (varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("@")) varNodeEmailID = CheckForAlternateCNValue(varNodeEmailID);
+                                    strReceipentList += varNodeEmailID + ";";
+                                }
+                            }
+                            varNodeEmailID = null;
+                        }
+
+                        if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                        {
+                            strReturnValue = strReceipentList.TrimStart('.');
+                            strReturnValue = strReceipentList.TrimEnd(';');
+                        }
+                    }
+                    else if (string.IsNullOrEmpty(strReturnValue))
+                    {
+                        strReturnValue = getFormattedID(readAttribute(p_objCurrentDoc, "SendTo"));
+                        if (ReadNSF.m_objSMTPAddrCls != null)
+                        {
+                            strReturnValue = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strReturnValue);
+                        }
+
+                        strReturnValue = m_objSetSMTPFormat.checkLDAPAddress(strReturnValue);
+                        if (strReturnValue.Contains("CN=") && strReturnValue.Contains("@")) strReturnValue = CheckForAlternateCNValue(strReturnValue);
+                    }
+                }
+
+                if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
+                {
+                    if (((object[])(p_objCurrentDoc.GetItemValue("AltSendTo"))).Length > 0)
+                    {
+                        strReceipentList = string.Empty;
+                        struserEmail = (((object[])(p_objCurrentDoc.GetItemValue("AltSendTo")))[0] as string);
+                        if (!string.IsNullOrEmpty(struserEmail) && struserEmail != ".")
+                        {
+                            for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("AltSendTo"))).Length; i++)
+                            {
+                                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("AltSendTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
+                                {
+                                    if (!varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("<") && varNodeEmailID.Contains(">"))
+                                    {
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                    else
+                                    {
+                                        varNodeEmailID = getFormattedID(varNodeEmailID);
+                                        if (ReadNSF.m_objSMTPAddrCls != null)
+                                        {
+                                            varNodeEmailID = ReadNSF.m_objSMTPAddrCls.getContactSMTP(varNodeEmailID);
+                                        }
+
+                                        if (varNodeEmailID.Contains("CN=")) blnCheckCN = true;
+                                        varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(varNodeEmailID);
+                                        if (varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("@")) varNodeEmailID = CheckForAlternateCNValue(varNodeEmailID);
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                }
+                                varNodeEmailID = null;
+                            }
+
+                            if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                            {
+                                strReturnValue = strReceipentList.TrimStart('.');
+                                strReturnValue = strReceipentList.TrimEnd(';');
+                            }
+                        }
+                        else if (string.IsNullOrEmpty(strReturnValue))
+                        {
+                            newVar = readAttribute(p_objCurrentDoc, "AltSendTo");
+                            if (ReadNSF.m_objSMTPAddrCls != null)
+                            {
+                                newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                            }
+
+                            newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                            if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                            strReturnValue = newVar;
+                        }
+                    }
+                }
+
+                if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
+                {
+                    if (((object[])(p_objCurrentDoc.GetItemValue("EnterSendTo"))).Length > 0)
+                    {
+                        strReceipentList = string.Empty;
+                        struserEmail = (((object[])(p_objCurrentDoc.GetItemValue("EnterSendTo")))[0] as string);
+                        if (!string.IsNullOrEmpty(struserEmail) && struserEmail != ".")
+                        {
+                            for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("EnterSendTo"))).Length; i++)
+                            {
+                                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("EnterSendTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
+                                {
+                                    if (!varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("<") && varNodeEmailID.Contains(">"))
+                                    {
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                    else
+                                    {
+                                        varNodeEmailID = getFormattedID(varNodeEmailID);
+                                        if (ReadNSF.m_objSMTPAddrCls != null)
+                                        {
+                                            varNodeEmailID = ReadNSF.m_objSMTPAddrCls.getContactSMTP(varNodeEmailID);
+                                        }
+
+                                        if (varNodeEmailID.Contains("CN=")) blnCheckCN = true;
+                                        varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(varNodeEmailID);
+                                        if (varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("@")) varNodeEmailID = CheckForAlternateCNValue(varNodeEmailID);
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                }
+                                varNodeEmailID = null;
+                            }
+
+                            if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                            {
+                                strReturnValue = strReceipentList.TrimStart('.');
+                                strReturnValue = strReceipentList.TrimEnd(';');
+                            }
+                        }
+                        else if (string.IsNullOrEmpty(strReturnValue))
+                        {
+                            newVar = readAttribute(p_objCurrentDoc, "EnterSendTo");
+                            if (ReadNSF.m_objSMTPAddrCls != null)
+                            {
+                                newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                            }
+
+                            newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                            if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                            strReturnValue = newVar;
+                        }
+                    }
+                }
+
+                if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
+                {
+                    if (varNodeEmailIDCount > 0)
+                    {
+                        if (struserEmail != ".")
+                        {
+                            strReceipentList = string.Empty;
+                            for (int i = 0; i < varNodeEmailIDCount; i++)
+                            {
+                                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("InetSendTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
+                                {
+                                    if (!varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("<") && varNodeEmailID.Contains(">"))
+                                    {
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                    else
+                                    {
+                                        varNodeEmailID = getFormattedID(varNodeEmailID);
+                                        if (ReadNSF.m_objSMTPAddrCls != null)
+                                        {
+                                            varNodeEmailID = ReadNSF.m_objSMTPAddrCls.getContactSMTP(varNodeEmailID);
+                                        }
+
+                                        if (varNodeEmailID.Contains("CN=")) blnCheckCN = true;
+                                        varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(varNodeEmailID);
+                                        if (varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("@")) varNodeEmailID = CheckForAlternateCNValue(varNodeEmailID);
+                                        strReceipentList += varNodeEmailID + ";";
+                                    }
+                                }
+                                varNodeEmailID = null;
+                            }
+                            if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                            {
+                                strReturnValue = strReceipentList.TrimStart('.');
+                                strReturnValue = strReceipentList.TrimEnd(';');
+                            }
+                        }
+                        else
+                        {
+                            varNodeEmailID = readAttribute(p_objCurrentDoc, "InetSendTo");
+                            if (ReadNSF.m_objSMTPAddrCls != null)
+                            {
+                                varNodeEmailID = ReadNSF.m_objSMTPAddrCls.getContactSMTP(varNodeEmailID);
+                            }
+
+                            varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(varNodeEmailID);
+                            if (varNodeEmailID.Contains("CN=") && varNodeEmailID.Contains("@")) varNodeEmailID = CheckForAlternateCNValue(varNodeEmailID);
+                            strReturnValue = varNodeEmailID;
+                        }
+                    }
+                }
+                return strReturnValue;
+            }
+            catch (Exception exp)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetToFieldFromNoteDoc [SendTo] :", exp);
+            }
+            return strReturnValue;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetBCcFieldFromNoteDoc(Domino.NotesDocument p_objCurrentDoc)
+        {
+            string strReturnValue = string.Empty;
+            string newVar = string.Empty;
+            string struserEmail = string.Empty;
+            string varNodeEmailID = string.Empty;
+            string strReceipentList = string.Empty;
+            bool blnCheckCN = false;
+            try
+            {
+                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[0] as string;
+                strReceipentList = string.Empty;
+                if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
+                {
+                    for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo"))).Length; i++)
+                    {
+                        newVar = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[i] as string;
+                        if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                        {
+                            if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                            {
+                                if (newVar.Contains("%"))
+                                {
+                                    string[] arr_Email = newVar.Split('<');
+                                    newVar = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
+                                    newVar = arr_Email[0] + newVar;
+                                }
+                                strReceipentList += newVar + ";";
+                            }
+                            else
+                            {
+                                if (ReadNSF.m_objSMTPAddrCls != null)
+                                {
+                                    newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                }
+
+                                if (newVar.Contains("CN=")) blnCheckCN = true;
+
+                                newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                                if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                                strReceipentList += newVar + ";";
+                            }
+                        }
+                        newVar = null;
+                    }
+                    if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                    {
+                        strReturnValue = strReceipentList.TrimEnd(';');
+                    }
+                    else
+                    {
+                        if (string.IsNullOrEmpty(strReturnValue)) strReturnValue = "";
+                    }
+                }
+
+                if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
+                {
+                    varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[0] as string;
+                    strReceipentList = string.Empty;
+                    if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
+                    {
+                        for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).Length; i++)
+                        {
+                            newVar = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[i] as string;
+                            if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                            {
+                                if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                {
+                                    strReceipentList += newVar + ";";
+                                }
+                                else
+                                {
+                                    if (ReadNSF.m_objSMTPAddrCls != null)
+                                    {
+                                        newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                    }
+
+                                    if (newVar.Contains("CN=")) blnCheckCN = true;
+
+                                    newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                                    if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                                    strReceipentList += newVar + ";";
+                                }
+                            }
+                            newVar = null;
+                        }
+
+                        if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                        {
+                            strReturnValue = strReceipentList.TrimEnd(';');
+                        }
+                        else 
+                        {
+                            if (string.IsNullOrEmpty(strReturnValue)) strReturnValue = "";
+                        }
+                    }
+                    else
+                    {
+                        
+                        strReturnValue = readAttribute(p_objCurrentDoc, "EnterBlindCopyTo");
+
+                        if ((!string.IsNullOrEmpty(strReturnValue) && strReturnValue != ".") || strReturnValue.Contains("%"))
+                        {
+                            strReceipentList = string.Empty;
+                            strReturnValue = "";
+                            for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("EnterBlindCopyTo"))).Length; i++)
+                            {
+                                newVar = ((object[])(p_objCurrentDoc.GetItemValue("EnterBlindCopyTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                                {
+                                    if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                    {
+                                        strReceipentList += newVar + ";";
+                                    }
+                                    else
+                                    {
+                                        if (ReadNSF.m_objSMTPAddrCls != null)
+                                        {
+                                            newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                        }
+
+                                        if (newVar.Contains("CN=")) blnCheckCN = true;
+
+                                        newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                                        if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                                        strReceipentList += newVar + ";";
+                                    }
+                                }
+                                newVar = null;
+                            }
+
+                            if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                            {
+                                strReturnValue = strReceipentList.TrimEnd(';');
+                            }
+                            else
+                            {
+                                if (string.IsNullOrEmpty(strReturnValue)) strReturnValue = "";
+                            }
+                        }
+                    }
+                }
+                if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
+                {
+                    
+                    strReceipentList = string.Empty;
+                    if (((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo"))).Length != 0)
+                    {
+                        newVar = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[0] as string;
+                        if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                        {
+                            for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo"))).Length; i++)
+                            {
+                                newVar = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                                {
+                                    if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                    {
+                                        strReceipentList += newVar + ";";
+                                    }
+                                    else
+                                    {
+                                        if (ReadNSF.m_objSMTPAddrCls != null)
+                                        {
+                                            newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                        }
+
+                                        if (newVar.Contains("CN=")) blnCheckCN = true;
+
+                                        newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
+                                        if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
+                                        strReceipentList += newVar + ";";
+                                    }
+                                }
+                                newVar = null;
+                            }
+                            if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
+                            {
+                                strReturnValue = strReceipentList.TrimEnd(';');
+                            }
+                            else
+                            {
+                                if (string.IsNullOrEmpty(strReturnValue)) strReturnValue = "";
+                            }
+                        }
+                    }
+                }
+
+                return strReturnValue;
+            }
+            catch (Exception exp)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetBCcFieldFromNoteDoc [BlindCopyTo] :", exp);
+            }
+            return strReturnValue;
+        }
+    }
+}

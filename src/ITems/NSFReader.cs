@@ -1,0 +1,520 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Microsoft.Win32;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Drawing;
+using System.Windows.Forms;
+using TORTEZA.SysMessagingItems;
+using TORTEZA.Reader;
+using TORTEZA.MessagingHelper;
+using Logger;
+using Domino;
+
+using TORTEZA.CheckLDAP;
+using TORTEZA;
+using TORTEZA.MailExaminerCommon;
+using log4net;
+
+
+namespace TORTEZA.NSFReader
+{
+    public partial class NSFReader
+    {
+
+
+        public struct StructTimeZone
+        {
+            public int f_inthroffset;
+            public int f_intminoffset;
+            public string f_strdisplayname;
+            public string f_strstandardname;
+            public string f_stroffsetsign;
+            public string f_strofsetname;
+            public void getoffset()
+            {
+                try
+                {
+                    if (!string.IsNullOrEmpty(f_strdisplayname))
+                    {
+                        if (f_strdisplayname.Contains("+") || f_strdisplayname.Contains("-"))
+                        {
+                            string[] strSplit = { "(", "GMT" , ")" };
+                            string[] strSplitGMT = f_strdisplayname.Split(strSplit, StringSplitOptions.RemoveEmptyEntries);
+                            f_strofsetname = strSplitGMT[0].ToString();
+                            int pos = f_strofsetname.IndexOf(':');
+                            char[] splitchars = { '+', '-' };
+                            int spchar = f_strdisplayname.IndexOfAny(splitchars);
+                            f_stroffsetsign = f_strdisplayname[spchar].ToString();
+                            string[] strPlit = { ")" };
+                            string[] strOffset = f_strdisplayname.Split(strPlit, StringSplitOptions.RemoveEmptyEntries)[0].Split(new char[] { '+', '-' });
+                             string[] arrTempOffset = strOffset[strOffset.Length -1].Split(new char[] { ':' });
+                             f_strofsetname = f_stroffsetsign + arrTempOffset[0] + arrTempOffset[1];
+
+                            if (!string.IsNullOrEmpty(arrTempOffset[0]) && !string.IsNullOrEmpty(arrTempOffset[1]))
+                            {
+                                f_inthroffset = Convert.ToInt32(arrTempOffset[0]);
+                                f_intminoffset = Convert.ToInt32(arrTempOffset[1]);
+                            }
+                        }
+                        else
+                        {
+                            f_inthroffset = 0;
+                            f_intminoffset = 0;
+                            f_strofsetname = "0000";
+                    }
+                }
+                else
+                    {
+                        m_objLogFile.LogDebug("display name is null in getoffset");
+                    }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError("struct StructTimeZone ->", "getoffset() :", ex);
+            }
+        }
+
+        }
+
+
+        #region Private Methods
+       
+        [MethodImpl(MethodImplOptions.NoInlining)] private string GetToFieldForTask(NotesDocument p_objCurrentDoc)
+        {
+            string functionReturnValue = string.Empty;
+            string strEachItem = string.Empty;
+            string strCompleteFld = string.Empty;
+            string strEmailID = string.Empty;
+            string strTo = string.Empty;
+            bool bSpaceToAdd = false;
+            int intRequiredCount = 0;
+
+            try
+            {
+                strCompleteFld = ((object[])p_objCurrentDoc.GetItemValue("INetRequiredNames"))[0] as string;
+                intRequiredCount = ((object[])p_objCurrentDoc.GetItemValue("INetRequiredNames")).Length;
+
+                strTo = string.Empty;
+
+                if (((object[])p_objCurrentDoc.GetItemValue("AltRequiredNames")).Length > 0)
+                {
+                    strEmailID = ((object[])p_objCurrentDoc.GetItemValue("AltRequiredNames"))[0] as string;
+                    if (!string.IsNullOrEmpty(strEmailID) && strEmailID != ".")
+                    {
+                        for (int intItem = 0; intItem <= ((object[])p_objCurrentDoc.GetItemValue("AltRequiredNames")).Length - 1; intItem++)
+                        {
+                            strEachItem = ((object[])p_objCurrentDoc.GetItemValue("AltRequiredNames"))[intItem] as string;
+
+                            if(strEachItem!=null)
+                            {
+                                strEachItem = m_objSetSMTPFormat.checkLDAPAddress(strEachItem);
+                                strTo = strTo + strEachItem + "; ";
+                            }
+                            strEachItem = null;
+
+                        }
+                    }
+
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetToFieldFromNoteDoc [SendTo] :", ex);
+
+            }
+
+            return strTo;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] private string GetBccFieldForTask(NotesDocument p_objCurrentDoc)
+        {
+            string functionReturnValue = string.Empty;
+            string strEachItem = string.Empty;
+            string strCompleteFld = string.Empty;
+            string strEmailID = string.Empty;
+            string strTo = string.Empty;
+            bool bSpaceToAdd = false;
+            int intRequiredCount = 0;
+
+            try
+            {
+                strCompleteFld = ((object[])p_objCurrentDoc.GetItemValue("INetFYINames"))[0] as string;
+                intRequiredCount = ((object[])p_objCurrentDoc.GetItemValue("INetFYINames")).Length;
+
+                strTo = string.Empty;
+
+                if (((object[])p_objCurrentDoc.GetItemValue("AltFYINames")).Length > 0)
+                {
+                    strEmailID = ((object[])p_objCurrentDoc.GetItemValue("AltFYINames"))[0] as string;
+                    if (!string.IsNullOrEmpty(strEmailID) && strEmailID != ".")
+                    {
+                        for (int intItem = 0; intItem <= ((object[])p_objCurrentDoc.GetItemValue("AltFYINames")).Length - 1; intItem++)
+                        {
+                            strEachItem = ((object[])p_objCurrentDoc.GetItemValue("AltFYINames"))[intItem] as string;
+
+                            if (strEachItem != null)
+                            {
+                                strEachItem = m_objSetSMTPFormat.checkLDAPAddress(strEachItem);
+                                strTo = strTo + strEachItem + "; ";
+                            }
+                            strEachItem = null;
+                        }
+                    }
+
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetToFieldFromNoteDoc [SendTo] :", ex);
+
+            }
+
+            return strTo;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] private string GetCcFieldForTask(NotesDocument p_objCurrentDoc)
+        {
+            string functionReturnValue = string.Empty;
+            string strEachItem = string.Empty;
+            string strCompleteFld = string.Empty;
+            string strEmailID = string.Empty;
+            string strTo = string.Empty;
+            bool bSpaceToAdd = false;
+            int intRequiredCount = 0;
+
+            try
+            {
+                strCompleteFld = ((object[])p_objCurrentDoc.GetItemValue("INetOptionalName"))[0] as string;
+                intRequiredCount = ((object[])p_objCurrentDoc.GetItemValue("INetOptionalName")).Length;
+
+                strTo = string.Empty;
+
+                if (((object[])p_objCurrentDoc.GetItemValue("AltOptionalNames")).Length > 0)
+                {
+                    strEmailID = ((object[])p_objCurrentDoc.GetItemValue("AltOptionalNames"))[0] as string;
+                    if (!string.IsNullOrEmpty(strEmailID) && strEmailID != ".")
+                    {
+                        for (int intItem = 0; intItem <= ((object[])p_objCurrentDoc.GetItemValue("AltOptionalNames")).Length - 1; intItem++)
+                        {
+                            strEachItem = ((object[])p_objCurrentDoc.GetItemValue("AltOptionalNames"))[intItem] as string;
+
+                            if (strEachItem != null)
+                            {
+                                strEachItem = m_objSetSMTPFormat.checkLDAPAddress(strEachItem);
+                                strTo = strTo + strEachItem + "; ";
+                            }
+                            strEachItem = null;
+                        }
+                    }
+
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetToFieldFromNoteDoc [SendTo] :", ex);
+
+            }
+
+            return strTo;
+        }
+        
+
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)] private JournalItem addJournalTableData(NotesDocument p_objJournalDoc, string p_strAttachPath, FolderID p_objFolderID)
+        {
+            string _with5 = "addJournalTableData()";
+            JournalItem functionReturnValue = null;
+            JournalID m_objJournalId = null;
+            try
+            {
+
+                {
+                    var _with6 = new JournalItem();
+                    functionReturnValue = _with6;
+                    m_objJournalId = new JournalID();
+                    m_objJournalId.m_objFolderID = p_objFolderID;
+                    m_objJournalId.strJournalID = p_objJournalDoc.NoteID;
+
+                    _with6.Journal_ID = m_objJournalId;
+
+                    _with6.m_objIPMClassType = IPMClassType.Journal;
+                    _with6.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + p_objJournalDoc.ParentView.Name;
+
+                    string strappt = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
+                    _with6.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
+                    _with6.Body = ((object[])p_objJournalDoc.GetItemValue("Body"))[0] as string;
+
+
+
+                    DateTime dtTimeCreated = DateTime.MinValue;
+                    dtTimeCreated = readDates(p_objJournalDoc, "TimeCreated");
+                    DateTime dtTimeDate = readDates(p_objJournalDoc, "DiaryDate");
+                  
+                    if (dtTimeCreated != DateTime.MinValue)
+                        _with6.CreationTime = dtTimeCreated;
+
+
+                    if (dtTimeCreated != DateTime.MinValue)
+                    {
+                        _with6.Start = dtTimeCreated;
+                    }
+                    else if (dtTimeDate != DateTime.MinValue)
+                    {
+                        _with6.Start = dtTimeDate;
+                    }
+
+
+
+                    DateTime dtTimeModified = DateTime.MinValue;
+                    dtTimeModified = readDates(p_objJournalDoc, "TimeModified");
+                    if (dtTimeModified != DateTime.MinValue)
+                        _with6.LastModificationTime = dtTimeModified;
+
+                    String strCatName = String.Empty;
+                    String strItem = String.Empty;
+                    String f_strItemTemp = String.Empty;
+
+                    if (((object[])p_objJournalDoc.GetItemValue("Categories")).Length > 0)
+                    {
+                        strItem = ((object[])p_objJournalDoc.GetItemValue("Categories"))[0] as string;
+                        if (strItem != null)
+                        {
+                            for (int intItem = 0; intItem <= ((object[])p_objJournalDoc.GetItemValue("Categories")).Length - 1; intItem++)
+                            {
+                                f_strItemTemp = ((object[])p_objJournalDoc.GetItemValue("Categories"))[intItem] as string;
+
+                                if (!string.IsNullOrEmpty(f_strItemTemp))
+                                {
+                                    strCatName = strCatName + f_strItemTemp + ",";
+
+                                }
+                            }
+
+                            if (!string.IsNullOrEmpty(strCatName))
+                            {
+                                strCatName = strCatName.Remove(strCatName.Length - 1);
+
+                            }
+                            else
+                            {
+                                strCatName = "";
+                            }
+
+                        }
+                        else
+                        {
+                            strCatName = ((object[])p_objJournalDoc.GetItemValue("Categories"))[0] as string;
+                        }
+                    }
+                    _with6.Categories = strCatName;
+
+
+                    System.Collections.ArrayList attch_colln = new ArrayList();
+
+                    object[] items;
+                    items = p_objJournalDoc.Items as object[];
+                    Domino.NotesItem obj = items[0] as Domino.NotesItem;
+                    if (obj != null)
+                    {
+                        attch_colln = getAttachments(p_objJournalDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, m_objJournalId.strJournalID,  IPMClassType.Journal);
+                    }
+                    else
+                    {
+                        if (attch_colln == null || attch_colln.Count == 0)
+                        {
+                            ReadDXLClass m_objdxl = new ReadDXLClass();
+                            attch_colln = m_objdxl.SaveAttachment(m_lotesNotesSession, p_objJournalDoc, p_strAttachPath,"");
+                        }
+                    }
+                    _with6.Attachments = attch_colln;
+
+                    _with6.Size = p_objJournalDoc.Size;
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _with5 + " [Main Method] :", ex);
+            }
+            finally
+            {
+            }
+            return functionReturnValue;
+        }
+
+
+        #endregion Private Methods
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)] internal AppointmentItem GetCalendarFromID(AppointmentID p_objAppointId, bool p_bRaiseEvent,TORTEZA.MailExaminerCommon.Mode p_objMode )
+        {
+            string _with9 = "GetCalendarFromID";
+            AppointmentItem functionReturnValue = null;
+            NotesDocument objCalDoc = null;
+            FolderID objFolderID = null;
+
+            string strAttachPath = string.Empty;
+
+            try
+            {
+                strAttachPath = m_strEmlFolder + Path.DirectorySeparatorChar + "AttachFolder";
+
+
+                string strCalId = p_objAppointId.strCalendarID;
+                objFolderID = p_objAppointId.m_objFolderID;
+
+                objCalDoc = m_objNotesDB.GetDocumentByID(strCalId);
+
+                if (objCalDoc != null)
+                {
+                    functionReturnValue = addCalendarTableData(objCalDoc, (strAttachPath), objFolderID, p_objMode);
+
+                }
+
+                if (p_bRaiseEvent)
+                {
+                    if (object.ReferenceEquals(bq, null) == false)
+                        bq(functionReturnValue);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _with9 , ex);
+            }
+
+            return functionReturnValue;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] internal ContactItem GetContactFromID(ContactID p_objContactId, bool p_bRaiseEvent, TORTEZA.MailExaminerCommon.Mode p_objMode)
+        {
+            string _with10 = " GetContactFromID()";
+            ContactItem functionReturnValue = null;
+            NotesDocument objContactDoc = null;
+            FolderID objFolderID = null;
+
+            string strAttachPath = string.Empty;
+
+            try
+            {
+                strAttachPath = m_strEmlFolder + Path.DirectorySeparatorChar + "AttachFolder";
+
+                string strContactId = p_objContactId.strContactID;
+                objFolderID = p_objContactId.m_objFolderID;
+
+                objContactDoc = m_objNotesDB.GetDocumentByID(strContactId);
+
+                if (objContactDoc != null)
+                {
+                    functionReturnValue = addContactTableData(objContactDoc, (strAttachPath), objFolderID, p_objMode);
+
+                }
+
+                if (p_bRaiseEvent)
+                {
+                    if (object.ReferenceEquals(br, null) == false)
+                        br(functionReturnValue);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _with10, ex);
+            }
+
+            return functionReturnValue;
+        }
+       
+        [MethodImpl(MethodImplOptions.NoInlining)]
+         internal TaskItem GetTaskFromID(TaskID p_objTaskId, bool p_bRaiseEvent)
+        {
+            string _with11 = "GetTaskFromID()";
+            TaskItem functionReturnValue = null;
+            NotesDocument objTaskDoc = null;
+            FolderID objFolderID = null;
+
+            string strAttachPath = string.Empty;
+
+            try
+            {
+                strAttachPath = m_strEmlFolder + Path.DirectorySeparatorChar + "AttachFolder";
+
+                string strTaskId = p_objTaskId.strTaskID;
+                objFolderID = p_objTaskId.m_objFolderID;
+
+                objTaskDoc = m_objNotesDB.GetDocumentByID(strTaskId);
+
+                if (objTaskDoc != null)
+                {
+                    functionReturnValue = addToDoTableData(objTaskDoc, (strAttachPath), objFolderID);
+
+                }
+
+                if (p_bRaiseEvent)
+                {
+                    if (object.ReferenceEquals(bt, null) == false)
+                        bt(functionReturnValue);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _with11, ex);
+            }
+
+            return functionReturnValue;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal JournalItem GetJournalFromID(JournalID p_objJournalId, bool p_bRaiseEvent)
+        {
+            string _with12 = "GetJournalFromID";
+            JournalItem functionReturnValue = null;
+            NotesDocument objJournalDoc = null;
+            FolderID objFolderID = null;
+
+            string strAttachPath = string.Empty;
+            try
+            {
+                strAttachPath = m_strEmlFolder + Path.DirectorySeparatorChar + "AttachFolder";
+
+
+                string strJournalId = p_objJournalId.strJournalID;
+                objFolderID = p_objJournalId.m_objFolderID;
+
+                objJournalDoc = m_objNotesDB.GetDocumentByID(strJournalId);
+
+                if (objJournalDoc != null)
+                {
+                    functionReturnValue = addJournalTableData(objJournalDoc, (strAttachPath), objFolderID);
+
+                }
+
+                if (p_bRaiseEvent)
+                {
+                    if (object.ReferenceEquals(bv, null) == false)
+                        bv(functionReturnValue);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _with12, ex);
+            }
+
+            return functionReturnValue;
+        }
+        static NSFReader()
+        {
+            m_objLogFile = new ExceptionLogger("NsfReader");
+            m_lotesNotesSession=null;
+        }
+    }
+}

@@ -1,0 +1,632 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Threading.Tasks;
+
+using Reader;
+using Reader2;
+
+using TORTEZA.MailExaminerCommon;
+using TORTEZA.SysMessagingItems;
+
+using Microsoft.Win32;
+using Logger;
+
+
+using Domino;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Diagnostics;
+
+namespace TORTEZA.NSFReader
+{
+    /// <summary>
+    /// This class contains routines for the NSF reader
+    /// </summary>
+    public partial class NSFReader
+    {
+        #region [ Public Functions ]        
+        #region [ Folders ]
+
+        /// <summary>
+        /// This function gets folders from Mailbox iteratively
+        /// </summary>
+        /// <param name="StrView"></param>
+        /// <param name="p_objFilter"></param>
+        /// <param name="p_objMailBoxId"></param>
+        /// <param name="p_MailboxName"></param>
+        /// <param name="m_FolderObjDict"></param>
+        /// <returns></returns>
+        /// 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool WorkOnFolder(string StrView, Filter p_objFilter, MailboxID p_objMailBoxId, string p_MailboxName, ref Dictionary<string, MailItem> m_FolderObjDict)
+        {          
+            NotesView objView = null;
+          
+            bool bResOutlook = false;
+            try
+            {
+                try
+                {
+                    if (StrView == "($All)")
+                    {
+                        if (p_objFilter != null && !p_objFilter.bAllDocument)
+                            return false;
+                    }
+                    objView = m_objNotesDB.GetView(StrView);
+
+                }
+                catch (Exception ex)
+                {
+
+                }
+                Folder objFolder = new Folder();
+                objFolder.m_folderPath = StrView;
+                objFolder.m_objFolderID = m_FolderDict[StrView];
+                objFolder.m_strMailboxName = p_MailboxName;
+                if (StrView.Contains("\\"))
+                {
+                    int pos = StrView.LastIndexOf("\\");
+                    objFolder.m_strFolderName = StrView.Substring(pos + 1);
+                    FolderID objFolderId = null;
+                    objFolderId = getParentFolderID(StrView.Substring(0, pos), p_objMailBoxId);
+                    if (objFolderId != null)
+                        objFolder.m_parentFolderID = objFolderId.m_strFolderID;
+                    else
+                    {
+                        m_objLogFile.LogError(CLASS_NAME, "", "parent folder is null of folder" + StrView, null);
+                    }
+                   
+                    //Folder Mapping will be handled here
+                    if (p_objFilter.bIsFolderMapping)
+                    {
+                        string strTempName = objFolder.m_strFolderName.ToUpper();
+                        string strTempName1 = "";
+                        if (p_objFilter.objMapFoldDictionary.ContainsKey(strTempName))
+                            strTempName1 = p_objFilter.objMapFoldDictionary[strTempName];
+                        else
+                            strTempName1 = objFolder.m_strFolderName;
+
+                        string[] arrFolders = objFolder.m_folderPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                        string strPath = string.Empty;
+                        string strTemp = string.Empty;
+                        for (int i = 0; i < arrFolders.Length; i++)
+                        {
+                            strTemp = arrFolders[i].ToUpper();
+                            if (p_objFilter.objMapFoldDictionary.ContainsKey(strTemp))
+                                strPath += p_objFilter.objMapFoldDictionary[strTemp] + @"\";
+                            else
+                                strPath += arrFolders[i] + @"\";
+                        }
+                        strPath = strPath.TrimEnd(new[] { '\\' });
+                        objFolder.m_strFolderName = strTempName1;
+                        objFolder.m_folderPath = strPath;
+                    }
+                }
+                else
+                {
+                    objFolder.m_strFolderName = StrView;
+                    if (objFolder.m_strFolderName.Contains("($") && objFolder.m_strFolderName.Contains(")"))
+                    {
+                        objFolder.m_strFolderName = objFolder.m_strFolderName.TrimEnd(new[] { ')' });
+                        objFolder.m_strFolderName = objFolder.m_strFolderName.TrimStart(new[] { '(' });
+                        objFolder.m_strFolderName = objFolder.m_strFolderName.TrimStart(new[] { '$' });
+                    }
+                    if (objFolder.m_strFolderName == "Meetings")
+                        objFolder.m_strFolderName = "Calendar";
+                    if (objFolder.m_strFolderName == "People")
+                        objFolder.m_strFolderName = "Contacts";
+                    if (objFolder.m_strFolderName == "Sent")
+                        objFolder.m_strFolderName = "Sent Items";
+                    if (objFolder.m_strFolderName == "All")
+                        objFolder.m_strFolderName = "All Documents";
+                    if (objFolder.m_strFolderName == "ToDo")
+                        objFolder.m_strFolderName = "All To Do's";
+
+                    if (p_objFilter.bIsFolderMapping && p_objFilter.objMapFoldDictionary.ContainsKey(objFolder.m_strFolderName.ToUpper()))
+                        objFolder.m_strFolderName = p_objFilter.objMapFoldDictionary[objFolder.m_strFolderName.ToUpper()];
+                    objFolder.m_folderPath = objFolder.m_strFolderName;
+                    objFolder.m_parentFolderID = p_objMailBoxId.m_strMailboxID;
+                }
+
+                string sw = StrView;
+
+                switch (sw)
+                {
+                    case "($Contacts)":
+                    case "(Recent Contacts)":
+                    case "My Contacts":
+                    case "(My Contacts)":
+                    case "($People)":
+                        objFolder.m_FolderType = FolderType.FOLDER_CONTACT;
+                        break;
+
+                    case "(Groups)":
+                    case "Groups":
+                        objFolder.m_FolderType = FolderType.FOLDER_GROUP;
+                        break;
+
+                    case "Calendar":
+                    case "($Meetings)":
+                        objFolder.m_FolderType = FolderType.FOLDER_CALENDER;
+                        break;
+
+                    case "($ToDo)":
+                        objFolder.m_FolderType = FolderType.FOLDER_TASK;
+                        break;
+
+                    case "($Journal)":
+                        objFolder.m_FolderType = FolderType.FOLDER_JOURNAL;
+                        break;
+
+                    case "($All)":
+                        objFolder.m_FolderType = FolderType.FOLDER_OTHER;
+                        break;
+
+                    default:
+                        objFolder.m_FolderType = FolderType.FOLDER_OTHER;
+                        break;
+                }
+
+                string folderID = objFolder.m_objFolderID.m_strFolderID;
+
+                MailItem temp_MailItem = new MailItem();
+                temp_MailItem.FolderObj = objFolder;
+
+                //Create a property for folder names with path
+                objFolder.m_folderPath = @"\\" + p_MailboxName + @"\" + objFolder.m_folderPath + @"\";
+
+                m_objLogFile.LogInformation("folder id-----" + folderID + "  Name= " + StrView);
+
+                if (!m_FolderObjDict.ContainsKey(folderID))
+                    m_FolderObjDict.Add(folderID, temp_MailItem);
+
+                objFolder.FolderItemCount = this.m_FolderDict.Count - 1;
+                if (ca != null)
+                {
+                    #region [ Setting System Folder ]
+
+                    string switchOn = StrView;
+
+                    switch (switchOn)
+                    {
+                        case "($Inbox)":
+                        case "($Inbox-Catagorized1)":
+                        case "($Sent)":
+                        case "($Trash)":
+                        case "($Drafts)":
+                        case "($Alarms)":
+                        case "($Journal)":
+                        case "($Meetings)":
+                        case "($JunkMail)":
+                        case "($People)":
+                        case "($ToDo)":
+                        case "Groups":
+                        case "(Groups Calendars)":
+                        case "($MAPIUseContacts)":
+                        case "(Rules)":
+                            objFolder.m_isSystemFolder = true;
+                            break;
+
+                        default:
+                            objFolder.m_isSystemFolder = false;
+                            break;
+                    }
+                    #endregion                    
+
+                    ca(objFolder, p_objFilter, StrView);
+                }
+
+                if (objView != null)
+                {
+                    Marshal.ReleaseComObject(objView);
+                }
+                objView = null;
+
+                bResOutlook = true;
+            }
+            catch (Exception ex)
+            {
+                bResOutlook = false;
+                m_objLogFile.LogError(CLASS_NAME, " WorkOnFolder [For Loop] :", ex);
+            }
+            return bResOutlook;
+        }
+
+        /// <summary>
+        ///  This function gets parent folder ID from folder path 
+        /// </summary>
+        /// <param name="p_ParentFolder"></param>
+        /// <param name="p_objMailBoxId"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private FolderID getParentFolderID(string p_ParentFolder, MailboxID p_objMailBoxId)
+        {
+            FolderID objFolderID = null;
+            string strVal = string.Empty;
+            try
+            {
+                if (!string.IsNullOrEmpty(p_ParentFolder))
+                {
+                    if (m_FolderDict.ContainsKey(p_ParentFolder))
+                    {
+                        objFolderID = m_FolderDict[p_ParentFolder];
+                    }
+                    else
+                    {
+                        if (p_ParentFolder.Contains(@"\"))
+                        {
+                            objFolderID = getParentFolderID(p_ParentFolder.Substring(0, p_ParentFolder.LastIndexOf(@"\")), p_objMailBoxId);
+                        }
+                        else
+                        {
+                            objFolderID = new FolderID(p_objMailBoxId.m_strReaderID, p_objMailBoxId.m_strMailboxID, Guid.NewGuid().ToString(), FolderType.FOLDER_OTHER);
+                            m_FolderDict.Add(p_ParentFolder, objFolderID);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " getParentFolderID ", ex);
+            }
+            return objFolderID;
+        }
+
+        #endregion
+
+        #region [ Dates ]
+
+        /// <summary>
+        /// Gets dates from Mail Item
+        /// </summary>
+        /// <param name="notesDoc"></param>
+        /// <param name="mailObj"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void GetMessageDateTime(NotesDocument notesDoc, ref Mail mailObj)
+        {
+            try
+            {
+                mailObj.ReceivedDateTime = readDates(notesDoc, "DeliveredDate");
+                mailObj.SentOn = readDates(notesDoc, "PostedDate");
+                if (mailObj.ReceivedDateTime.Second > 0)
+                    mailObj.ReceivedDateTime = mailObj.ReceivedDateTime.AddSeconds(-mailObj.ReceivedDateTime.Second);
+                mailObj.CreationTime = (DateTime)notesDoc.Created;
+                try
+                {
+                    mailObj.LastModificationTime = readDates(notesDoc, "OriginalModTime");
+                }
+                catch (Exception ex)
+                {
+                    m_objLogFile.LogError(CLASS_NAME, " GetMessageDateTime ", ex);
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetMessageDateTime", ex);
+            }
+        }
+        #endregion
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal uint GetFolderItems(FolderID p_objFolderId, Filter p_objFilter, Mode p_objMode, string p_FolderPath,
+            ref Dictionary<string, MailItem> p_FolderDic,
+            AttachFilterOptions p_AttachFilterObj)
+        {
+            //  Start of the function GetFolderItems
+            string CLASS_METHOD = "GetFolderItems";
+            string strPath = string.Empty;
+            NotesView folderView = null;
+            NotesDocument objItemDoc = null;
+            NotesDocument objItemDocTmp = null;
+            uint uiProcessedItemsCnt = 0;
+            string stregTempEmails = string.Empty;
+            NotesDocument docCalendar_TEMP = null;
+            NotesDocument docCalendar = null; string NOdaTA = string.Empty;
+            int iMailCnt = 0;
+            int iApptCnt = 0;
+            int iContactCnt = 0;
+            int iJournalCnt = 0;
+            int iTaskCnt = 0;
+            int iFolderItems = 0;
+            uint uiApptDuplicateCnt = 0;
+            Dictionary<string, uint> dict_IPMClasstCounts = new Dictionary<string, uint>();
+            try
+            {
+                m_objMode = p_objMode;
+                // Create attachments Folder for Extraction Process
+                stregTempEmails = m_strEmlFolder + Path.DirectorySeparatorChar.ToString() + "AttachFolder";
+                NOdaTA = m_strEmlFolder + Path.DirectorySeparatorChar.ToString() + "TempDB";
+                if (Directory.Exists(stregTempEmails))
+                    Directory.Delete(stregTempEmails, true);
+                if (!Directory.Exists(stregTempEmails))
+                    Directory.CreateDirectory(stregTempEmails);
+                // Create Lotus view
+                folderView = m_objNotesDB.GetView(p_FolderPath);
+                if (folderView == null)
+                    return 0;
+                m_objListOfAppt.Clear();
+                iFolderItems = m_folderCount = folderView.AllEntries.Count;
+                if (m_folderCount > 0)
+                {
+                    m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, p_FolderPath + " : " + m_folderCount.ToString());                   
+                    SetFolderPath(ref p_FolderPath);
+                    objItemDocTmp = folderView.GetFirstDocument();
+                    if (IsMailDocument(objItemDocTmp))
+                    {
+                        ProcessMIME(objItemDocTmp);
+                        docCalendar_TEMP = folderView.GetNextDocument(objItemDocTmp);
+                        Marshal.ReleaseComObject(objItemDocTmp);
+                        objItemDocTmp = null;
+                    }
+                    m_lotesNotesSession.ConvertMime = false;
+                    objItemDoc = folderView.GetFirstDocument();
+                    #region [ Main Loop ]
+                    for (int i = 0; i < iFolderItems; i++)
+                    {
+                        string strMsgClass = string.Empty;
+                        try
+                        {
+                            if (m_bStopFlag)
+                            {
+                                m_bIsScanStopped = false;
+                                break;
+                            }
+
+                            if (m_IsDemoVersion == true && uiProcessedItemsCnt >= 25)
+                            {
+
+                                break;
+                            }                         
+
+                            m_CurrentItemCount++;
+                            if (objItemDoc != null)
+                            {
+                                #region [ Start Process Mail ]
+                                try // Get the item type
+                                {
+                                    strMsgClass = (objItemDoc.GetItemValue("Form") as object[])[0] as string;
+                                    if (!string.IsNullOrEmpty(strMsgClass))
+                                        strMsgClass = strMsgClass.ToUpper();
+                                    else
+                                        strMsgClass = "";
+                                    if (docCalendar_TEMP == null)
+                                        docCalendar_TEMP = folderView.GetNextDocument(objItemDoc);
+                                    if (docCalendar_TEMP != null)
+                                    {
+                                        if (IsMailDocument(docCalendar_TEMP))
+                                        {
+                                            ProcessMIME(docCalendar_TEMP);
+                                        }
+                                    }
+                                    if (docCalendar_TEMP != null)
+                                    {
+                                        Marshal.ReleaseComObject(docCalendar_TEMP);
+                                        docCalendar_TEMP = null;
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + " [Process mime] :", ex);
+                                }
+
+                                switch (strMsgClass)
+                                {
+                                    case "":
+                                    case "MEMO":
+                                    case "REPLY":
+                                    case "BOOKMARK":
+                                    case "PERSONAL STATIONERY":
+                                    case "RECALL REQUEST":
+                                    case "RECALL RESPONSE":
+                                    case "QUOTA REPORT":
+                                    case "RETURN RECEIPT":
+                                    case "NONDELIVERY REPORT":
+                                    case "TRACE REPORT":
+                                        {
+                                            iMailCnt++;
+                                            ProcessMAIL(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj,p_FolderPath,ref  uiProcessedItemsCnt,stregTempEmails);
+                                            break;
+                                        }
+
+                                    case "PERSON":
+                                    case "DPABPERSON":
+                                        {
+                                            iContactCnt++;
+                                            ProcessContact(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                            break;
+                                        }
+
+                                    case "DPABGROUP":
+                                    case "GROUP":
+                                        {
+                                            iContactCnt++;
+                                            ProcessContactgroup(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                            break;
+                                        }
+
+                                    case "APPOINTMENT":
+                                    case "NOTICE":
+                                        {
+                                            iApptCnt++;
+                                            ProcessAppointment(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails, ref uiApptDuplicateCnt);
+                                            break;
+                                        }
+
+                                    case "JOURNAL":
+                                    case "JOURNALENTRY":
+                                        {
+                                            iJournalCnt++;
+                                            ProcessJournal(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                            break;
+                                        }
+
+                                    case "TASK":
+                                        {
+                                            iTaskCnt++;
+                                            ProcessTask(p_objFilter, objItemDoc, p_objFolderId,
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                            break;
+                                        }
+                                    default:
+                                        {
+                                            m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + " [Entry not matched ] :" + strMsgClass, "");
+                                            break;
+                                        }
+                                }
+                                #endregion
+                            }
+                             int iCurrentPercent = CalculatePercent(m_CurrentItemCount, m_intTotalItemCount);
+                            
+                             if (bw != null)
+                               bw(iCurrentPercent);
+                            
+                            docCalendar = objItemDoc;
+                            objItemDoc = folderView.GetNextDocument(objItemDoc);
+                            if (docCalendar != null)
+                            {
+                                Marshal.ReleaseComObject(docCalendar);
+                                docCalendar = null;
+                            }
+
+                            #region [ Memory Management ]
+                            if (uiProcessedItemsCnt >= 50)
+                                GC.Collect();
+
+                            if (_dictionary_DupeNoteIds.Count > 50) RemoveItemsFromTempNotesDB();
+                            #endregion
+                        }
+                        catch (Exception ex)
+                        {
+                            m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + " [Main Method in loop] :", ex);
+                            if (objItemDoc != null)
+                            {
+                                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + " [Note ID is ] : " + objItemDoc.NoteID, "");
+                            }
+                        }
+                    }
+
+                    m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, p_FolderPath + " Mails : " + iMailCnt.ToString() + " Calendars : " + iApptCnt.ToString() + " Contacts : " + iContactCnt.ToString() + " Journal : " + iJournalCnt.ToString() + " Task : " + iTaskCnt.ToString());
+                    #endregion
+                }
+                else
+                {
+                    m_objLogFile.LogDebug(folderView.Name + " contains NO ENTRY"); 
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + " [Main Method - Folder Completion] :", ex);
+            }
+            finally
+            {
+                #region [ Clear Memory ]
+                if (folderView != null)
+                {
+                    Marshal.ReleaseComObject(folderView);
+                    folderView = null;
+                }
+
+                if (docCalendar != null)
+                {
+                    Marshal.ReleaseComObject(docCalendar);
+                    docCalendar = null;
+                }
+                #region [ Release COM object ]
+                if (objItemDoc != null)
+                {
+                    Marshal.ReleaseComObject(objItemDoc);
+                    objItemDoc = null;
+                }
+                if (docCalendar_TEMP != null)
+                {
+                    Marshal.ReleaseComObject(docCalendar_TEMP);
+                    docCalendar_TEMP = null;
+                }
+                if (objItemDocTmp != null)
+                {
+                    Marshal.ReleaseComObject(objItemDocTmp);
+                    objItemDocTmp = null;
+                }
+                #endregion
+                if (_dictionary_DupeNoteIds.Count > 0)
+                {
+                    RemoveItemsFromTempNotesDB();
+                }
+                GC.Collect();
+                #endregion
+            }
+
+            if (bz != null)
+            {
+                int iFolderItemsCount = 0;
+                iFolderItemsCount = iFolderItems;
+                dict_IPMClasstCounts.Add(IPMClassType.IPM_APPOINTMENT.ToString(), uiApptDuplicateCnt);
+
+                ClsFolderCompletion folderCompObj = new ClsFolderCompletion();
+                folderCompObj.m_objFolderID = p_objFolderId;
+                folderCompObj.m_uiFolderItemsCnt = (uint)iFolderItemsCount;
+                folderCompObj.FolderDuplicateEntriesCount = dict_IPMClasstCounts;
+                bz(folderCompObj);
+            }
+            return uiProcessedItemsCnt;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RemoveItemsFromTempNotesDB()
+        {
+            NotesDocument docRev = null;
+            try
+            {
+                foreach (KeyValuePair<string, string> item in _dictionary_DupeNoteIds)
+                {
+                    docRev = m_objTempNotesDB.GetDocumentByID(item.Value);
+                    docRev.RemovePermanently(true);
+                    Marshal.ReleaseComObject(docRev);
+                    docRev = null;
+                }
+                _dictionary_DupeNoteIds.Clear();
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " [ RemoveItemsFromTempNotesDB ] :", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsMailDocument(NotesDocument objItemDoc)
+        {
+            try
+            {
+                string strMsgClass = (objItemDoc.GetItemValue("Form") as object[])[0] as string;
+                if (string.IsNullOrEmpty(strMsgClass))
+                    return false;
+                strMsgClass = strMsgClass.ToUpper();
+                switch (strMsgClass)
+                {
+                    case "":
+                    case "MEMO":
+                    case "REPLY":
+                    case "BOOKMARK":
+                    case "PERSONAL STATIONERY":
+                    case "QUOTA REPORT":
+                    case "NONDELIVERY REPORT":
+                    case "DELIVERY REPORT":
+                    case "TRACE REPORT":
+                    case "RECALL RESPONSE":
+                        return true;
+                }
+            }
+            catch (Exception ex) { m_objLogFile.LogError(CLASS_NAME, " [ IsMailDocument ] :", ex); }
+            return false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace TORTEZA.NSFReader
+{
+    class Utils
+    {
+    }
+}
