@@ -12,7 +12,6 @@ using TORTEZA.MessagingHelper;
 using Logger;
 using Domino;
 
-using TORTEZA.CheckLDAP;
 using TORTEZA;
 using TORTEZA.MailExaminerCommon;
 using log4net;

@@ -1,13 +1,8 @@
 using System;
 using Logger;
-using Reader;
-using TORTEZA.Integration.LDAP;
 using Domino;
-using ICSWriter;
-using TORTEZA.MailExaminer.MessagingHelper;
 using TORTEZA.SysMessagingItems;
 using CheckLDAP;
-using TORTEZA.MailExaminer.MessagingHelper.Binary;
 namespace TORTEZA.NSFReader
 {
     public partial class NSFReader

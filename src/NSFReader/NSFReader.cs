@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Domino;
-using Reader;
 using System.Text;
-using U = Reader.OutlookUtils;
 using TORTEZA.SysMessagingItems;
 using System.Runtime.CompilerServices;
 

@@ -9,8 +9,6 @@ using Domino;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.MessagingHelper;
 using TORTEZA.ICSWriter;
-using TORTEZA.Logger;
-using Reader2;
 using TORTEZA.SysMessagingItems;
 
 namespace TORTEZA.NSFReader

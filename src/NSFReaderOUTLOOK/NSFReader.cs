@@ -4,8 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 
-using Reader;
-using Reader2;
 
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;

@@ -12,8 +12,6 @@ using System.Diagnostics;
 using TORTEZA.MessagingHelper;
 using System.Windows.Forms;
 using System.Media;
-using MailExaminerCommon;
-using TORTEZA.Logger;
 using TORTEZA.ICSWriter;
 
 #pragma warning disable CS8123, CS8600, CS8602, CS8603, CS8604

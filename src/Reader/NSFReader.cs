@@ -4,16 +4,11 @@ using System.IO;
 using System.Net.Mail;
 using System.Windows.Forms;
 using log4net;
-using ChilkatDotNet2;
 
-using Reader2;
 using Logger;
 using TORTEZA;
-using TORTEZA.Logger;
 using TORTEZA.SysMessagingItems;
-using MailExaminerCommon;
 using CheckLDAP;
-using ICSWriter;
 using Domino;
 using System.Runtime.CompilerServices;
 

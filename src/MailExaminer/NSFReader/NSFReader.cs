@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
-using Reader;
 using TORTEZA.SysMessagingItems;
-using Reader2;
 using System.Collections.Generic;
 using log4net;
 using Logger;

@@ -5,8 +5,6 @@ using System.Linq;
 using TORTEZA.MailExaminerCommon;
 using log4net;
 using TORTEZA.MessagingHelper;
-using SmtpDsn = TORTEZA.SysMessagingItems.SmtpDsn;
-using Days = Filter.Days;
 
 using TORTEZA.SysMessagingItems;
 using Domino;

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Domino;
 using System.Runtime.CompilerServices;
-using TORTEZA.Logger;
-using TORTEZA.DMailReader;
 using System.IO;
 using System.Text;
 using System.Globalization;

@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.CheckLdap;
-using MassMailer;
 using System.Net.Mime;
 using log4net;
 using Microsoft.Win32;

@@ -5,14 +5,10 @@ using log4net.Layout;
 using System;
 using System.Net.Mail;
 using System.Windows.Forms;
-using Configurator = Logger.Configurator;
 using LogManager = log4net.LogManager;
-using Reader2;
 using CheckLDAP;
-using Reader;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
-using TORTEZA.CheckLDAP;
 
 namespace TORTEZA.NSFReader
 {

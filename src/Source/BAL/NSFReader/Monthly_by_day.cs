@@ -7,12 +7,9 @@ using System.Net.Mail;
 using System.Windows.Forms;
 using Logger;
 using LogManager = log4net.LogManager;
-using Reader2;
 using CheckLDAP;
-using Reader;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
-using TORTEZA.CheckLDAP;
 
 namespace TORTEZA.NSFReader
 {

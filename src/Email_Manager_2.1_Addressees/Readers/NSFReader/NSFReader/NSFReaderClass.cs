@@ -10,7 +10,6 @@ using TORTEZA.SysMessagingItems;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using CilkatZimbraReader;
 using static Logger.ExceptionLogger;
 using Logger;
 using log4net;

@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Runtime.InteropServices;
-using MessagingHelper;
 
 #endregion
 
