@@ -63,7 +63,7 @@ namespace TORTEZA.NSFReader
                         if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                         {
                             strReturnValue = strReceipentList.TrimStart('.');
-                            strReturnValue = strReceipentList.TrimEnd(';');
+                            strReturnValue = strReturnValue.TrimEnd(';');
                         }
                     }
                     else if (string.IsNullOrEmpty(strReturnValue))
@@ -116,7 +116,7 @@ namespace TORTEZA.NSFReader
                             if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                             {
                                 strReturnValue = strReceipentList.TrimStart('.');
-                                strReturnValue = strReceipentList.TrimEnd(';');
+                                strReturnValue = strReturnValue.TrimEnd(';');
                             }
                         }
                         else if (string.IsNullOrEmpty(strReturnValue))
@@ -171,7 +171,7 @@ namespace TORTEZA.NSFReader
                             if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                             {
                                 strReturnValue = strReceipentList.TrimStart('.');
-                                strReturnValue = strReceipentList.TrimEnd(';');
+                                strReturnValue = strReturnValue.TrimEnd(';');
                             }
                         }
                         else if (string.IsNullOrEmpty(strReturnValue))
@@ -193,7 +193,7 @@ namespace TORTEZA.NSFReader
                 {
                     if (varNodeEmailIDCount > 0)
                     {
-                        if (struserEmail != ".")
+                        if ((((object[])(p_objCurrentDoc.GetItemValue("InetSendTo")))[0] as string) != ".")
                         {
                             strReceipentList = string.Empty;
                             for (int i = 0; i < varNodeEmailIDCount; i++)
@@ -224,7 +224,7 @@ namespace TORTEZA.NSFReader
                             if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                             {
                                 strReturnValue = strReceipentList.TrimStart('.');
-                                strReturnValue = strReceipentList.TrimEnd(';');
+                                strReturnValue = strReturnValue.TrimEnd(';');
                             }
                         }
                         else
@@ -444,6 +444,42 @@ namespace TORTEZA.NSFReader
             catch (Exception exp)
             {
                 m_objLogFile.LogError(CLASS_NAME, "GetBCcFieldFromNoteDoc [BlindCopyTo] :", exp);
+            }
+            return strReturnValue;
+        }
+
+        /// <summary>
+        /// Turns an abbreviated Notes name (Alice Brown/Sales/Acme@Domain) into its canonical form
+        /// (CN=Alice Brown/OU=Sales/O=Acme@Domain), which the contact lookup and the SMTP format expect.
+        /// Canonical names, internet addresses and flat names come back trimmed and otherwise unchanged.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string getFormattedID(string p_strNotesName)
+        {
+            string strReturnValue = string.Empty;
+            try
+            {
+                if (string.IsNullOrEmpty(p_strNotesName))
+                    return strReturnValue;
+                strReturnValue = p_strNotesName.Trim();
+                if (strReturnValue.Contains("CN=") || strReturnValue.Contains("<") || !strReturnValue.Contains("/"))
+                    return strReturnValue;
+
+                string strDomain = string.Empty;
+                int intAt = strReturnValue.IndexOf('@');
+                if (intAt > 0)
+                {
+                    strDomain = strReturnValue.Substring(intAt);
+                    strReturnValue = strReturnValue.Substring(0, intAt);
+                }
+                string[] arrParts = strReturnValue.Split('/');
+                for (int i = 0; i < arrParts.Length; i++)
+                    arrParts[i] = (i == 0 ? "CN=" : (i == arrParts.Length - 1 ? "O=" : "OU=")) + arrParts[i].Trim();
+                strReturnValue = string.Join("/", arrParts) + strDomain;
+            }
+            catch (Exception exp)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "getFormattedID", exp);
             }
             return strReturnValue;
         }

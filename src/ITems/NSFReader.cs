@@ -79,6 +79,80 @@ namespace TORTEZA.NSFReader
 
 
         #region Private Methods
+
+        /// <summary>
+        /// Reads the system's time zones into m_objHashTimeZone, keyed by their standard names
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void GetAllTimeZones()
+        {
+            try
+            {
+                foreach (TimeZoneInfo objZone in TimeZoneInfo.GetSystemTimeZones())
+                {
+                    if (m_objHashTimeZone.ContainsKey(objZone.StandardName))
+                        continue;
+                    StructTimeZone objTimeZone = new StructTimeZone();
+                    objTimeZone.f_strstandardname = objZone.StandardName;
+                    objTimeZone.f_strdisplayname = "(GMT" + (objZone.BaseUtcOffset < TimeSpan.Zero ? "-" : "+") + objZone.BaseUtcOffset.ToString(@"hh\:mm") + ") " + objZone.Id;
+                    objTimeZone.getoffset();
+                    m_objHashTimeZone.Add(objZone.StandardName, objTimeZone);
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetAllTimeZones()", ex);
+            }
+        }
+
+        /// <summary>
+        /// Returns the system time zone that has this standard name
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private StructTimeZone TimezoneConversion(string p_strStandardName)
+        {
+            if (m_objHashTimeZone.Count == 0)
+                GetAllTimeZones();
+            if (p_strStandardName != null && m_objHashTimeZone.ContainsKey(p_strStandardName))
+                return (StructTimeZone)m_objHashTimeZone[p_strStandardName];
+            return new StructTimeZone();
+        }
+
+        /// <summary>
+        /// Sets the start and end time zones of an appointment from the Notes time zone items
+        /// ("Z=-5.5 DO=0 ZX=65 ZN=India": Z is the offset west of GMT in hours, ZN the zone name)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void GetFormattedTimeZone(string p_strStartTimeZone, string p_strEndTimeZone, ref AppointmentItem p_objAppointment)
+        {
+            string[] arrNotesZones = { p_strStartTimeZone, p_strEndTimeZone };
+            StructTimeZone[] arrZones = new StructTimeZone[2];
+            try
+            {
+                for (int i = 0; i < arrNotesZones.Length; i++)
+                {
+                    System.Text.RegularExpressions.Match objOffset = System.Text.RegularExpressions.Regex.Match(arrNotesZones[i], @"(^|\s)Z=(-?[0-9.]+)");
+                    System.Text.RegularExpressions.Match objName = System.Text.RegularExpressions.Regex.Match(arrNotesZones[i], @"ZN=(.*)$");
+                    TimeSpan tsOffset = TimeSpan.FromHours(-Convert.ToDouble(objOffset.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture));
+                    string strName = objName.Success ? objName.Groups[1].Value.Trim() : string.Empty;
+                    arrZones[i].f_strdisplayname = "(GMT" + (tsOffset < TimeSpan.Zero ? "-" : "+") + tsOffset.ToString(@"hh\:mm") + ") " + strName;
+                    foreach (StructTimeZone objZone in m_objHashTimeZone.Values)
+                    {
+                        if (strName.Length > 0 && objZone.f_strstandardname.StartsWith(strName))
+                            arrZones[i].f_strdisplayname = objZone.f_strdisplayname;
+                    }
+                    arrZones[i].getoffset();
+                }
+                p_objAppointment.StartTimeZone = arrZones[0].f_strdisplayname;
+                p_objAppointment.StartTimeZoneOffset = arrZones[0].f_strofsetname;
+                p_objAppointment.EndTimeZone = arrZones[1].f_strdisplayname;
+                p_objAppointment.EndTimeZoneOffset = arrZones[1].f_strofsetname;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "GetFormattedTimeZone()", ex);
+            }
+        }
        
         [MethodImpl(MethodImplOptions.NoInlining)] private string GetToFieldForTask(NotesDocument p_objCurrentDoc)
         {
@@ -246,7 +320,7 @@ namespace TORTEZA.NSFReader
                     _with6.Journal_ID = m_objJournalId;
 
                     _with6.m_objIPMClassType = IPMClassType.Journal;
-                    _with6.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + p_objJournalDoc.ParentView.Name;
+                    _with6.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + (p_objJournalDoc.ParentView != null ? p_objJournalDoc.ParentView.Name : p_objFolderID.m_strFolderID);
 
                     string strappt = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
                     _with6.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
@@ -374,14 +448,16 @@ namespace TORTEZA.NSFReader
 
                 if (objCalDoc != null)
                 {
-                    functionReturnValue = addCalendarTableData(objCalDoc, (strAttachPath), objFolderID, p_objMode);
+                    uint uiDuplicateCnt = 0;
+                    m_objListOfAppt.Clear();
+                    functionReturnValue = addCalendarTableData_new(objCalDoc, (strAttachPath), objFolderID, p_objMode, ref uiDuplicateCnt);
 
                 }
 
                 if (p_bRaiseEvent)
                 {
-                    if (object.ReferenceEquals(bq, null) == false)
-                        bq(functionReturnValue);
+                    if (object.ReferenceEquals(eCalendarFound, null) == false)
+                        eCalendarFound(functionReturnValue);
                 }
 
             }
@@ -418,8 +494,8 @@ namespace TORTEZA.NSFReader
 
                 if (p_bRaiseEvent)
                 {
-                    if (object.ReferenceEquals(br, null) == false)
-                        br(functionReturnValue);
+                    if (object.ReferenceEquals(eContactFound, null) == false)
+                        eContactFound(functionReturnValue);
                 }
 
             }
@@ -458,8 +534,8 @@ namespace TORTEZA.NSFReader
 
                 if (p_bRaiseEvent)
                 {
-                    if (object.ReferenceEquals(bt, null) == false)
-                        bt(functionReturnValue);
+                    if (object.ReferenceEquals(eTaskFound, null) == false)
+                        eTaskFound(functionReturnValue);
                 }
 
             }
@@ -498,8 +574,8 @@ namespace TORTEZA.NSFReader
 
                 if (p_bRaiseEvent)
                 {
-                    if (object.ReferenceEquals(bv, null) == false)
-                        bv(functionReturnValue);
+                    if (object.ReferenceEquals(eJournalFound, null) == false)
+                        eJournalFound(functionReturnValue);
                 }
 
             }

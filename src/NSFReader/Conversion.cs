@@ -411,7 +411,6 @@ namespace TORTEZA.NSFReader
                         objAttachment.DisplayName = strFileName;
                         objAttachment.FileName = strFileName;
                         objAttachment.Extension = Path.GetExtension(strFileName);
-                        objAttachment.FileSize = f_objChilkatMail.GetAttachmentSize(i);
                         if(objAttachment.FileSize == 0)
                         {
                             byte[] tempBytes = (byte[])f_objChilkatMail.GetRelatedData(i);
@@ -420,7 +419,7 @@ namespace TORTEZA.NSFReader
                         if (attachFilterObj == null || !attachFilterObj.ExcludeAll)
                         {
                             byte[] data = (byte[])f_objChilkatMail.GetRelatedData(i);
-                            string strPath = m_EMLFolder.Substring(0, m_EMLFolder.LastIndexOf('\\')) + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
+                            string strPath = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
                             // save in inner folder
                             if (!Directory.Exists(strPath))
                             {
@@ -488,8 +487,6 @@ namespace TORTEZA.NSFReader
 
                         try
                         {
-                            //mark as hidden
-                            objAttachment.Hidden = true;
                             objAttachment.ContentID = p_objChilkatMail.GetAttachmentContentID(i);
                         }
                         catch(Exception ex)
@@ -510,7 +507,7 @@ namespace TORTEZA.NSFReader
                         if (p_attachFilterObj == null || !p_attachFilterObj.ExcludeAll)
                         {
                             byte[] data = (byte[])p_objChilkatMail.GetAttachmentData(i);
-                            string strPath = m_EMLFolder.Substring(0, m_EMLFolder.LastIndexOf('\\')) + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
+                            string strPath = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
                             // save in inner folder
                             if (!Directory.Exists(strPath))
                             {

@@ -95,10 +95,11 @@ namespace TORTEZA.NSFReader
                     {
                         objCalendarData.Appointment_ID = p_strEntryID;
                         objCalendarData.m_objIPMClassType = IPMClassType.ipmAppointment;
-                        if (p_objCalendarDoc.ParentView.Name == "($Meetings)")
+                        string strViewName = p_objCalendarDoc.ParentView != null ? p_objCalendarDoc.ParentView.Name : p_objFolderID.m_strFolderID;
+                        if (strViewName == "($Meetings)")
                             objCalendarData.FolderPath = "Calendar";
                         else
-                            objCalendarData.FolderPath = p_objCalendarDoc.ParentView.Name;
+                            objCalendarData.FolderPath = strViewName;
                     }
                     catch (System.Exception exp)
                     {
@@ -1328,7 +1329,7 @@ namespace TORTEZA.NSFReader
                                                 }
                                                 else
                                                 {
-                                                    actualbInstDates = new DateTime(actualRecInstDates.Year, actualRecInstDates.Month, actualRecInstDates.Day, actualEndDate.Hour, actualEndDate.Minute, actualEndDate.Second);
+                                                    actualEndInstDates = new DateTime(repeatDateTime.Year, repeatDateTime.Month, repeatDateTime.Day, actualEndDate.Hour, actualEndDate.Minute, actualEndDate.Second);
                                                     actualbInstDates = new DateTime(actualRecInstDates.Year, actualRecInstDates.Month, actualRecInstDates.Day, actualEndDate.Hour, actualEndDate.Minute, actualEndDate.Second);
                                                 }
                                                 calculateTimeDuration(actualRecInstDates, actualbInstDates, out newCalcTimeDuration);
@@ -1352,6 +1353,8 @@ namespace TORTEZA.NSFReader
                                             calculateTimeDuration(actualRecInstDates, actualbInstDates, out newCalcTimeDuration);
                                             util_obj_recurrence.Duration = newCalcTimeDuration;
                                         }
+                                        if (actualEndInstDates != DateTime.MinValue)
+                                            util_obj_recurrence.RecurrenceEndDate = actualEndInstDates;
                                     }
                                     catch (System.Exception exp)
                                     {
@@ -1474,6 +1477,15 @@ namespace TORTEZA.NSFReader
                 m_objLogFile.LogError(CLASS_NAME, m_errorSource, exp);
             }
             return objCalendarData;
+        }
+
+        /// <summary>
+        /// Length of a time span in minutes
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void calculateTimeDuration(DateTime p_dtStart, DateTime p_dtEnd, out int p_iDuration)
+        {
+            p_iDuration = (int)(p_dtEnd - p_dtStart).TotalMinutes;
         }
     }
 }

@@ -181,7 +181,7 @@ namespace TORTEZA.NSFReader
                     m_FolderObjDict.Add(folderID, temp_MailItem);
 
                 objFolder.FolderItemCount = this.m_FolderDict.Count - 1;
-                if (ca != null)
+                if (e_FolderFound != null)
                 {
                     #region [ Setting System Folder ]
 
@@ -213,7 +213,7 @@ namespace TORTEZA.NSFReader
                     }
                     #endregion                    
 
-                    ca(objFolder, p_objFilter, StrView);
+                    e_FolderFound(objFolder, p_objFilter, StrView);
                 }
 
                 if (objView != null)
@@ -270,6 +270,69 @@ namespace TORTEZA.NSFReader
                 m_objLogFile.LogError(CLASS_NAME, " getParentFolderID ", ex);
             }
             return objFolderID;
+        }
+
+        /// <summary>
+        /// Registers a view in m_FolderDict with its FolderID (the view name is the folder id), adds its entries to the
+        /// total item count and hands the folder to WorkOnFolder; views the database does not hold are skipped
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ReturnFolderID(string StrView, MailboxID p_objMailBoxId, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
+        {
+            ReturnFolderID(StrView, p_objMailBoxId, FolderType.FOLDER_OTHER, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ReturnFolderID(string StrView, MailboxID p_objMailBoxId, FolderType p_FolderType, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
+        {
+            NotesView objView = null;
+            try
+            {
+                this.m_FolderObjDict = m_FolderObjDict;
+                objView = m_objNotesDB.GetView(StrView);
+                if (objView == null)
+                    return;
+                m_intTotalItemCount += objView.AllEntries.Count;
+                if (!m_FolderDict.ContainsKey(StrView))
+                    m_FolderDict.Add(StrView, new FolderID(p_objMailBoxId.m_strReaderID, p_objMailBoxId.m_strMailboxID, StrView, p_FolderType));
+                WorkOnFolder(StrView, p_objFilter, p_objMailBoxId, p_MailboxName, ref m_FolderObjDict);
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ReturnFolderID " + StrView, ex);
+            }
+            finally
+            {
+                if (objView != null)
+                    Marshal.ReleaseComObject(objView);
+            }
+        }
+
+        /// <summary>
+        /// Turns a view name into the folder path its items carry (the path of the folder raised for the view)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SetFolderPath(ref string p_FolderPath)
+        {
+            try
+            {
+                FolderID objFolderId = null;
+                if (m_FolderObjDict != null && m_FolderDict.TryGetValue(p_FolderPath, out objFolderId) && objFolderId != null
+                    && m_FolderObjDict.ContainsKey(objFolderId.m_strFolderID))
+                    p_FolderPath = m_FolderObjDict[objFolderId.m_strFolderID].FolderObj.m_folderPath;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " SetFolderPath ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private int CalculatePercent(int p_iCurrent, int p_iTotal)
+        {
+            if (p_iTotal <= 0)
+                return 0;
+            return Math.Min(100, p_iCurrent * 100 / p_iTotal);
         }
 
         #endregion
@@ -467,6 +530,7 @@ namespace TORTEZA.NSFReader
                                         }
 
                                     case "TASK":
+                                    case "TASKNOTICE":
                                         {
                                             iTaskCnt++;
                                             ProcessTask(p_objFilter, objItemDoc, p_objFolderId,
@@ -483,8 +547,8 @@ namespace TORTEZA.NSFReader
                             }
                              int iCurrentPercent = CalculatePercent(m_CurrentItemCount, m_intTotalItemCount);
                             
-                             if (bw != null)
-                               bw(iCurrentPercent);
+                             if (eGetPercent != null)
+                               eGetPercent(iCurrentPercent);
                             
                             docCalendar = objItemDoc;
                             objItemDoc = folderView.GetNextDocument(objItemDoc);
@@ -562,7 +626,7 @@ namespace TORTEZA.NSFReader
                 #endregion
             }
 
-            if (bz != null)
+            if (OnFolderCompletion != null)
             {
                 int iFolderItemsCount = 0;
                 iFolderItemsCount = iFolderItems;
@@ -572,10 +636,185 @@ namespace TORTEZA.NSFReader
                 folderCompObj.m_objFolderID = p_objFolderId;
                 folderCompObj.m_uiFolderItemsCnt = (uint)iFolderItemsCount;
                 folderCompObj.FolderDuplicateEntriesCount = dict_IPMClasstCounts;
-                bz(folderCompObj);
+                OnFolderCompletion(folderCompObj);
             }
             return uiProcessedItemsCnt;
         }
+
+        #region [ Items ]
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsInDateRange(bool p_bIsFilter, DateTime p_dtDate, DateTime p_dtFrom, DateTime p_dtTo)
+        {
+            return !p_bIsFilter || (p_dtDate >= p_dtFrom && p_dtDate <= p_dtTo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessMAIL(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhMail)
+                    return;
+                if (p_objFilter != null)
+                {
+                    DateTime dtMail = readDates(p_objDoc, "DeliveredDate");
+                    if (dtMail == DateTime.MinValue)
+                        dtMail = readDates(p_objDoc, "PostedDate");
+                    if (dtMail == DateTime.MinValue)
+                        dtMail = (DateTime)p_objDoc.Created;
+                    if (!IsInDateRange(p_objFilter.bIsEmailFilter, dtMail, p_objFilter.ObjDateMailFrom, p_objFilter.ObjDateMailTo))
+                        return;
+                }
+
+                Mail objNoteMail = GetMailObject(p_strAttachPath, p_objDoc, m_lotesNotesSession, p_objFilter, p_objFolderId, p_AttachFilterObj);
+                string strUniqueID = objNoteMail.m_objMail_ID.GetUniqueID();
+                Mail objMail = new Conversion(m_strNSFName, m_strEmlFolder).EMlToMailObject(objNoteMail.m_strEMLFilePath, strUniqueID, p_AttachFilterObj);
+                GetMessageDateTime(p_objDoc, ref objMail);
+                objMail.Size = objNoteMail.Size;
+                objMail.UnRead = objNoteMail.UnRead;
+                objMail.Importance = objNoteMail.Importance;
+                objMail.m_strFolderPath = p_FolderPath;
+
+                if (m_FolderObjDict != null && m_FolderObjDict.ContainsKey(p_objFolderId.m_strFolderID))
+                    m_FolderObjDict[p_objFolderId.m_strFolderID].MailList[strUniqueID] = objMail.m_strEMLFilePath;
+
+                if (OnAttachmentFound != null && objMail.Attachments != null)
+                {
+                    foreach (Attachment objAttachment in objMail.Attachments)
+                        OnAttachmentFound(objAttachment);
+                }
+                if (eEmailFound != null)
+                    eEmailFound(objMail);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessMAIL ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessContact(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhContact)
+                    return;
+                if (p_objFilter != null && p_objFilter.bIsExcludeDupContacts && p_objFilter.DupContactFields != null)
+                {
+                    string strKey = string.Empty;
+                    foreach (object objField in p_objFilter.DupContactFields)
+                        strKey += readAttribute(p_objDoc, Convert.ToString(objField)).Trim().ToLower() + "|";
+                    if (m_objListOfDupCont.Contains(strKey))
+                        return;
+                    m_objListOfDupCont.Add(strKey);
+                }
+
+                ContactItem objContact = addContactTableData(p_objDoc, p_strAttachPath, p_objFolderId, m_objMode);
+                if (eContactFound != null)
+                    eContactFound(objContact);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessContact ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessContactgroup(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhContact)
+                    return;
+
+                DistListItem objDistList = addDistributionTableData(p_objDoc, p_strAttachPath, p_objFolderId);
+                if (eDistListFound != null)
+                    eDistListFound(objDistList);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessContactgroup ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessAppointment(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath, ref uint p_uiApptDuplicateCnt)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhCalendar)
+                    return;
+                if (p_objFilter != null && !IsInDateRange(p_objFilter.bIsCalFilter, readDates(p_objDoc, "StartDateTime"), p_objFilter.ObjDateCalFrom, p_objFilter.ObjDateCalTo))
+                    return;
+
+                AppointmentItem objAppointment = addCalendarTableData_new(p_objDoc, p_strAttachPath, p_objFolderId, m_objMode, ref p_uiApptDuplicateCnt);
+                if (objAppointment == null)
+                    return;
+                if (eCalendarFound != null)
+                    eCalendarFound(objAppointment);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessAppointment ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessJournal(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhJournal)
+                    return;
+
+                JournalItem objJournal = addJournalTableData(p_objDoc, p_strAttachPath, p_objFolderId);
+                if (p_objFilter != null && !IsInDateRange(p_objFilter.bIsJournalFilter, objJournal.Start, p_objFilter.ObjDateJournalFrom, p_objFilter.ObjDateJournalTo))
+                    return;
+                if (eJournalFound != null)
+                    eJournalFound(objJournal);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessJournal ", ex);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessTask(Filter p_objFilter, NotesDocument p_objDoc, FolderID p_objFolderId, AttachFilterOptions p_AttachFilterObj,
+            string p_FolderPath, ref uint p_uiProcessedItemsCnt, string p_strAttachPath)
+        {
+            try
+            {
+                if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhTask)
+                    return;
+
+                TaskItem objTask = addToDoTableData(p_objDoc, p_strAttachPath, p_objFolderId);
+                if (objTask == null)
+                    return;
+                if (p_objFilter != null && !IsInDateRange(p_objFilter.bIsTaskFilter, objTask.StartDate != DateTime.MinValue ? objTask.StartDate : objTask.DueDate, p_objFilter.ObjDateTaskFrom, p_objFilter.ObjDateTaskTo))
+                    return;
+                if (eTaskFound != null)
+                    eTaskFound(objTask);
+                p_uiProcessedItemsCnt++;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, " ProcessTask ", ex);
+            }
+        }
+
+        #endregion
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveItemsFromTempNotesDB()

@@ -8,11 +8,11 @@ using Microsoft.CSharp;
 
 namespace Domino
 {
-	[ComImport, Guid("29131567-2EED-1069-BF5D-00DD011186B7"), TypeIdentifier, DefaultMember("UniversalID")]
+	[ComImport, Guid("29131567-2EED-1069-BF5D-00DD011186B7"), DefaultMember("UniversalID")]
 	public interface IDocument
 	{
 		[DispId(1610743810)]
-		object Created { [MethodImpl(MethodImplOptions.InternalCall), DispId(1610743810)][return: MarshalAs(UnmanagedType.Struct)] get; }
+		dynamic Created { [MethodImpl(MethodImplOptions.InternalCall), DispId(1610743810)][return: MarshalAs(UnmanagedType.Struct)] get; }
 
 		[DispId(1610743820)]
 		bool IsDeleted { [MethodImpl(MethodImplOptions.InternalCall)][DispId(1610743820)]get; }
@@ -24,7 +24,7 @@ namespace Domino
 		object LastAccessed { [MethodImpl(MethodImplOptions.InternalCall)][DispId(1610743829)][return: MarshalAs(UnmanagedType.Struct)]get; }
 
 		[DispId(1610743830)]
-		object LastModified
+		dynamic LastModified
 		{
 			[DispId(1610743830), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Struct)]
 			get;
@@ -59,7 +59,7 @@ namespace Domino
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(1610743858)]
 		[return: MarshalAs(UnmanagedType.Struct)]
-		object GetItemValue([In][MarshalAs(UnmanagedType.BStr)] string pName);
+		dynamic GetItemValue([In][MarshalAs(UnmanagedType.BStr)] string pName);
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(1610743859)]
 		Boolean HasItem([In][MarshalAs(UnmanagedType.BStr)] string pName);
@@ -92,7 +92,7 @@ namespace Domino
 
 	}
 
-	[ComImport, Guid("2913157E-2EED-1069-BF5D-00DD011186B7"), TypeIdentifier]
+	[ComImport, Guid("2913157E-2EED-1069-BF5D-00DD011186B7")]
 	public interface IMIMEEntity
 	{
 		[DispId(1610743809)]
@@ -146,7 +146,7 @@ namespace Domino
 		[MethodImpl(MethodImplOptions.InternalCall), DispId(1610743838)]
 		void SetContentFromText([In][MarshalAs(UnmanagedType.Interface)] NotesStream pINotesStream, [In][MarshalAs(UnmanagedType.BStr)] string pContentType, [In] MIME_ENCODING lEnc);
 	}
-	[ComImport, Guid("29131580-2EED-1069-BF5D-00DD011186B7"), TypeIdentifier]
+	[ComImport, Guid("29131580-2EED-1069-BF5D-00DD011186B7")]
 	public interface INotesStream
 	{
 
@@ -158,7 +158,7 @@ namespace Domino
 		int WriteText([In][MarshalAs(UnmanagedType.BStr)] string pText, [In] EOL_TYPE lEOL = EOL_TYPE.EOL_NONE);
 
 	}
-	[ComImport, Guid("29131584-2EED-1069-BF5D-00DD011186B7"), TypeIdentifier]
+	[ComImport, Guid("29131584-2EED-1069-BF5D-00DD011186B7")]
 	public interface IRichTextNavigator
 	{
 		[DispId(1610743809), MethodImpl(MethodImplOptions.InternalCall)]
@@ -171,7 +171,7 @@ namespace Domino
 		[DispId(1610743816), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Struct)]
 		object GetNextElement([In] RT_ELEM lType = (RT_ELEM)65535, [In] int lOccurrence = 0);
 	}
-	[ComImport, Guid("29131578-2EED-1069-BF5D-00DD011186B7"), DefaultMember("UserName"), TypeIdentifier]
+	[ComImport, Guid("29131578-2EED-1069-BF5D-00DD011186B7"), DefaultMember("UserName")]
 	public interface ISession
 	{
 		[DispId(1610743816)]
@@ -224,7 +224,6 @@ namespace Domino
 		NotesDXLExporter CreateDXLExporter();
 
 	}
-    [TypeIdentifier("29131520-2eed-1069-bf5d-00dd011186b7", "Domino.IT_TYPE")]
     public enum IT_TYPE
     {
         ERRORITEM = 0x0100,
@@ -258,7 +257,6 @@ namespace Domino
         MIME_PART = 25,
         RFC822TEXT = 0x0502
     }
-    [TypeIdentifier("29131520-2eed-1069-bf5d-00dd011186b7", "Domino.MIME_ENCODING")]
     public enum MIME_ENCODING
     {
         ENC_NONE = 0x06bd,
@@ -269,7 +267,6 @@ namespace Domino
         ENC_IDENTITY_BINARY = 0x06c2,
         ENC_EXTENSION = 0x06c3
     }
-    [TypeIdentifier("29131520-2eed-1069-bf5d-00dd011186b7", "Domino.RT_ELEM")]
     public enum RT_ELEM
     {
         RTELEM_TYPE_TABLE = 1,

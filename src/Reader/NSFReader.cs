@@ -149,7 +149,7 @@ namespace TORTEZA.NSFReader
                             }
                             if (l_member.Contains("/O="))
                             {
-                                l_member = l_member.Replace("/O=", "");
+                                l_member = l_member.Replace("/O=", "/");
                             }
 
 

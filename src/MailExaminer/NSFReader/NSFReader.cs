@@ -367,9 +367,9 @@ namespace TORTEZA.NSFReader
                         }
                         if (p_AttachList != null)
                             p_AttachList.Add(l_objAttachment);
-                        if (this.bx != null)
+                        if (this.OnAttachmentFound != null)
                         {
-                            this.bx(l_objAttachment);
+                            this.OnAttachmentFound(l_objAttachment);
                         }
                     }
                     catch (Exception Ex)
@@ -469,9 +469,9 @@ namespace TORTEZA.NSFReader
                         }
                         if (p_List != null)
                             p_List.Add(l_objAttachment);
-                        if (this.bx != null)
+                        if (this.OnAttachmentFound != null)
                         {
-                            this.bx(l_objAttachment);
+                            this.OnAttachmentFound(l_objAttachment);
                         }
                     }
                     catch (Exception Ex)

@@ -136,6 +136,7 @@ namespace TORTEZA.NSFReader
 		private int m_folderCount;
 		private MailManipulator _objMailmanipulator;
 		private Dictionary<string, FolderID> m_FolderDict = new Dictionary<string, FolderID>();
+		private Dictionary<string, MailItem> m_FolderObjDict = null;
 
 		public string MailSenderName = string.Empty;
 		public string OnBehalfOfSenderName = string.Empty;
@@ -155,6 +156,29 @@ namespace TORTEZA.NSFReader
 			m_strEmlFolder = p_strEmlFolder;
 			m_IsDemoVersion = p_IsDemoVersion;
 			m_ReaderID = p_ReaderId.ToString();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		protected string readAttribute(NotesDocument NoteDocument, string key)
+		{
+			return ReadAttribute(NoteDocument, key) ?? string.Empty;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		protected DateTime readDates(NotesDocument NoteDocument, string key)
+		{
+			DateTime result = DateTime.MinValue;
+			try
+			{
+				object[] values = NoteDocument.GetItemValue(key) as object[];
+				if (values != null && values.Length != 0 && values[0] is DateTime)
+					result = (DateTime)values[0];
+			}
+			catch (Exception ex)
+			{
+				m_objLogFile.LogError(CLASS_NAME, "readDates() " + key, ex);
+			}
+			return result;
 		}
 	}
 }

@@ -974,7 +974,9 @@ namespace TORTEZA.NSFReader
                 {
                     folderId = MailID.m_objFolderID.m_strFolderID;
                     mailUniqualId = MailID.GetUniqueID();
-                    convertToMail( mailUniqualId,folderId,objAttach);
+                    Mail objMail = convertToMail( mailUniqualId,folderId,objAttach);
+                    if (eGetMail != null && objMail != null)
+                        eGetMail(objMail);
                 }
             }
             catch (Exception ex)
@@ -1041,7 +1043,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 Mode mode = p_objParams.EnumMode;
-                ObjContactContent = m_objNsfReader.GetContactFromID(p_objContactID, true, mode);
+                ObjContactContent = m_objNsfReader.GetContactFromID(p_objContactID, false, mode);
             }
             catch (Exception ex)
             {
@@ -1461,13 +1463,14 @@ namespace TORTEZA.NSFReader
 
                 foreach (AttachmentID ID in p_objAttachmentIds)
                 {
+                    objAttach = null;
                     MailID MailId = (MailID)ID.m_objItemID;
                     EmailId = MailId.GetUniqueID();
                     EmlPath = getEmlPathFromMailId(EmailId);
                     if (!String.IsNullOrEmpty(EmlPath))
                         objAttach = ObjConvObj.getAttachmentFromID(ID, EmlPath);
                    
-                    if (eGetAttachment != null)
+                    if (eGetAttachment != null && objAttach != null)
                     {
                         eGetAttachment(objAttach);
                         counter++;
@@ -1499,10 +1502,10 @@ namespace TORTEZA.NSFReader
                     {
                         MailItem objMailItem = m_FolderObjDict[key];
                         Folder objFolder = objMailItem.FolderObj;
-                        string FolderPath = objFolder.m_folderPath;
+                        string FolderPath = GetKeyFromDictonary(p_objFolderID) ?? objFolder.m_folderPath;
                         Dictionary<string, MailItem> dictionary = new Dictionary<string, MailItem>();
                         if (!m_IsAdvancedScan)
-                            m_objNsfReader.GetFolderItems(p_objFolderID, null, m_Mode, FolderPath, ref dictionary, null);
+                            count = m_objNsfReader.GetFolderItems(p_objFolderID, null, m_Mode, FolderPath, ref dictionary, null);
                         else
                             count = convertToMail(p_objFolderID, null);
                         dictionary = null;
@@ -1674,7 +1677,7 @@ namespace TORTEZA.NSFReader
                 }
                 else
                     strType = "Merge";
-
+                m_objSMTPAddrCls = new SMTPAddressClass(m_strDominoServerName, m_strDominoClientPassword, m_strNSFFile, m_objNsfReader);
             }
             catch (Exception ex) { m_objLogFile.LogError(CLASS_NAME, MethodName + ": SMTPAddressClass Obj creation", ex); }
             try

@@ -566,7 +566,7 @@ namespace TORTEZA.NSFReader
                                 Object_Cdo.Importance = 1;
                                 break;
                             case "low":
-                            case "0":
+                            case "3":
                                 Object_Cdo.Importance = 0;
                                 break;
                             default:

@@ -54,14 +54,14 @@ namespace TORTEZA.NSFReader
 
                     if (ReadNSF.m_objSMTPAddrCls != null)
                     {
-                        strCC = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strCC);
+                        strCC = string.Join("; ", Array.ConvertAll(strCC.Split(';'), strAddress => ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress.Trim())));
                     }
 
                     objTaskItem.CC = strCC;
 
                     if (ReadNSF.m_objSMTPAddrCls != null)
                     {
-                        strTo = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTo);
+                        strTo = string.Join("; ", Array.ConvertAll(strTo.Split(';'), strAddress => ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress.Trim())));
                     }
 
                     objTaskItem.To = strTo;
@@ -78,7 +78,7 @@ namespace TORTEZA.NSFReader
 
                     if (ReadNSF.m_objSMTPAddrCls != null)
                     {
-                        strBCC = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strBCC);
+                        strBCC = string.Join("; ", Array.ConvertAll(strBCC.Split(';'), strAddress => ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress.Trim())));
                     }
 
                     objTaskItem.BCC = strBCC;
@@ -194,7 +194,7 @@ namespace TORTEZA.NSFReader
                                         default:
                                             break;
                                     }
-                                    strCategories = strCategories + lblCategory + "," + Environment.NewLine;
+                                    strCategories = strCategories + lblCategory + ",";
                                 }
                             }
                             if (!string.IsNullOrEmpty(strCategories))

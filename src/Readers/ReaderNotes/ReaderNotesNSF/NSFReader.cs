@@ -75,9 +75,6 @@ namespace TORTEZA.NSFReader
                     }
 
                     l_objContact.Home2TelephoneNumber = ((object[])p_objContactDoc.GetItemValue("phone_10"))[0] as string;
-                    l_objContact.Email1Address = ((object[])p_objContactDoc.GetItemValue("email_1"))[0] as string;
-                    l_objContact.Email2Address = ((object[])p_objContactDoc.GetItemValue("miscPhone1"))[0] as string;
-                    l_objContact.Email3Address = ((object[])p_objContactDoc.GetItemValue("miscPhone2"))[0] as string;
                     l_objContact.Email4Address = ((object[])p_objContactDoc.GetItemValue("miscPhone3"))[0] as string;
                     l_objContact.Email5Address = ((object[])p_objContactDoc.GetItemValue("email_5"))[0] as string;
                     l_objContact.Email1LabelName = ((object[])p_objContactDoc.GetItemValue("ELabel1"))[0] as string;
@@ -199,10 +196,11 @@ namespace TORTEZA.NSFReader
                     }
 
                     l_objContact.Size = p_objContactDoc.Size;
-                    if (p_objContactDoc.ParentView.Name == "($People)")
+                    string strViewName = p_objContactDoc.ParentView != null ? p_objContactDoc.ParentView.Name : p_objFolderId.m_strFolderID;
+                    if (strViewName == "($People)")
                         l_objContact.FoldePath = p_objContactDoc.ParentDatabase.FileName + "\\Contacts";
                     else
-                        l_objContact.FoldePath = p_objContactDoc.ParentDatabase.FileName + "\\" + p_objContactDoc.ParentView.Name;
+                        l_objContact.FoldePath = p_objContactDoc.ParentDatabase.FileName + "\\" + strViewName;
 
                     GetOtherContactProerties(p_objContactDoc, ref l_objContact);
                 }

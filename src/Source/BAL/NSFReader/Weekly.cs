@@ -116,5 +116,37 @@ namespace TORTEZA.NSFReader
 				m_objLogFile.LogError(CLASS_NAME, "createDailyReccurrance", ex);
 			}
 		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void createWeeklyReccurrence(ref TORTEZA.SysMessagingItems.Recurrence p_objReccurence, Domino.NotesDocument p_objCalendarDoc)
+		{
+			string v_sInterval = readAttribute(p_objCalendarDoc, "RepeatInterval");
+			string v_sRepeatHow = readAttribute(p_objCalendarDoc, "RepeatHow");
+			try
+			{
+				p_objReccurence.RecurreneType = RecType.Weekly.ToString();
+				p_objReccurence.RecurrencePattern = RecType.Weekly;
+				p_objReccurence.WeeklyRecurrence.Interval = (string.IsNullOrEmpty(v_sInterval) || Convert.ToInt32(v_sInterval) == 0) ? 1 : Convert.ToInt32(v_sInterval);
+
+				object[] lstDates = (object[])p_objCalendarDoc.GetItemValue("RepeatDates");
+				if (v_sRepeatHow == "F")
+				{
+					if (lstDates.Length != 0 && lstDates[lstDates.Length - 1] is DateTime)
+					{
+						p_objReccurence.WeeklyRecurrence.Occurrence = lstDates.Length;
+						p_objReccurence.RecurrenceEndDate = (DateTime)lstDates[lstDates.Length - 1];
+					}
+					p_objReccurence.WeeklyRecurrence.EndAfter = true;
+				}
+				else if (v_sRepeatHow == "U")
+				{
+					p_objReccurence.WeeklyRecurrence.EndBy = true;
+				}
+			}
+			catch (Exception ex)
+			{
+				m_objLogFile.LogError(CLASS_NAME, "createWeeklyReccurrence", ex);
+			}
+		}
 	}
 }

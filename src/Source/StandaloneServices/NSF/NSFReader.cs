@@ -891,5 +891,45 @@ namespace TORTEZA.NSFReader
             }
             return objRetAppointementItem;
         }
+
+        /// <summary>
+        /// Fills the pattern of a recurrence (daily, weekly, monthly, yearly or custom) from the Notes repeat items
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SetRecurrence(ref Recurrence p_objRecurrence, string p_strRepeatAdjust, string p_strRepeatForUnit, int p_iRepeatInterval,
+            string p_strRepeatUnit, int p_iInstanceCount, bool p_bEndAfter, string p_strRepeatDates, string p_strRepeatEndDates, int p_iDuration)
+        {
+            int iInterval = p_iRepeatInterval > 0 ? p_iRepeatInterval : 1;
+            try
+            {
+                switch (p_strRepeatUnit)
+                {
+                    case "D":
+                        p_objRecurrence.DailyRecurrence = new Daily { RepeatforUnit = p_strRepeatForUnit, Interval = iInterval, Occurrence = p_iInstanceCount, EndAfter = p_bEndAfter, EndBy = !p_bEndAfter };
+                        break;
+                    case "W":
+                        p_objRecurrence.WeeklyRecurrence = new Weekly { RepeatforUnit = p_strRepeatForUnit, Interval = iInterval, Occurrence = p_iInstanceCount, EndAfter = p_bEndAfter, EndBy = !p_bEndAfter, WeekDays = p_strRepeatAdjust };
+                        break;
+                    case "MD":
+                    case "MP":
+                    case "M":
+                        p_objRecurrence.MonthlyRecurrence = new Monthly { RecSubType = p_strRepeatUnit == "MP" ? RecSubType.Monthly_by_position : RecSubType.Monthly_by_day, RepeatforUnit = p_strRepeatForUnit, Interval = iInterval, Occurrence = p_iInstanceCount, EndAfter = p_bEndAfter, EndBy = !p_bEndAfter };
+                        break;
+                    case "YD":
+                    case "Y":
+                        p_objRecurrence.YearlyRecurrence = new Yearly { RepeatforUnit = p_strRepeatForUnit, Interval = iInterval, Occurrence = p_iInstanceCount, EndAfter = p_bEndAfter, EndBy = !p_bEndAfter };
+                        break;
+                    default:
+                        p_objRecurrence.CustomRecurrence = new Custom { RepeatStartDates = p_strRepeatDates, RepeatEndDates = p_strRepeatEndDates };
+                        break;
+                }
+                p_objRecurrence.RepeatDates = p_strRepeatDates;
+                p_objRecurrence.Duration = p_iDuration;
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, "SetRecurrence", ex);
+            }
+        }
     }
 }

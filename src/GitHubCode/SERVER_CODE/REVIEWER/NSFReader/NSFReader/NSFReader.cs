@@ -597,7 +597,7 @@ namespace TORTEZA.NSFReader
                     f_objMailItems = new SysMessagingItems.Mail();
                     _strRandomUniqueMailId = Guid.NewGuid().ToString();
                     SysMessagingItems.MailID _objMailID = new SysMessagingItems.MailID(p_objFolderId.m_objMailboxId.m_strReaderID, p_objFolderId.m_objMailboxId.m_strMailboxID, p_objFolderId.m_strFolderID, _strRandomUniqueMailId);
-                    f_objMailItems.m_objMailID = _objMailID;
+                    f_objMailItems.m_objMail_ID = _objMailID;
                 }
 
                 if ((!String.IsNullOrEmpty(f_objMailItems.m_strEMLFilePath)) && (System.IO.File.Exists(f_objMailItems.m_strEMLFilePath)) && (new FileInfo(f_objMailItems.m_strEMLFilePath).Length > 0)) _bIs_EML_NeedAttachParsing = true;
@@ -716,7 +716,7 @@ namespace TORTEZA.NSFReader
                     else
                         if (_objNSFProperties.PostedDate != DateTime.MinValue)
                     {
-                        p_Object_ChilkatEmail.EmailDate = _objNSFProperties.PostedDate;
+                        p_Object_ChilkatEmail.LocalDate = _objNSFProperties.PostedDate;
                     }
                     else
                             if (_objNSFProperties.DocCreatedDate != DateTime.MinValue)
@@ -913,6 +913,66 @@ namespace TORTEZA.NSFReader
             }
 
             return f_objMailItems;
+        }
+
+        /// <summary>
+        /// getDeliveryPriority: turns the Notes DeliveryPriority (H, N, L) into the Notes Importance code (1, 2, 3).
+        /// </summary>
+        /// <param name="p_strDeliveryPriority"></param>
+        /// <returns></returns>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private String getDeliveryPriority(String p_strDeliveryPriority)
+        {
+            switch (p_strDeliveryPriority.Trim().ToUpper())
+            {
+                case "H":
+                    return "1";
+                case "L":
+                    return "3";
+                default:
+                    return "2";
+            }
+        }
+
+        #endregion
+
+        #region readDocLinkMails()
+
+        /// <summary>
+        /// readDocLinkMails: follows the doc links of the document's Body and adds the file attachments
+        /// of each linked document to the mail (through getAttachments_()).
+        /// </summary>
+        /// <param name="p_objCurrentDoc"></param>
+        /// <param name="p_strAttachPath"></param>
+        /// <param name="p_Object_ChilkatEmail"></param>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void readDocLinkMails(Domino.NotesDocument p_objCurrentDoc, String p_strAttachPath, ref Chilkat.Email p_Object_ChilkatEmail)
+        {
+            String _strModule = "readDocLinkMails()";
+            String _strEMLFilePath = String.Empty;
+
+            try
+            {
+                Domino.NotesRichTextItem _objBody = p_objCurrentDoc.GetFirstItem("Body") as Domino.NotesRichTextItem;
+                if (_objBody == null) { return; }
+
+                Domino.NotesRichTextNavigator _objNavigator = _objBody.CreateNavigator();
+                Domino.NotesRichTextDocLink _objDocLink = _objNavigator.GetFirstElement(Domino.RT_ELEM.RTELEM_TYPE_DOCLINK) as Domino.NotesRichTextDocLink;
+                while (_objDocLink != null)
+                {
+                    Domino.NotesDocument _objLinkedDoc = m_objNotesDB.GetDocumentByUNID(_objDocLink.DocUnID);
+                    if (_objLinkedDoc != null)
+                    {
+                        getAttachments_(_objLinkedDoc, p_strAttachPath, String.Empty, String.Empty, _objLinkedDoc.NoteID, SysMessagingItems.IPMClassType.Eml, ref _strEMLFilePath, ref p_Object_ChilkatEmail);
+                        Marshal.ReleaseComObject(_objLinkedDoc);
+                    }
+                    _objDocLink = _objNavigator.GetNextElement(Domino.RT_ELEM.RTELEM_TYPE_DOCLINK) as Domino.NotesRichTextDocLink;
+                }
+            }
+            catch (Exception _objException)
+            {
+                m_objLogFile.LogError(CLASS_NAME, _strModule + " [Main Method] :", _objException);
+            }
         }
 
         #endregion
