@@ -1505,7 +1505,7 @@ namespace TORTEZA.NSFReader
                         string FolderPath = GetKeyFromDictonary(p_objFolderID) ?? objFolder.m_folderPath;
                         Dictionary<string, MailItem> dictionary = new Dictionary<string, MailItem>();
                         if (!m_IsAdvancedScan)
-                            count = m_objNsfReader.GetFolderItems(p_objFolderID, null, m_Mode, FolderPath, ref dictionary, null);
+                            count = m_objNsfReader.GetFolderItems(p_objFolderID, SetFilter(null), m_Mode, FolderPath, ref dictionary, null);
                         else
                             count = convertToMail(p_objFolderID, null);
                         dictionary = null;
