@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 using System.IO;
@@ -88,7 +89,7 @@ namespace TORTEZA.NSFReader
         {
             try
             {
-                foreach (TimeZoneInfo objZone in TimeZoneInfo.GetSystemTimeZones())
+                foreach (TimeZoneInfo objZone in new[] { TimeZoneInfo.Local }.Concat(TimeZoneInfo.GetSystemTimeZones()))
                 {
                     if (m_objHashTimeZone.ContainsKey(objZone.StandardName))
                         continue;
