@@ -153,4 +153,22 @@ public class MailExtractionTests
         Assert.Equal("alice@acme.example", objMail.To);
         Assert.True(File.Exists(objMail.m_strEMLFilePath));
     }
+
+    [Fact]
+    public void DocLinks_AddTheLinkedDocumentsAttachments_WhenTheFilterAsksForThem()
+    {
+        string strDatabase = Write(MailViews, new[] {
+            Doc("Memo", null, "<noteinfo unid='0123456789ABCDEF0123456789ABCDEF'/>", Text("Subject", "Specification"), Attached("spec.txt", "Version 2")),
+            Doc("Memo", "($Inbox)", Text("Subject", "See the spec"), Text("SendTo", "alice@acme.example"), Text("$Links", "0123456789ABCDEF0123456789ABCDEF"),
+                "<item name='Body'><richtext><par>The spec: <doclink document='0123456789ABCDEF0123456789ABCDEF'/></par></richtext></item>") });
+        FilterOption objFilter = Host.AllItems();
+        objFilter.bIsDockLink = true;
+        Host objWithLinks = new Host(strDatabase), objWithout = new Host(strDatabase);
+
+        objWithLinks.Scan(ScanType.Advanced, objFilter);
+        objWithout.Scan(ScanType.Advanced);
+
+        Assert.Equal("spec.txt", Assert.Single(Raised(objWithLinks, "See the spec").Attachments.Cast<Attachment>()).FileName);
+        Assert.Empty(Raised(objWithout, "See the spec").Attachments);
+    }
 }
