@@ -122,7 +122,8 @@ namespace TORTEZA.ICSWriter
             return lstDays.Count == 0 ? string.Empty : ";BYDAY=" + string.Join(",", lstDays);
         }
 
-        private static List<int> Numbers(string p_strList)
+        /// <summary>The numbers of a ';' or ',' separated Notes list (also used by MailManipulator).</summary>
+        internal static List<int> Numbers(string p_strList)
         {
             List<int> lstNumbers = new List<int>();
             foreach (string strPart in (p_strList ?? string.Empty).Split(';', ','))

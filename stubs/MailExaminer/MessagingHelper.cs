@@ -47,13 +47,13 @@ namespace TORTEZA.MessagingHelper
                         strText += On(DayNames(objMonthly.Week_Day).Select(d => "the "
                             + s_arrWeeks[Math.Min(Math.Max(objMonthly.Week, 1), 5) - 1] + " " + d));
                     else
-                        strText += On(Numbers(objMonthly.DayOfMonth).Select(i => "day " + i));
+                        strText += On(TORTEZA.ICSWriter.ConvertToICS.Numbers(objMonthly.DayOfMonth).Select(i => "day " + i));
                     break;
                 case RecType.Yearly:
                     Yearly objYearly = p_objRecurrence.YearlyRecurrence ?? new Yearly();
                     strText = Every(objYearly.Interval, "year");
                     if (objYearly.MonthOfYearEnum != Months.None)
-                        strText += On(Numbers(objYearly.DayOfMonth).Select(i => objYearly.MonthOfYearEnum + " " + i)
+                        strText += On(TORTEZA.ICSWriter.ConvertToICS.Numbers(objYearly.DayOfMonth).Select(i => objYearly.MonthOfYearEnum + " " + i)
                             .DefaultIfEmpty(objYearly.MonthOfYearEnum.ToString()));
                     break;
                 default:
@@ -81,19 +81,7 @@ namespace TORTEZA.MessagingHelper
         // Notes weekday numbers, 0 Sunday ... 6 Saturday.
         private static IEnumerable<string> DayNames(string p_strDays)
         {
-            return Numbers(p_strDays).Where(i => i >= 0 && i <= 6).Select(i => ((DayOfWeek)i).ToString());
-        }
-
-        private static List<int> Numbers(string p_strList)
-        {
-            List<int> lstNumbers = new List<int>();
-            foreach (string strPart in (p_strList ?? string.Empty).Split(';', ','))
-            {
-                int iValue;
-                if (int.TryParse(strPart.Trim(), out iValue))
-                    lstNumbers.Add(iValue);
-            }
-            return lstNumbers;
+            return TORTEZA.ICSWriter.ConvertToICS.Numbers(p_strDays).Where(i => i >= 0 && i <= 6).Select(i => ((DayOfWeek)i).ToString());
         }
     }
 }
