@@ -1,4 +1,4 @@
-// Test helper: does the host's part (MailExaminer): creates ReadNSF for a database file, subscribes to every event
+// Test helper: does the host's part (MailExaminer), without a licence (the demo version, as the example): creates ReadNSF for a database file, subscribes to every event
 // and keeps what each brings.
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ class Host
     public readonly List<ClsFolderCompletion> Completions = new List<ClsFolderCompletion>();
     public readonly List<int> Percentages = new List<int>();
 
-    public Host(string p_strDatabase, bool p_bIsDemoVersion = false, string p_strOutput = null)
+    public Host(string p_strDatabase, bool p_bIsDemoVersion = true, string p_strOutput = null)
     {
         Output = p_strOutput ?? NotesFile.NewFolder();
         Reader = new ReadNSF(new CreateParam { m_strSourcePath = p_strDatabase, m_strDestinationPath = Output, m_IsDemoVersion = p_bIsDemoVersion }, "test-key");

@@ -104,7 +104,7 @@ public class MailExtractionTests
     [Fact]
     public void DemoVersion_ReadsNoMoreThan25ItemsAFolder()
     {
-        Host objHost = new Host(Write(MailViews, Enumerable.Range(1, 26).Select(i => HtmlMail())), true);
+        Host objHost = new Host(Write(MailViews, Enumerable.Range(1, 26).Select(i => HtmlMail())));
 
         objHost.Scan(ScanType.Advanced);
 

@@ -97,7 +97,7 @@ public class StateTests
         Environment.SetEnvironmentVariable("DOMINO_ID_PASSWORD", "secret");
         try
         {
-            Host objHost = new Host(new ReadNSF(new NSFCreateParam { m_strSourcePath = "alice.nsf", m_strDestinationPath = NewFolder() }, "test-key", "Server1/Acme", "secret"));
+            Host objHost = new Host(new ReadNSF(new NSFCreateParam { m_strSourcePath = "alice.nsf", m_strDestinationPath = NewFolder(), m_IsDemoVersion = true }, "test-key", "Server1/Acme", "secret"));
 
             Assert.True(objHost.Scan(ScanType.Advanced));
 
@@ -124,7 +124,7 @@ public class StateTests
         Environment.SetEnvironmentVariable("DOMINO_ID_PASSWORD", "secret");
         try
         {
-            Host objWrongPassword = new Host(new ReadNSF(new NSFCreateParam { m_strSourcePath = strDatabase, m_strDestinationPath = NewFolder() }, "test-key", "Server1/Acme", "wrong"));
+            Host objWrongPassword = new Host(new ReadNSF(new NSFCreateParam { m_strSourcePath = strDatabase, m_strDestinationPath = NewFolder(), m_IsDemoVersion = true }, "test-key", "Server1/Acme", "wrong"));
             Assert.False(objWrongPassword.Scan(ScanType.Basic));
             Assert.Empty(objWrongPassword.Folders);
         }
