@@ -657,7 +657,7 @@ namespace TORTEZA.NSFReader
             {
                 if (p_objFilter != null && p_objFilter.ObjChkItem != null && !p_objFilter.ObjChkItem.bCkhAll && !p_objFilter.ObjChkItem.bCkhMail)
                     return;
-                if (p_objFilter != null)
+                if (p_objFilter != null && p_objFilter.bIsEmailFilter)
                 {
                     DateTime dtMail = readDates(p_objDoc, "DeliveredDate");
                     if (dtMail == DateTime.MinValue)
