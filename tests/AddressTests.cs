@@ -56,7 +56,7 @@ public class AddressTests
         Mail objUnformatted = Scan(Host.AllItems(), MailTo(Text("SendTo", "Carol White/Acme")));
 
         Assert.Equal("White.Carol@acme.example", objFormatted.To);
-        Assert.Equal("", objUnformatted.To);
+        Assert.Equal("CN=Carol White/O=Acme", objUnformatted.To);
         Assert.Contains("To: CN=Carol White/O=Acme", File.ReadAllText(objUnformatted.m_strEMLFilePath));
     }
 

@@ -68,6 +68,19 @@ public class MailExtractionTests
     }
 
     [Fact]
+    public void NotesNameRecipients_WithoutAnSmtpFormat_StayInToAndCc()
+    {
+        Host objHost = new Host(Write(MailViews, new[] { Mail("($Inbox)", "Ops sync", "bob@acme.example", "CN=Olga Petrova/OU=Ops/O=Contoso", Monday,
+            "Content-Type: text/plain\n\nAgenda.\n", Text("CopyTo", "CN=Karl Meyer/OU=Finance/O=Contoso", "carol@acme.example")) }));
+
+        objHost.Scan(ScanType.Advanced);
+
+        Mail objMail = Raised(objHost, "Ops sync");
+        Assert.Equal("CN=Olga Petrova/OU=Ops/O=Contoso", objMail.To);
+        Assert.Equal("CN=Karl Meyer/OU=Finance/O=Contoso, carol@acme.example", objMail.CC);
+    }
+
+    [Fact]
     public void Filters_KeepOnlyMailsInTheDateRange_AndOnlyTheChosenItemTypes()
     {
         string strDatabase = Write(MailViews, new[] { PlainWithAttachment(), HtmlMail(),

@@ -6,7 +6,8 @@
 //   Content-Type and Content-Transfer-Encoding describe the body, so MimeKit keeps writing them and
 //   AddHeaderField/RemoveHeaderField leave them alone;
 // - To/Cc/Bcc and From are kept as header text, so a value that is no valid address list (Notes names)
-//   survives as written; NumTo/GetTo... list the valid mailboxes (name@domain) found in that text;
+//   survives as written; NumTo/GetTo... list each recipient of that text, a valid mailbox (name@domain) as
+//   such and one that is none (a Notes name) as written;
 // - Sender is Chilkat's bounce address, kept in the "CKX-Bounce-Address" field as Chilkat does;
 // - bodies are the first text/plain and text/html parts that are not attachments; parts of a
 //   multipart/related other than its root are related items; message/rfc822 parts are attached
@@ -279,14 +280,14 @@ namespace Chilkat
 
         internal int NumRecipients(string p_strField)
         {
-            return ValidMailboxes(GetHeaderField(p_strField)).Count;
+            return Recipients(GetHeaderField(p_strField)).Count;
         }
 
-        // The Nth valid mailbox of the field, as "Name" <address> or address.
+        // The Nth recipient of the field: a valid mailbox as "Name" <address> or address, else as written.
         internal string GetRecipient(string p_strField, int p_iIndex)
         {
-            List<MailboxAddress> lstMailboxes = ValidMailboxes(GetHeaderField(p_strField));
-            return p_iIndex >= 0 && p_iIndex < lstMailboxes.Count ? lstMailboxes[p_iIndex].ToString() : null;
+            List<string> lstRecipients = Recipients(GetHeaderField(p_strField));
+            return p_iIndex >= 0 && p_iIndex < lstRecipients.Count ? lstRecipients[p_iIndex] : null;
         }
 
         // Appends to the field's text, so recipients that are no valid address stay as given.
@@ -309,31 +310,33 @@ namespace Chilkat
             Msg.Headers.RemoveAll(p_strField);
         }
 
-        // The mailboxes with a local part and a domain in an address list; where the text as a whole
-        // is no address list (Notes names, ';' separators), each ',' or ';' separated piece is tried.
-        private static List<MailboxAddress> ValidMailboxes(string p_strText)
+        // Every ',' or ';' separated recipient of the field: the mailboxes with a local part and a domain
+        // that it holds, or, where it holds none (a Notes name), the piece as written.
+        private static List<string> Recipients(string p_strText)
         {
-            List<MailboxAddress> lstResult = new List<MailboxAddress>();
+            List<string> lstResult = new List<string>();
             if (string.IsNullOrWhiteSpace(p_strText))
                 return lstResult;
             InternetAddressList objList;
-            if (InternetAddressList.TryParse(p_strText, out objList))
-                AddValid(lstResult, objList);
-            else
-                foreach (string strPiece in SplitList(p_strText))
-                    if (InternetAddressList.TryParse(strPiece, out objList))
-                        AddValid(lstResult, objList);
+            foreach (string strPiece in SplitList(p_strText))
+            {
+                int iCount = lstResult.Count;
+                if (InternetAddressList.TryParse(strPiece, out objList))
+                    AddValid(lstResult, objList);
+                if (lstResult.Count == iCount && strPiece.Trim().Length > 0)
+                    lstResult.Add(strPiece.Trim());
+            }
             return lstResult;
         }
 
-        private static void AddValid(List<MailboxAddress> p_lstResult, InternetAddressList p_objList)
+        private static void AddValid(List<string> p_lstResult, InternetAddressList p_objList)
         {
             foreach (MailboxAddress objMailbox in p_objList.Mailboxes)
             {
                 string strAddress = objMailbox.Address ?? string.Empty;
                 int iAt = strAddress.LastIndexOf('@');
                 if (iAt > 0 && iAt < strAddress.Length - 1 && strAddress.IndexOf(' ') < 0)
-                    p_lstResult.Add(objMailbox);
+                    p_lstResult.Add(objMailbox.ToString());
             }
         }
 
