@@ -83,6 +83,7 @@ public class CalendarTests
             Assert.Equal(Tuple.Create(false, true), Tuple.Create(Ends(objUntil).Item1, Ends(objUntil).Item2));
             Assert.Equal(objKind.Next(2).AddHours(1).ToLocalTime(), objUntil.RecurrenceEndDate);
         }
+        Assert.Equal("Every 1 day(s), 3 times", Raised(objHost, "D count").RecurrenceString);
         Recurrence objCustom = Raised(objHost, "Custom").RecurrenceObject;
         Assert.Equal(RecType.Custom, objCustom.RecurrencePattern);
         Assert.Equal(2, objCustom.RepeatDates.Split(',').Length);

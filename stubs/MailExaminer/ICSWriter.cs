@@ -1,6 +1,6 @@
 // Stand-in for the maker's iCalendar library (TORTEZA.ICSWriter): ConvertToICS writes an appointment as an
 // iCalendar (RFC 5545) file: one VEVENT with UID, SUMMARY, LOCATION, DTSTART, DTEND, ORGANIZER, ATTENDEE
-// and, when the appointment recurs, RRULE (daily, weekly, monthly, yearly) or RDATE (custom dates).
+// and, when the appointment recurs, RRULE (daily, weekly, monthly, yearly; ending by UNTIL or COUNT) or RDATE (custom dates).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -107,7 +107,26 @@ namespace TORTEZA.ICSWriter
             if (p_objRecurrence.RecurrenceEndDate != DateTime.MinValue)
                 strRule += ";UNTIL=" + (p_bAllDay ? p_objRecurrence.RecurrenceEndDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)
                     : UtcText(p_objRecurrence.RecurrenceEndDate));
+            else if (Count(p_objRecurrence) > 0)
+                strRule += ";COUNT=" + Count(p_objRecurrence);
             Line(p_objText, "RRULE:" + strRule);
+        }
+
+        /// <summary>The number of occurrences after which the pattern ends (EndAfter), else 0 (also used by MailManipulator).</summary>
+        internal static int Count(Recurrence p_objRecurrence)
+        {
+            switch (p_objRecurrence.RecurrencePattern)
+            {
+                case RecType.Daily:
+                    return p_objRecurrence.DailyRecurrence != null && p_objRecurrence.DailyRecurrence.EndAfter ? p_objRecurrence.DailyRecurrence.Occurrence : 0;
+                case RecType.Weekly:
+                    return p_objRecurrence.WeeklyRecurrence != null && p_objRecurrence.WeeklyRecurrence.EndAfter ? p_objRecurrence.WeeklyRecurrence.Occurrence : 0;
+                case RecType.Monthly:
+                    return p_objRecurrence.MonthlyRecurrence != null && p_objRecurrence.MonthlyRecurrence.EndAfter ? p_objRecurrence.MonthlyRecurrence.Occurrence : 0;
+                case RecType.Yearly:
+                    return p_objRecurrence.YearlyRecurrence != null && p_objRecurrence.YearlyRecurrence.EndAfter ? p_objRecurrence.YearlyRecurrence.Occurrence : 0;
+            }
+            return 0;
         }
 
         private static string Interval(int p_iInterval)

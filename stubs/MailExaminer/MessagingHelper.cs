@@ -64,6 +64,8 @@ namespace TORTEZA.MessagingHelper
             }
             if (p_objRecurrence.RecurrenceEndDate != DateTime.MinValue)
                 strText += " until " + p_objRecurrence.RecurrenceEndDate.ToString("d MMMM yyyy", CultureInfo.InvariantCulture);
+            else if (TORTEZA.ICSWriter.ConvertToICS.Count(p_objRecurrence) > 0)
+                strText += ", " + TORTEZA.ICSWriter.ConvertToICS.Count(p_objRecurrence) + " times";
             return strText;
         }
 
