@@ -23,7 +23,6 @@ namespace Chilkat
         public string FromAddress { get { return m_objCore.FromAddress; } set { m_objCore.FromAddress = value; } }
         public string FromName { get { return m_objCore.FromName; } set { m_objCore.FromName = value; } }
         public DateTime LocalDate { get { return m_objCore.LocalDate; } set { m_objCore.LocalDate = value; } }
-        public DateTime EmailDate { get { return m_objCore.EmailDate; } set { m_objCore.EmailDate = value; } }
 
         public bool AddTo(string friendlyName, string emailAddress) { return m_objCore.AddRecipient("To", friendlyName, emailAddress); }
         public bool AddCC(string friendlyName, string emailAddress) { return m_objCore.AddRecipient("Cc", friendlyName, emailAddress); }

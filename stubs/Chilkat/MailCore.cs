@@ -12,7 +12,7 @@
 // - bodies are the first text/plain and text/html parts that are not attachments; parts of a
 //   multipart/related other than its root are related items; message/rfc822 parts are attached
 //   messages; every other leaf part is an attachment;
-// - LocalDate is the Date field in local time, EmailDate in UTC; DateTime.MinValue means no Date field.
+// - LocalDate is the Date field in local time; DateTime.MinValue means no Date field.
 // Paths are used as given. Failures return false or null, as Chilkat's methods do.
 using System;
 using System.Collections.Generic;
@@ -430,12 +430,6 @@ namespace Chilkat
                 DateTime dtLocal = value.Kind == DateTimeKind.Utc ? value.ToLocalTime() : value;
                 SetDate(dtLocal, TimeZoneInfo.Local.GetUtcOffset(dtLocal));
             }
-        }
-
-        internal DateTime EmailDate
-        {
-            get { return HasDate() ? Msg.Date.UtcDateTime : DateTime.MinValue; }
-            set { SetDate(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
         }
 
         private bool HasDate()

@@ -1,4 +1,4 @@
-// Stand-in for Lotus Notes / Domino COM objects: the framework's Marshal as src/ uses it, in the global namespace.
+// Stand-in for the framework's Marshal (System.Runtime.InteropServices.Marshal) as src/ uses it, in the global namespace.
 // A plain stand-in that lets the project's code run: Mono's Marshal.ReleaseComObject throws on the stand-in's
 // managed objects, and src/ (namespace TORTEZA.NSFReader) finds this global type first. It releases nothing for
 // managed objects and hands real COM objects and memory calls to System.Runtime.InteropServices.Marshal.

@@ -46,10 +46,7 @@ namespace Domino
 
         public NotesDatabase GetDatabase(string pServer, string pFile, bool bCreateonfail = true)
         {
-            string path = DxlDatabase.ResolvePath(pFile);
-            if (!string.IsNullOrEmpty(path) && !File.Exists(path) && bCreateonfail)
-                DxlDatabase.Create(path);
-            return new NotesDatabaseClass(path);
+            return new NotesDatabaseClass(DxlDatabase.ResolvePath(pFile));
         }
 
         public NotesDbDirectory GetDbDirectory(string pServer)
@@ -637,22 +634,6 @@ namespace Domino
         public int WriteText(string pText, EOL_TYPE lEOL = EOL_TYPE.EOL_NONE)
         {
             m_text.Append(pText);
-            switch (lEOL)
-            {
-                case EOL_TYPE.EOL_CRLF:
-                case EOL_TYPE.EOL_ANY:
-                    m_text.Append("\r\n");
-                    break;
-                case EOL_TYPE.EOL_LF:
-                    m_text.Append("\n");
-                    break;
-                case EOL_TYPE.EOL_CR:
-                    m_text.Append("\r");
-                    break;
-                case EOL_TYPE.EOL_PLATFORM:
-                    m_text.Append(Environment.NewLine);
-                    break;
-            }
             return Encoding.UTF8.GetByteCount(pText);
         }
 

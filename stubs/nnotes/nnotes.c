@@ -1,4 +1,4 @@
-/* Stand-in for the Lotus Notes C API (nnotes.dll), the functions src/NSFReader/NsfReader/NsfReader.cs imports.
+/* Stand-in for the Lotus Notes C API (nnotes.dll), the functions src/NSFReader/NsfReader/NsfReader.cs imports and src/ calls.
  * A plain stand-in that lets the project's code run, not a rebuild of Notes: it answers as a Notes client would
  * for a database that opened (status 0, handles, filled buffers). The database is the stand-in's DXL file
  * (conventions at the top of stubs/Domino/DxlDatabase.cs), read by plain string scanning:
@@ -40,7 +40,6 @@ struct note {
 struct idtable {
     uint32_t *ids;
     int count;
-    int next;
 };
 
 static char *read_file(const char *path)
@@ -272,13 +271,6 @@ STATUS MMDestroyConvControls(uintptr_t phCC)
     return 0;
 }
 
-void NSFNoteGetInfo(uintptr_t note_handle, unsigned short note_member, unsigned short *value_ptr)
-{
-    (void)note_handle; (void)note_member;
-    if (value_ptr)
-        *value_ptr = 0;
-}
-
 STATUS MIMEConvertCDParts(uintptr_t note_handle, int bCanonical, int bIsMIME, uintptr_t phCC)
 {
     (void)note_handle; (void)bCanonical; (void)bIsMIME; (void)phCC;
@@ -288,13 +280,6 @@ STATUS MIMEConvertCDParts(uintptr_t note_handle, int bCanonical, int bIsMIME, ui
 STATUS NSFNoteUpdate(uintptr_t hNote, unsigned short wFlags)
 {
     (void)hNote; (void)wFlags;
-    return 0;
-}
-
-STATUS OSTranslate(unsigned short TranslateMode, const char *InString, unsigned short InputLen, void *OutString,
-                   unsigned short OutputLen)
-{
-    (void)TranslateMode; (void)InString; (void)InputLen; (void)OutString; (void)OutputLen;
     return 0;
 }
 
@@ -345,34 +330,5 @@ int IDIsPresent(uintptr_t hTable, uint32_t note_id)
     for (int i = 0; t && i < t->count; i++)
         if (t->ids[i] == note_id)
             return 1;
-    return 0;
-}
-
-int IDScan(uintptr_t hTable, int fFirst, uint32_t *retID)
-{
-    struct idtable *t = (struct idtable *)hTable;
-    if (!t)
-        return 0;
-    if (fFirst)
-        t->next = 0;
-    if (t->next >= t->count)
-        return 0;
-    *retID = t->ids[t->next++];
-    return 1;
-}
-
-STATUS IDDestroyTable(uintptr_t hTable)
-{
-    struct idtable *t = (struct idtable *)hTable;
-    if (t) {
-        free(t->ids);
-        free(t);
-    }
-    return 0;
-}
-
-STATUS OSMemFree(uintptr_t h)
-{
-    (void)h;
     return 0;
 }
