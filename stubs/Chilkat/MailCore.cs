@@ -17,6 +17,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using MimeKit;
@@ -311,7 +312,8 @@ namespace Chilkat
         }
 
         // Every ',' or ';' separated recipient of the field: the mailboxes with a local part and a domain
-        // that it holds, or, where it holds none (a Notes name), the piece as written.
+        // that it holds, or, where it holds none (a Notes name), the piece as written; an empty group
+        // ("undisclosed-recipients:;") holds no recipient.
         private static List<string> Recipients(string p_strText)
         {
             List<string> lstResult = new List<string>();
@@ -320,24 +322,29 @@ namespace Chilkat
             InternetAddressList objList;
             foreach (string strPiece in SplitList(p_strText))
             {
-                int iCount = lstResult.Count;
-                if (InternetAddressList.TryParse(strPiece, out objList))
-                    AddValid(lstResult, objList);
-                if (lstResult.Count == iCount && strPiece.Trim().Length > 0)
+                if (InternetAddressList.TryParse(strPiece, out objList) && (!objList.Mailboxes.Any() || AddValid(lstResult, objList)))
+                    continue;
+                if (strPiece.Trim().Length > 0)
                     lstResult.Add(strPiece.Trim());
             }
             return lstResult;
         }
 
-        private static void AddValid(List<string> p_lstResult, InternetAddressList p_objList)
+        // Adds the mailboxes with a local part and a domain; false when there is none.
+        private static bool AddValid(List<string> p_lstResult, InternetAddressList p_objList)
         {
+            bool blAdded = false;
             foreach (MailboxAddress objMailbox in p_objList.Mailboxes)
             {
                 string strAddress = objMailbox.Address ?? string.Empty;
                 int iAt = strAddress.LastIndexOf('@');
                 if (iAt > 0 && iAt < strAddress.Length - 1 && strAddress.IndexOf(' ') < 0)
+                {
                     p_lstResult.Add(objMailbox.ToString());
+                    blAdded = true;
+                }
             }
+            return blAdded;
         }
 
         // Splits at ',' and ';' outside quotes, angle brackets and comments.
