@@ -68,6 +68,16 @@ public class MailExtractionTests
     }
 
     [Fact]
+    public void SenderWithADisplayName_GivesItsAddress()
+    {
+        Host objHost = new Host(Write(MailViews, new[] { Mail("($Inbox)", "Lunch", "Bob Smith <bob@acme.example>", "alice@acme.example", Monday, "Content-Type: text/plain\n\nNoon?\n") }));
+
+        objHost.Scan(ScanType.Advanced);
+
+        Assert.Equal("bob@acme.example", Raised(objHost, "Lunch").SenderEmailAddress);
+    }
+
+    [Fact]
     public void NotesNameRecipients_WithoutAnSmtpFormat_StayInToAndCc()
     {
         Host objHost = new Host(Write(MailViews, new[] { Mail("($Inbox)", "Ops sync", "bob@acme.example", "CN=Olga Petrova/OU=Ops/O=Contoso", Monday,

@@ -87,7 +87,9 @@ namespace TORTEZA.NSFReader
                             objMail.InternetMessageID = objChilkatMail.GetHeaderField("Message-ID");
                         }
                         int importance = 0;
-                        int.TryParse(objChilkatMail.GetHeaderField("Importance"), out importance);
+                        string strImportance = objChilkatMail.GetHeaderField("Importance");
+                        if (!int.TryParse(strImportance, out importance) && strImportance != null)
+                            importance = Math.Max(0, Array.IndexOf(new[] { "low", "normal", "high" }, strImportance.Trim().ToLower()));
                         objMail.Importance = importance;
 
                         #region To CC BCC
@@ -184,7 +186,7 @@ namespace TORTEZA.NSFReader
                                 string strFieldName = objChilkatMail.GetHeaderFieldName(i);
                                 switch(strFieldName.ToLower())
                                 {
-                                    case "from": objMail.SenderEmailAddress = objChilkatMail.GetHeaderField(strFieldName);
+                                    case "from": if (string.IsNullOrEmpty(objMail.SenderEmailAddress)) objMail.SenderEmailAddress = objChilkatMail.GetHeaderField(strFieldName);
                                         break;
                                     case "sender": objMail.SenderName = objChilkatMail.GetHeaderField(strFieldName);
                                         break;
@@ -203,7 +205,8 @@ namespace TORTEZA.NSFReader
 
                         objMail.Subject = objChilkatMail.subject;
                         objMail.ReceivedDateTime = objChilkatMail.LocalDate;
-                        objMail.SenderName = objChilkatMail.fromName;
+                        if (string.IsNullOrEmpty(objMail.SenderName))
+                            objMail.SenderName = objChilkatMail.fromName;
 
                         ArrayList lstAttachments = GetAttachmentListFromEml(p_EMLPath, p_UniqMailID, attachFilterObj); 
                         objMail.Attachments = lstAttachments;
