@@ -12,6 +12,7 @@ using TORTEZA.SysMessagingItems;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 using System.Drawing;
+using System.Net;
 
 namespace TORTEZA.NSFReader
 {
@@ -73,7 +74,7 @@ namespace TORTEZA.NSFReader
                                         att.DisplayName = node.Attributes["name"].Value;
                                         att.FileName = att.DisplayName;
                                         Byte[] bytes = Convert.FromBase64String(childnode.InnerText);
-                                        string actualfilepath = Path.Combine(p_AttachmentPath, node.Attributes["name"].Value);
+                                        string actualfilepath = Path.Combine(p_AttachmentPath, Path.GetFileName(node.Attributes["name"].Value));
                                         string fileName = Path.GetFileNameWithoutExtension(node.Attributes["name"].Value);
                                         string fileExt = Path.GetExtension(node.Attributes["name"].Value);
                                         int i = 1;
@@ -106,6 +107,14 @@ namespace TORTEZA.NSFReader
             catch (Exception MExc)
             {
                 m_objLogFile.LogError(CLASS_NAME, FUNCTION_NAME + " [Main Method] :", MExc);
+            }
+            finally
+            {
+                if (nde != null)
+                {
+                    Marshal.ReleaseComObject(nde);
+                    nde = null;
+                }
             }
 
             return messagingAttachments;
@@ -397,13 +406,16 @@ namespace TORTEZA.NSFReader
                 {
                     case "par":
                         m_objStackTags.Push("<p>");
-                        m_strParagraph = "<P>" + p_strInnerText;
+                        m_strParagraph = "<P>" + WebUtility.HtmlEncode(p_strInnerText);
                         break;
                     case "run":
                         m_objStackTags.Push("<p>");
                         XmlNode node = objParentNode.FirstChild;
                         if (node.Name.ToLower() != "font")
+                        {
+                            m_strParagraph += WebUtility.HtmlEncode(p_strInnerText);
                             break;
+                        }
 
                         string strFontTag = "<font";
                         XmlAttributeCollection xAttributes = node.Attributes;
@@ -435,7 +447,7 @@ namespace TORTEZA.NSFReader
 
                         }
                         strFontTag += ">";
-                        strFontTag = strFontTag + p_strInnerText + "</font>";
+                        strFontTag = strFontTag + WebUtility.HtmlEncode(p_strInnerText) + "</font>";
                         m_strParagraph += strFontTag;
                         break;
                     default:
@@ -616,6 +628,11 @@ namespace TORTEZA.NSFReader
                                 catch (Exception objInnerEx)
                                 {
                                     m_objLogFile.LogError(CLASS_NAME, FUNCTION_NAME + " [SaveImgToAppPath]", objInnerEx);
+                                }
+                                finally
+                                {
+                                    if (objInlineImg != null)
+                                        objInlineImg.Dispose();
                                 }
                             }
                         }

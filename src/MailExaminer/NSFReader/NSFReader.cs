@@ -280,6 +280,7 @@ namespace TORTEZA.NSFReader
             catch (Exception Ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, l_strMethodName + " [Main Method] :", Ex);
+                l_strEmlPath = string.Empty;
             }
             return l_strEmlPath;
 

@@ -226,7 +226,7 @@ namespace TORTEZA.NSFReader
                     objHandle = UIntPtr.Zero;
                 }
             }
-            return true;
+            return false;
         }
 
         #endregion
@@ -605,7 +605,7 @@ namespace TORTEZA.NSFReader
                     WriteMIMEOutput(objNoteDoc, objMIMEEntity, ref blHasAttachments, ref sbBodyFile);
 
                     //Restore Original document Object
-                    if (blProcessDuplicates)
+                    if (blProcessDuplicates && objNoteDoc != object_OriginalNoteDoc)
                     {
                         Marshal.ReleaseComObject(objNoteDoc);
                         objNoteDoc = null;
@@ -697,7 +697,7 @@ namespace TORTEZA.NSFReader
         ***************************************************************************************/
         private void RemoveHeader(Filter p_objFilter, ref Chilkat.Email p_Object_ChilkatEmail)
         {
-            if (!p_objFilter.bInternetHeader)
+            if (p_objFilter != null && !p_objFilter.bInternetHeader)
             {
                 p_Object_ChilkatEmail.RemoveHeaderField("Message-ID");
                 p_Object_ChilkatEmail.RemoveHeaderField("X-Mailer");
