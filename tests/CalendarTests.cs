@@ -90,6 +90,24 @@ public class CalendarTests
         Assert.Equal(Start.ToLocalTime().ToString(), objCustom.CustomRecurrence.RepeatStartDates);
     }
 
+    [Fact]
+    public void SeriesWithoutSomeRepeatItems_KeepTheirLengthAndCount()
+    {
+        Func<int, DateTime> objDaily = i => Start.AddDays(i), objYearly = i => Start.AddYears(i);
+        Host objHost = new Host(Write(MailViews, new[] {
+            Meeting("No start", Start, "D", "U", 3, objDaily).Replace(Date("RepeatStartDate", Start), ""),
+            Meeting("D no dates", Start, "D", "F", 3, objDaily).Replace(Date("RepeatDates", Enumerable.Range(0, 3).Select(objDaily).ToArray()), Date("RepeatDates")),
+            Meeting("Y no dates", Start, "Y", "F", 3, objYearly).Replace(Date("RepeatDates", Enumerable.Range(0, 3).Select(objYearly).ToArray()), Date("RepeatDates")) }));
+
+        objHost.Scan(ScanType.Advanced);
+
+        Recurrence objNoStart = Raised(objHost, "No start").RecurrenceObject;
+        Assert.Equal(Start.ToLocalTime(), objNoStart.RecurrenceStartDate);
+        Assert.Equal(60, objNoStart.Duration);
+        Assert.Equal(3, Raised(objHost, "D no dates").RecurrenceObject.DailyRecurrence.Occurrence);
+        Assert.Equal(3, Raised(objHost, "Y no dates").RecurrenceObject.YearlyRecurrence.Occurrence);
+    }
+
     static Tuple<bool, bool, int> Ends(Recurrence r)
     {
         if (r.DailyRecurrence != null) return Tuple.Create(r.DailyRecurrence.EndAfter, r.DailyRecurrence.EndBy, r.DailyRecurrence.Occurrence);

@@ -1193,6 +1193,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             util_obj_recurrence.RecurrenceStartDate = repeatDateTimeMax;
                                         }
+                                        actualRecInstDates = util_obj_recurrence.RecurrenceStartDate;
 
                                     }
                                     else

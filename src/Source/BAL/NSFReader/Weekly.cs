@@ -62,7 +62,7 @@ namespace TORTEZA.NSFReader
 					}
 				}
 				CDates = CDates.TrimEnd(',');
-				lstDates = CDates.Split(',');
+				lstDates = CDates.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				if (v_sRepeatHow == "F")
 				{
 						v_iRepeatFor = Convert.ToInt32(((object[])p_objCalendarDoc.GetItemValue("RepeatFor"))[0]);

@@ -47,7 +47,7 @@ namespace TORTEZA.NSFReader
 					}
 				}
 				CDates = CDates.TrimEnd(',');
-				lstDates = CDates.Split(',');
+				lstDates = CDates.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 				p_objReccurence.m_RecurrencePattern = RecType.Yearly;
 				p_objReccurence.RecurrencePattern = RecType.Yearly;
