@@ -831,12 +831,12 @@ namespace TORTEZA.NSFReader
                         {
                             var NewCalendarStartDateTime = new DateTime(sartDate.Year, sartDate.Month, sartDate.Day, startTime.Hour, startTime.Minute, startTime.Second);
                             var NewCalendarEndDateTime = new DateTime(endDate.Year, endDate.Month, endDate.Day, endTime.Hour, endTime.Minute, endTime.Second);
-                            if (actualcalendarDate.Day != startTime.Day && actualcalendarDate.Month != startTime.Month && actualcalendarDate.Year != startTime.Year)
+                            if (actualcalendarDate.Day != startTime.Day || actualcalendarDate.Month != startTime.Month || actualcalendarDate.Year != startTime.Year)
                                 objCalendarData.Start = actualcalendarDate;
                             else
                                 objCalendarData.Start = NewCalendarStartDateTime;
 
-                            if (actualEndDate.Day != endTime.Day && actualEndDate.Month != endTime.Month && actualEndDate.Year != endTime.Year)
+                            if (actualEndDate.Day != endTime.Day || actualEndDate.Month != endTime.Month || actualEndDate.Year != endTime.Year)
                                 objCalendarData.End = actualEndDate;
                             else
                                 objCalendarData.End = NewCalendarEndDateTime;
@@ -1000,7 +1000,7 @@ namespace TORTEZA.NSFReader
 
                                             }
                                         }
-                                        if (dupRecurrDt != DateTime.MinValue)
+                                        if (dupRecurrDt != DateTime.MinValue && util_obj_recurrence != null)
                                             util_obj_recurrence.RecurrenceEndDate = dupRecurrDt;
 
                                         if (!string.IsNullOrEmpty(strRepeatDate))
@@ -1048,7 +1048,7 @@ namespace TORTEZA.NSFReader
                                             strRepeatEndDate = strRepeatEndDate + RecurDate2.ToString() + ",";
                                         }
                                     }
-                                    if (!string.IsNullOrEmpty(strRepeatDate))
+                                    if (!string.IsNullOrEmpty(strRepeatEndDate))
                                     {
                                         strRepeatEndDate = strRepeatEndDate.Remove(strRepeatEndDate.Length - 1);
                                     }

@@ -240,7 +240,7 @@ namespace TORTEZA.NSFReader
                 if (calendarDocument.GetItemValue("Alarms")[0] != null &&
                     calendarDocument.GetItemValue("Alarms")[0].ToString() != string.Empty)
                 {
-                    notifyMe = calendarDocument.GetItemValue("Alarms")[0] as string;
+                    notifyMe = calendarDocument.GetItemValue("Alarms")[0].ToString();
                 }
 
                 if (string.IsNullOrEmpty(notifyMe))

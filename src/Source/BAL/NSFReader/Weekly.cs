@@ -56,7 +56,7 @@ namespace TORTEZA.NSFReader
 				for (int i = 0; i < ((object[])p_objCalendarDoc.GetItemValue("RepeatDates")).Length; i++)
 				{
 					DateTime CEndDate = (DateTime)((object[])p_objCalendarDoc.GetItemValue("RepeatDates"))[i];
-					if (EndDate != DateTime.MinValue)
+					if (CEndDate != DateTime.MinValue)
 					{
 						CDates = CDates + CEndDate.ToString() + ",";
 					}

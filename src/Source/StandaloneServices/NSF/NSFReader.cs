@@ -256,6 +256,7 @@ namespace TORTEZA.NSFReader
                             for (int Item = 0; Item < p_objCalendarDoc.GetItemValue("AltRequiredNames").Length; Item++)
                             {
                                 strMultiReqAttend = p_objCalendarDoc.GetItemValue("AltRequiredNames")[Item] as string;
+                                strMultiReqAttend = m_objSetSMTPFormat.checkLDAPAddress(strMultiReqAttend);
                                 if (!string.IsNullOrEmpty(strMultiReqAttend))
                                 {
                                     strRequiredAttendees = strRequiredAttendees + strMultiReqAttend + ";";
@@ -439,11 +440,11 @@ namespace TORTEZA.NSFReader
                     {
                         DateTime DtStTime = new DateTime(dtStartDateTime.Year, dtStartDateTime.Month, dtStartDateTime.Day, dtStartTime.Hour, dtStartTime.Minute, dtStartTime.Second);
                         DateTime DtEdTime = new DateTime(dtEndDateTime.Year, dtEndDateTime.Month, dtEndDateTime.Day, dtEndTime.Hour, dtEndTime.Minute, dtEndTime.Second);
-                        if (dtStartDateTime.Day != dtStartTime.Day && dtStartDateTime.Month != dtStartTime.Month && dtStartDateTime.Year != dtStartTime.Year)
+                        if (dtStartDateTime.Day != dtStartTime.Day || dtStartDateTime.Month != dtStartTime.Month || dtStartDateTime.Year != dtStartTime.Year)
                             objRetAppointementItem.Start = dtStartDateTime;
                         else
                             objRetAppointementItem.Start = DtStTime;
-                        if (dtEndDateTime.Day != dtEndTime.Day && dtEndDateTime.Month != dtEndTime.Month && dtEndDateTime.Year != dtEndTime.Year)
+                        if (dtEndDateTime.Day != dtEndTime.Day || dtEndDateTime.Month != dtEndTime.Month || dtEndDateTime.Year != dtEndTime.Year)
                             objRetAppointementItem.End = dtEndDateTime;
                         else
                             objRetAppointementItem.End = DtEdTime;
