@@ -104,13 +104,13 @@ namespace TORTEZA.NSFReader
                                     objTaskItem.Importance = TORTEZA.SysMessagingItems.Importance.ImportanceNone;
                                     break;
                                 default:
-                                    objTaskItem.Importance = TORTEZA.SysMessagingItems.Importance.High;
+                                    objTaskItem.Importance = TORTEZA.SysMessagingItems.Importance.Normal;
                                     break;
                             }
                         }
                         else
                         {
-                            objTaskItem.Importance = TORTEZA.SysMessagingItems.Importance.High;
+                            objTaskItem.Importance = TORTEZA.SysMessagingItems.Importance.Normal;
                         }
                     }
                     catch (Exception ex)
@@ -214,7 +214,7 @@ namespace TORTEZA.NSFReader
 
                     objTaskItem.Categories = strCategories;
 
-                    string strAlarm = p_objTodoDoc.GetItemValue("Alarms")[0] as string;
+                    string strAlarm = Convert.ToString(p_objTodoDoc.GetItemValue("Alarms")[0]);
                     if (strAlarm.Equals("1"))
                         objTaskItem.ReminderSet = true;
                     else
@@ -339,14 +339,14 @@ namespace TORTEZA.NSFReader
                     if (p_objTodoDoc.GetItemValue("PreventCounter")[0] != null)
                     {
                         string strPreventCounter = p_objTodoDoc.GetItemValue("PreventCounter")[0] as string;
-                        strPreventCounter = strPreventCounter == "1" ? "True" : " False ";
+                        strPreventCounter = strPreventCounter == "1" ? "True" : "False";
                         objTaskItem.PreventCounter = strPreventCounter;
                     }
 
                     if (p_objTodoDoc.GetItemValue("PreventDelegate")[0] != null)
                     {
                         string strPreventDelegate = p_objTodoDoc.GetItemValue("PreventDelegate")[0] as string;
-                        strPreventDelegate = strPreventDelegate == "1" ? "True" : " False ";
+                        strPreventDelegate = strPreventDelegate == "1" ? "True" : "False";
                         objTaskItem.PreventDelegate = strPreventDelegate;
                     }
 

@@ -29,7 +29,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 l_objContact.DeferredDeliveryTime = (DateTime)p_objContactDoc.LastAccessed;
-                l_objContact.LastModificationTime = l_objContact.DeferredDeliveryTime = (DateTime)p_objContactDoc.LastModified;
+                l_objContact.LastModificationTime = (DateTime)p_objContactDoc.LastModified;
                 l_objContact.CreationTime = (DateTime)p_objContactDoc.Created;
 
             }
@@ -174,13 +174,10 @@ namespace TORTEZA.NSFReader
                     {
                         fileObjectStr = getAttachments(p_objContactDoc, p_strAttachPath, p_objFolderId.m_strFolderID, p_objFolderId.m_objMailboxId.m_strMailboxID, l_objContactId.strContactID, IPMClassType.ContactClass);
                     }
-                    else
+                    if (fileObjectStr == null || fileObjectStr.Count == 0)
                     {
-                        if (fileObjectStr == null || fileObjectStr.Count == 0)
-                        {
-                            ReadDXLClass readDXLClass = new ReadDXLClass();
-                            fileObjectStr = readDXLClass.SaveAttachment(NSFReader.m_lotesNotesSession, p_objContactDoc, p_strAttachPath, "");
-                        }
+                        ReadDXLClass readDXLClass = new ReadDXLClass();
+                        fileObjectStr = readDXLClass.SaveAttachment(NSFReader.m_lotesNotesSession, p_objContactDoc, p_strAttachPath, "");
                     }
 
                     #endregion
