@@ -194,4 +194,23 @@ public class MailExtractionTests
         Assert.Equal("spec.txt", Assert.Single(Raised(objWithLinks, "See the spec").Attachments.Cast<Attachment>()).FileName);
         Assert.Empty(Raised(objWithout, "See the spec").Attachments);
     }
+
+    [Fact]
+    public void AttachmentsOfTheSameName_AreEachKeptInTheAttachmentFolder()
+    {
+        string Linked(string p_strUnid, string p_strContent) => Doc("Memo", null, "<noteinfo unid='" + p_strUnid + "'/>", Text("Subject", p_strContent), Attached("spec.txt", p_strContent));
+        string Linking(string p_strUnid) => Doc("Memo", "($Inbox)", Text("Subject", "See " + p_strUnid), Text("$Links", p_strUnid),
+            "<item name='Body'><richtext><par><doclink document='" + p_strUnid + "'/></par></richtext></item>");
+        string Receipt(string p_strContent) => Doc("Return Receipt", "($Inbox)", Text("Subject", "Read"), Attached("notes.txt", p_strContent));
+        Host objHost = new Host(Write(MailViews, new[] { Linked("0123456789ABCDEF0123456789ABCDE1", "Version 1"), Linked("0123456789ABCDEF0123456789ABCDE2", "Version 2"),
+            Linking("0123456789ABCDEF0123456789ABCDE1"), Linking("0123456789ABCDEF0123456789ABCDE2"), Receipt("Receipt 1"), Receipt("Receipt 2"),
+            Doc("Task", "($Inbox)", Text("Subject", "Review"), Attached("spec.txt", "Task copy")) }));
+        FilterOption objFilter = Host.AllItems();
+        objFilter.bIsDockLink = true;
+
+        objHost.ScanFolder("Inbox", objFilter);
+
+        Assert.Equal(new[] { "Receipt 1", "Receipt 2", "Version 1", "Version 2" },
+            Directory.GetFiles(Path.Combine(objHost.Output, "AttachFolder"), "*", SearchOption.AllDirectories).Select(File.ReadAllText).OrderBy(s => s));
+    }
 }

@@ -1,6 +1,7 @@
 // Job: tasks and journal entries (in folder scans; IReader2.GetTask / GetTaskList, GetJournal / GetJournalList).
 using System;
 using System.Linq;
+using System.Text;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 using Xunit;
@@ -53,6 +54,19 @@ public class TaskJournalTests
         Assert.Equal(1u, objHost.Reader2.GetJournalList(Host.Params(), new[] { objJournal.Journal_ID }));
         Assert.Equal(2, objHost.Tasks.Count);
         Assert.Equal(2, objHost.Journals.Count);
+    }
+
+    [Fact]
+    public void AFileItemListingSeveralFiles_GivesEachFileOnce()
+    {
+        Host objHost = new Host(Write(MailViews, new[] { Task("Collect receipts", Day, "<item name='$FILE'><object><file name='march.txt'><filedata>"
+            + Convert.ToBase64String(Encoding.UTF8.GetBytes("March")) + "</filedata></file><file name='april.txt'><filedata>"
+            + Convert.ToBase64String(Encoding.UTF8.GetBytes("April")) + "</filedata></file></object></item>") }));
+
+        objHost.Scan(ScanType.Advanced);
+
+        Assert.Equal(new[] { "march.txt|March", "april.txt|April" },
+            Assert.Single(objHost.Tasks).Attachments.Cast<Attachment>().Select(a => a.FileName + "|" + Encoding.UTF8.GetString(a.AsArray)));
     }
 
     [Fact]

@@ -78,12 +78,13 @@ namespace TORTEZA.NSFReader
                                 {
                                     if (_objNotesItem.type == Domino.IT_TYPE.ATTACHMENT)
                                     {
-                                        _objSegregatedAttachment = new SysMessagingItems.Attachment();
                                         foreach (Object _fname in (Object[])_objNotesItem.Values)
                                         {
                                             try
                                             {
                                                 if (_fname == null) { break; }
+                                                _strAttachFileName = null;
+                                                _objSegregatedAttachment = new SysMessagingItems.Attachment();
                                                 if (_fname.ToString() == "ContactPhoto") { _objSegregatedAttachment.AttachmentContactPhoto = true; }
                                                 Domino.NotesEmbeddedObject _objNotesEmbeddedObject = p_objDocAttachment.GetAttachment(_fname.ToString());
                                                 if (_objNotesEmbeddedObject != null)
@@ -116,7 +117,7 @@ namespace TORTEZA.NSFReader
                                                         else
                                                         {
                                                             _strAttachFileName = System.IO.Path.Combine(p_strAttachmentPath, _strFileName);
-                                                            _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName + System.IO.Path.GetExtension(_strFileName)));
+                                                            _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName));
                                                         }
 
                                                         _objSegregatedAttachment.Extension = _objTempFileInfo.Extension;
@@ -261,6 +262,7 @@ namespace TORTEZA.NSFReader
                                             try
                                             {
                                                 if (_fname == null) { break; }
+                                                _strAttachFileName = null;
                                                 Domino.NotesEmbeddedObject _objNotesEmbeddedObject = p_objDocAttachment.GetAttachment(_fname.ToString());
                                                 if (_objNotesEmbeddedObject != null)
                                                 {
@@ -292,7 +294,7 @@ namespace TORTEZA.NSFReader
                                                             else
                                                             {
                                                                 _strAttachFileName = System.IO.Path.Combine(p_strAttachmentPath, _strFileName);
-                                                                _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName + System.IO.Path.GetExtension(_strFileName)));
+                                                                _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName));
                                                             }
 
                                                             if (_objTempFileInfo.Exists)
@@ -432,6 +434,7 @@ namespace TORTEZA.NSFReader
                                             try
                                             {
                                                 if (_fname == null) { break; }
+                                                _strAttachFileName = null;
                                                 Domino.NotesEmbeddedObject _objNotesEmbeddedObject = p_objDocAttachment.GetAttachment(_fname.ToString());
                                                 if (_objNotesEmbeddedObject != null)
                                                 {
@@ -463,7 +466,7 @@ namespace TORTEZA.NSFReader
                                                             else
                                                             {
                                                                 _strAttachFileName = System.IO.Path.Combine(p_strAttachmentPath, _strFileName);
-                                                                _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName + System.IO.Path.GetExtension(_strFileName)));
+                                                                _objTempFileInfo = new FileInfo(System.IO.Path.Combine(p_strAttachmentPath, _strFileName));
                                                             }
 
                                                             if (_objTempFileInfo.Exists)
