@@ -76,4 +76,45 @@ public class AddressTests
         Assert.Equal("Dan.Brown@acme.example", Scan(Format("FirstName.LastName"), MailTo(Text("AltSendTo", "CN=Dan Brown/O=Acme"))).To);
         Assert.Equal("erin@example.com", Scan(Format("FirstName.LastName"), MailTo(Text("InetSendTo", "erin@example.com"))).To);
     }
+
+    [Fact]
+    public void EmptyInternetAndAltItems_DoNotLoseTheOtherRecipients()
+    {
+        Mail objMail = Scan(Host.AllItems(), MailTo(Text("SendTo", "carol@acme.example"), Text("InetSendTo"), Text("AltBlindCopyTo"), Text("BlindCopyTo", "erin@example.com")));
+        Mail objInetBcc = Scan(Host.AllItems(), MailTo(Text("SendTo", "carol@acme.example"), Text("BlindCopyTo"), Text("InetBlindCopyTo", "frank@example.com")));
+
+        Assert.Equal("carol@acme.example", objMail.To);
+        Assert.Equal("erin@example.com", objMail.BCC);
+        Assert.Equal("frank@example.com", objInetBcc.BCC);
+    }
+
+    [Fact]
+    public void NamedAddressesRoutedThroughANotesDomain_KeepTheirBrackets_InToAndCc()
+    {
+        Mail objMail = Scan(Format("FirstName.LastName"), MailTo(Text("SendTo", "Dan Roe <dan%partner.example@AcmeMail>"), Text("CopyTo", "Eve Poe <eve%partner.example@AcmeMail>")));
+
+        Assert.Equal("\"Dan Roe\" <dan@partner.example>", objMail.To);
+        Assert.Equal("\"Eve Poe\" <eve@partner.example>", objMail.CC);
+    }
+
+    [Fact]
+    public void AbbreviatedNotesNamesInBcc_BecomeTheContactsAddress()
+    {
+        Mail objMail = Scan(Format("FirstName.LastName"),
+            Doc("Person", null, Text("FullName", "Bob Smith"), Text("MailAddress", "bob.smith@mail.acme.example")),
+            MailTo(Text("SendTo", "carol@acme.example"), Text("AltBlindCopyTo", "Bob Smith/Acme")));
+
+        Assert.Equal("bob.smith@mail.acme.example", objMail.BCC);
+    }
+
+    [Fact]
+    public void MailSentForThePrincipal_HasThePrincipalAsFrom()
+    {
+        Mail objMail = Scan(Host.AllItems(), Doc("Memo", "($Inbox)", Text("Subject", "Hello"), Text("From", "Bob Smith <bob@acme.example>"),
+            Text("Principal", "Alice Brown <alice@acme.example>"), Text("SendTo", "carol@acme.example"),
+            Mime("MIME-Version: 1.0\nSubject: Hello\nContent-Type: text/plain\n\nHi\n")));
+
+        Assert.Contains("alice@acme.example", objMail.SenderEmailAddress);
+        Assert.DoesNotContain("bob@acme.example", objMail.SenderEmailAddress);
+    }
 }

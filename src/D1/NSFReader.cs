@@ -17,7 +17,7 @@ namespace TORTEZA.NSFReader
             int varNodeEmailIDCount = 0;
             try
             {
-                struserEmail = (((object[])(p_objCurrentDoc.GetItemValue("InetSendTo")))[0] as string);
+                struserEmail = ((object[])(p_objCurrentDoc.GetItemValue("InetSendTo"))).Length > 0 ? (((object[])(p_objCurrentDoc.GetItemValue("InetSendTo")))[0] as string) : string.Empty;
                 varNodeEmailIDCount = ((object[])(p_objCurrentDoc.GetItemValue("InetSendTo"))).Length;
                 varNodeEmailID = string.Empty;
                 if (((object[])(p_objCurrentDoc.GetItemValue("SendTo"))).Length > 0)
@@ -37,7 +37,7 @@ namespace TORTEZA.NSFReader
                                     {
                                         string[] arr_Email = varNodeEmailID.Split('<');
                                         varNodeEmailID = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
-                                        varNodeEmailID = arr_Email[0] + varNodeEmailID;
+                                        varNodeEmailID = arr_Email[0] + "<" + varNodeEmailID;
                                     }
 
                                     strReceipentList += varNodeEmailID + ";";
@@ -261,7 +261,7 @@ namespace TORTEZA.NSFReader
             bool blnCheckCN = false;
             try
             {
-                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[0] as string;
+                varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo"))).Length > 0 ? ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[0] as string : string.Empty;
                 strReceipentList = string.Empty;
                 if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
                 {
@@ -276,12 +276,13 @@ namespace TORTEZA.NSFReader
                                 {
                                     string[] arr_Email = newVar.Split('<');
                                     newVar = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
-                                    newVar = arr_Email[0] + newVar;
+                                    newVar = arr_Email[0] + "<" + newVar;
                                 }
                                 strReceipentList += newVar + ";";
                             }
                             else
                             {
+                                newVar = getFormattedID(newVar);
                                 if (ReadNSF.m_objSMTPAddrCls != null)
                                 {
                                     newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
@@ -308,7 +309,7 @@ namespace TORTEZA.NSFReader
 
                 if ((string.IsNullOrEmpty(strReturnValue) || strReturnValue == ".") || strReturnValue.Contains("%"))
                 {
-                    varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[0] as string;
+                    varNodeEmailID = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).Length > 0 ? ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[0] as string : string.Empty;
                     strReceipentList = string.Empty;
                     if (!string.IsNullOrEmpty(varNodeEmailID) && varNodeEmailID != ".")
                     {
@@ -323,6 +324,7 @@ namespace TORTEZA.NSFReader
                                 }
                                 else
                                 {
+                                    newVar = getFormattedID(newVar);
                                     if (ReadNSF.m_objSMTPAddrCls != null)
                                     {
                                         newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
@@ -367,6 +369,7 @@ namespace TORTEZA.NSFReader
                                     }
                                     else
                                     {
+                                        newVar = getFormattedID(newVar);
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
                                             newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
@@ -413,6 +416,7 @@ namespace TORTEZA.NSFReader
                                     }
                                     else
                                     {
+                                        newVar = getFormattedID(newVar);
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
                                             newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);

@@ -55,7 +55,7 @@ namespace TORTEZA.NSFReader
                                     {
                                         string[] arrFormatContact = strMailAddr.Split(new char[] { '<' });
                                         strMailAddr = m_objSetSMTPFormat.checkLDAPAddress(arrFormatContact[1]);
-                                        strMailAddr = arrFormatContact[0] + strMailAddr;
+                                        strMailAddr = arrFormatContact[0] + "<" + strMailAddr;
                                     }
 
                                    strEnterCopyTo = strEnterCopyTo + strMailAddr + ";";
@@ -430,11 +430,11 @@ namespace TORTEZA.NSFReader
                 {
                     if (!strFrom.Contains("CN=") && strFrom.Contains("<") && strFrom.Contains(">"))
                     {
-                        p_Object_ChilkatEmail.Sender = strFromFinal;
-                        p_Object_ChilkatEmail.From = strFrom;
+                        p_Object_ChilkatEmail.Sender = strFrom;
+                        p_Object_ChilkatEmail.From = strFromFinal;
                         
-                        p_Object_ChilkatEmail.FromAddress = strFrom.Trim(new char[] { '.' });
-                        p_Object_ChilkatEmail.FromName = strFrom.Trim(new char[] { '.' });
+                        p_Object_ChilkatEmail.FromAddress = strFromFinal.Trim(new char[] { '.' });
+                        p_Object_ChilkatEmail.FromName = strFromFinal.Trim(new char[] { '.' });
                     }
                     else
                     {
