@@ -172,7 +172,7 @@ namespace TORTEZA.NSFReader
                 {
                     if (f_strEmailAddress.Contains("/"))
                     {
-                        string f_strTempStr = f_strEmailAddress.Substring(f_strEmailAddress.IndexOf("CN=") + 3, f_strEmailAddress.IndexOf("/") - 3);
+                        string f_strTempStr = f_strEmailAddress.Substring(f_strEmailAddress.IndexOf("CN=") + 3, f_strEmailAddress.IndexOf("/") - f_strEmailAddress.IndexOf("CN=") - 3);
                         if (f_strTempStr != "")
                         {
                             f_strTempStr = str_LDAPreplace(f_strTempStr);
@@ -184,6 +184,10 @@ namespace TORTEZA.NSFReader
                         {
                             f_strOutEmail += f_strEmailAddress;
                         }
+                    }
+                    else
+                    {
+                        f_strOutEmail += f_strEmailAddress;
                     }
                 }
                 else
@@ -207,13 +211,13 @@ namespace TORTEZA.NSFReader
             {
                 try
                 {
+                    unsafe
+                    {
+                        IwError = NSFDbClose(m_dbHandle);
+                        m_dbHandle = UIntPtr.Zero;
+                    }
                     if (m_objNotesDB != null)
                     {
-                        unsafe
-                        {
-                            IwError = NSFDbClose(m_dbHandle);
-                            m_dbHandle = UIntPtr.Zero;
-                        }
                         Marshal.ReleaseComObject(m_objNotesDB);
                     }
                     m_objNotesDB = null;
@@ -395,7 +399,7 @@ namespace TORTEZA.NSFReader
 
                 Domino.NotesDocumentCollection objColl2 = m_objNotesDB.Search(oTest, objDate, 1);
 
-                for (int i = 0; i < objColl2.Count; i++)
+                for (int i = 1; i <= objColl2.Count; i++)
                 {
                     Domino.NotesDocument currDoc = objColl2.GetNthDocument(i);
                     object strTemp = ((object[])currDoc.GetItemValue("Subject"))[0];
