@@ -2,6 +2,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.NSFReader;
 using TORTEZA.SysMessagingItems;
@@ -68,6 +70,24 @@ public class StateTests
             Mail objAfter = objReader.GetMail(objHost.Mails[1].m_objMail_ID);
             Assert.Equal(new[] { objBefore.Subject, objBefore.To, objBefore.m_strEMLFilePath, objBefore.m_strFolderPath }, new[] { objAfter.Subject, objAfter.To, objAfter.m_strEMLFilePath, objAfter.m_strFolderPath });
         }
+    }
+
+    [Serializable]
+    class NotAState
+    {
+        public static int s_iMade;
+        [OnDeserialized] void Made(StreamingContext p_objContext) { s_iMade++; }
+    }
+
+    [Fact]
+    public void DeSerialize_RefusesAFileHoldingATypeThatSerializeDoesNotWrite()
+    {
+        string strState = Path.Combine(NewFolder(), "other.state");
+        using (FileStream objStream = File.Create(strState))
+            new BinaryFormatter().Serialize(objStream, new NotAState());
+
+        Assert.False(new ReadNSF().DeSerialize(strState));
+        Assert.Equal(0, NotAState.s_iMade);
     }
 
     [Fact]

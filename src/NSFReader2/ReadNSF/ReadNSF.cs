@@ -2103,6 +2103,7 @@ namespace TORTEZA.NSFReader
                 m_strEmlFolder = null;
                 stream = File.Open(p_strDeSerialiseFilePath, FileMode.Open);
                 objDeserializeObj = new BinaryFormatter();
+                objDeserializeObj.Binder = new StateBinder();
                 m_IsAdvancedScan = (bool)objDeserializeObj.Deserialize(stream);
                 m_objGuid = (System.Guid)objDeserializeObj.Deserialize(stream);
                 m_MailBoxObj = (Mailbox)objDeserializeObj.Deserialize(stream);
@@ -2122,6 +2123,33 @@ namespace TORTEZA.NSFReader
                 if (stream != null)
                     stream.Close();
                 objDeserializeObj = null;
+            }
+        }
+        /// <summary>
+        /// Lets DeSerialize create only the types that Serialize writes: the host SDK's and this reader's types,
+        /// and of the framework's the plain values and the collections that hold them.
+        /// </summary>
+        private sealed class StateBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type objType = Type.GetType(typeName + ", " + assemblyName, false);
+                if (objType == null || !IsStateType(objType))
+                    throw new SerializationException("Not a type of the reader state: " + typeName);
+                return objType;
+            }
+
+            private static bool IsStateType(Type p_objType)
+            {
+                if (p_objType.IsArray)
+                    return IsStateType(p_objType.GetElementType());
+                bool bIsStateType = p_objType.Assembly == typeof(Mailbox).Assembly || p_objType.Assembly == typeof(ReadNSF).Assembly
+                    || p_objType.IsPrimitive || p_objType.IsEnum || p_objType == typeof(string) || p_objType == typeof(Guid)
+                    || p_objType == typeof(DateTime) || p_objType == typeof(TimeSpan) || p_objType == typeof(decimal)
+                    || (p_objType.IsGenericType && p_objType.GetGenericTypeDefinition() == typeof(Nullable<>))
+                    || (p_objType.Assembly == typeof(object).Assembly
+                        && (p_objType.Namespace == "System.Collections" || p_objType.Namespace == "System.Collections.Generic"));
+                return bIsStateType && Array.TrueForAll(p_objType.GetGenericArguments(), IsStateType);
             }
         }
         /// <summary>
