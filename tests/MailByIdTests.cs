@@ -59,9 +59,10 @@ public class MailByIdTests
     }
 
     [Fact]
-    public void UnknownMailId_GivesNothingAndRaisesNothing()
+    public void UnknownMailId_GivesNothingAndRaisesNothing_AndAListGoesOnToTheNextId()
     {
         Host objHost = Scanned();
+        MailID objReport = objHost.Mails.Single(m => m.Subject == "Report").m_objMail_ID;
         FolderID objInbox = objHost.Folder("Inbox").m_objFolderID;
         MailID objUnknown = new MailID(objInbox.m_objMailboxId.m_strReaderID, objInbox.m_objMailboxId.m_strMailboxID, objInbox.m_strFolderID, Guid.NewGuid().ToString());
         AttachmentID objKnown = objHost.Attachments.Single().Attachment_ID;
@@ -77,5 +78,8 @@ public class MailByIdTests
 
         Assert.Empty(objHost.Mails);
         Assert.Single(objHost.Attachments);
+
+        objHost.Reader1.GetMailList(new[] { objUnknown, objReport });
+        Assert.Equal("Report", Assert.Single(objHost.Mails).Subject);
     }
 }

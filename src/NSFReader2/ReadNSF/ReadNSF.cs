@@ -1337,8 +1337,8 @@ namespace TORTEZA.NSFReader
 
                         mailObject = ObjConverObj.EMlToMailObject(strEmlPath, p_UniqMailId, p_ObjAttach);
                         mailObject.m_objMail_ID = TORTEZA.SysMessagingItems.MailID.GetMailIDObject(p_UniqMailId);                        
+                        mailObject.m_strFolderPath = objMailItem.FolderObj.m_folderPath;
                     }
-                    mailObject.m_strFolderPath = objMailItem.FolderObj.m_folderPath;
 
                 }
             }
@@ -1636,6 +1636,8 @@ namespace TORTEZA.NSFReader
                     folderId = MailIDs.m_objFolderID.m_strFolderID;
                     mailUniqualId = MailIDs.GetUniqueID();
                     ObjMailContent = convertToMail(mailUniqualId, folderId, null);
+                    if (ObjMailContent == null)
+                        continue;
                     ObjMailContent.m_objMail_ID = TORTEZA.SysMessagingItems.MailID.GetMailIDObject(mailUniqualId);
                     if (eGetMail != null)
                     {
