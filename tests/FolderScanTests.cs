@@ -71,6 +71,17 @@ public class FolderScanTests
     }
 
     [Fact]
+    public void ScanWithoutGetParams_RaisesEveryFolder()
+    {
+        Host objHost = new Host(Mailbox());
+
+        Assert.True(objHost.Reader1.Scan(new ScanParams { m_objScanType = ScanType.Basic }));
+
+        Assert.Equal(13, objHost.Folders.Count);
+        Assert.Equal(@"\\mail.nsf\Projects\Alpha\", objHost.Folder("Alpha").m_folderPath);
+    }
+
+    [Fact]
     public void MissingDatabaseFile_ScanReturnsFalse()
     {
         Host objHost = new Host(System.IO.Path.Combine(NewFolder(), "missing.nsf"));

@@ -77,7 +77,7 @@ namespace TORTEZA.NSFReader
                     }
                    
                     //Folder Mapping will be handled here
-                    if (p_objFilter.bIsFolderMapping)
+                    if (p_objFilter != null && p_objFilter.bIsFolderMapping)
                     {
                         string strTempName = objFolder.m_strFolderName.ToUpper();
                         string strTempName1 = "";
@@ -122,7 +122,7 @@ namespace TORTEZA.NSFReader
                     if (objFolder.m_strFolderName == "ToDo")
                         objFolder.m_strFolderName = "All To Do's";
 
-                    if (p_objFilter.bIsFolderMapping && p_objFilter.objMapFoldDictionary.ContainsKey(objFolder.m_strFolderName.ToUpper()))
+                    if (p_objFilter != null && p_objFilter.bIsFolderMapping && p_objFilter.objMapFoldDictionary.ContainsKey(objFolder.m_strFolderName.ToUpper()))
                         objFolder.m_strFolderName = p_objFilter.objMapFoldDictionary[objFolder.m_strFolderName.ToUpper()];
                     objFolder.m_folderPath = objFolder.m_strFolderName;
                     objFolder.m_parentFolderID = p_objMailBoxId.m_strMailboxID;

@@ -283,7 +283,7 @@ namespace TORTEZA.NSFReader
         {
             try
             {
-                if (p_objFilter.bIsIncludeFoldList)
+                if (p_objFilter != null && p_objFilter.bIsIncludeFoldList)
                 {
                     if (IsFolderInclude(p_objFilter, strView))
                         eGetFolder(p_obj);
@@ -1916,6 +1916,8 @@ namespace TORTEZA.NSFReader
                         }
                         filter = SetFilter(scanParams.m_objGetParams.ObjectFilter);
                     }
+                    else
+                        filter = SetFilter(null);
                 }
                 else
                 {
