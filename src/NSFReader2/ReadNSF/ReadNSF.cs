@@ -523,6 +523,8 @@ namespace TORTEZA.NSFReader
             try
             {
                 strFile = CopyNsfFiles(p_objFileNames);
+                if (!File.Exists(strFile))
+                    return;
                 m_strNSFFile = strFile;
                 RemoveEncryptionNsfFiles(strFile, Password);
             }
@@ -1187,11 +1189,11 @@ namespace TORTEZA.NSFReader
             AttachFilterOptions objAttach = null;
             try
             {
-                objfilter = SetFilter(p_objGetParam.ObjectFilter);
+                objfilter = SetFilter(p_objGetParam != null ? p_objGetParam.ObjectFilter : null);
                 folderUniqID = p_objFolderID.m_strFolderID;
-                m_Mode = p_objGetParam.EnumMode;
                 if (p_objGetParam != null)
                 {
+                    m_Mode = p_objGetParam.EnumMode;
                     objAttach = p_objGetParam.AttachFilter;
                 }
                 dictionary = new Dictionary<string, MailItem>();
@@ -1986,7 +1988,6 @@ namespace TORTEZA.NSFReader
                         folder = "Contacts";
                         break;
                     case "All":
-                        isSystemFolder = true;
                         folder = "All Documents";
                         break;
                     case "Sent":
@@ -1994,7 +1995,6 @@ namespace TORTEZA.NSFReader
                         folder = "Sent Items";
                         break;
                     case "ToDo":
-                        isSystemFolder = true;
                         folder = "All To Do's";
                         break;
                 }
