@@ -216,18 +216,20 @@ namespace TORTEZA.NSFReader
                     e_FolderFound(objFolder, p_objFilter, StrView);
                 }
 
-                if (objView != null)
-                {
-                    Marshal.ReleaseComObject(objView);
-                }
-                objView = null;
-
                 bResOutlook = true;
             }
             catch (Exception ex)
             {
                 bResOutlook = false;
                 m_objLogFile.LogError(CLASS_NAME, " WorkOnFolder [For Loop] :", ex);
+            }
+            finally
+            {
+                if (objView != null)
+                {
+                    Marshal.ReleaseComObject(objView);
+                }
+                objView = null;
             }
             return bResOutlook;
         }
@@ -485,6 +487,7 @@ namespace TORTEZA.NSFReader
                                     case "QUOTA REPORT":
                                     case "RETURN RECEIPT":
                                     case "NONDELIVERY REPORT":
+                                    case "DELIVERY REPORT":
                                     case "TRACE REPORT":
                                         {
                                             iMailCnt++;
@@ -829,11 +832,16 @@ namespace TORTEZA.NSFReader
                     Marshal.ReleaseComObject(docRev);
                     docRev = null;
                 }
-                _dictionary_DupeNoteIds.Clear();
             }
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, " [ RemoveItemsFromTempNotesDB ] :", ex);
+            }
+            finally
+            {
+                if (docRev != null)
+                    Marshal.ReleaseComObject(docRev);
+                _dictionary_DupeNoteIds.Clear();
             }
         }
 
@@ -844,7 +852,7 @@ namespace TORTEZA.NSFReader
             {
                 string strMsgClass = (objItemDoc.GetItemValue("Form") as object[])[0] as string;
                 if (string.IsNullOrEmpty(strMsgClass))
-                    return false;
+                    return true;
                 strMsgClass = strMsgClass.ToUpper();
                 switch (strMsgClass)
                 {
