@@ -154,6 +154,12 @@ namespace TORTEZA.NSFReader
                                     }
                                 }
                             }
+
+                            try
+                            {
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(tempView);
+                            }
+                            catch (Exception) { }
                         }
                     }
                 }

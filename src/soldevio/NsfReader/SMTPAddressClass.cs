@@ -180,6 +180,12 @@ namespace TORTEZA.NSFReader
             {
                 m_objLogFile.LogError(CLASS_NAME, METHOD_NAME, exp);
             }
+            finally
+            {
+                if (tempView != null)
+                    Marshal.ReleaseComObject(tempView);
+                tempView = null;
+            }
         }
 
         /// <summary>
@@ -290,7 +296,6 @@ namespace TORTEZA.NSFReader
                                 if (tempView2 != null)
                                 {
                                     Marshal.ReleaseComObject(tempView2);
-                                    Marshal.ReleaseComObject(fold);
                                     tempView2 = null;
                                 }
                             }
@@ -304,6 +309,7 @@ namespace TORTEZA.NSFReader
                             m_TempNotesDBobj = null;
                             l_objFoldDic = null;
                             m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + "getFolders-> [For Loop] :", e);
+                            break;
                         }
                     }
                 }
