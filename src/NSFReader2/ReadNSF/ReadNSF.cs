@@ -730,7 +730,7 @@ namespace TORTEZA.NSFReader
                     {
                         m_objLogFile.LogError(CLASS_NAME, "", "parent folder is null of folder" + StrView);
                     }
-                    if (p_objFilter.bIsFolderMapping)
+                    if (p_objFilter != null && p_objFilter.bIsFolderMapping)
                     {
                         #region -FolderMapping
                         string folder = objFolder.m_strFolderName.ToUpper();
@@ -784,7 +784,7 @@ namespace TORTEZA.NSFReader
                     if (objFolder.m_strFolderName == "All")
                         objFolder.m_strFolderName = "All Documents";
 
-                    if (p_objFilter.bIsFolderMapping)
+                    if (p_objFilter != null && p_objFilter.bIsFolderMapping)
                     {
                         if (p_objFilter.objMapFoldDictionary.ContainsKey(objFolder.m_strFolderName.ToUpper()))
                             objFolder.m_strFolderName = p_objFilter.objMapFoldDictionary[objFolder.m_strFolderName.ToUpper()];
@@ -858,7 +858,7 @@ namespace TORTEZA.NSFReader
                             objFolder.m_isSystemFolder = false;
                             break;
                     }
-                    if (p_objFilter.bIsIncludeFoldList)
+                    if (p_objFilter != null && p_objFilter.bIsIncludeFoldList)
                     {
                         if (IsFolderInclude(p_objFilter, StrView))
                             eGetFolder(objFolder);
