@@ -75,7 +75,7 @@ namespace TORTEZA.NSFReader
                 {
                     m_TempNotesDBobj = m_objNotesSession.GetDatabase(m_DominoServerName, p_strFilePath, false);
                 }
-                m_objLogFile.LogError(CLASS_NAME, METHOD_NAME, "GetDatabase-> ");
+                m_objLogFile.LogDebug(CLASS_NAME + " " + METHOD_NAME + " GetDatabase-> ");
             }
             catch (Exception exp)
             {
