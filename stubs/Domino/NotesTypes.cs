@@ -1,5 +1,5 @@
 // Stand-in for Lotus Notes / Domino COM objects (Interop.Domino.dll): the Notes* interfaces, as the real
-// interop library declares them ([ComImport] interfaces, NotesX : IX where src/REXMIMEParser/Domino.cs has IX,
+// interop library declares them ([ComImport] interfaces, NotesX : IX where src/Domino/Domino.cs has IX,
 // NotesSession with a [CoClass]). A plain stand-in that lets the project's code run; the managed classes that
 // implement these are in DxlDatabase.cs, NotesObjects.cs and NotesMimeEntity.cs. Only the members src/ uses.
 using System;

@@ -1,4 +1,4 @@
-/* Stand-in for the Lotus Notes C API (nnotes.dll), the functions src/NSFReader/NsfReader/NsfReader.cs imports and src/ calls.
+/* Stand-in for the Lotus Notes C API (nnotes.dll), the functions src/NSFReader.cs imports and src/ calls.
  * A plain stand-in that lets the project's code run, not a rebuild of Notes: it answers as a Notes client would
  * for a database that opened (status 0, handles, filled buffers). The database is the stand-in's DXL file
  * (conventions at the top of stubs/Domino/DxlDatabase.cs), read by plain string scanning:
