@@ -26,7 +26,7 @@ namespace TORTEZA.NSFReader
         public bool bIsHTML;
         public bool bInternetHeader;
         public bool bIsEncryption;
-        public bool bIsDockLink;
+        public bool bIsDocLink;
         public bool bIsCalFilter;
         public bool bIsEmailFilter;
         public bool bIsTaskFilter;
@@ -72,7 +72,7 @@ namespace TORTEZA.NSFReader
             bIsHTML = false;
             bInternetHeader = false;
             bIsEncryption = false;
-            bIsDockLink = false;
+            bIsDocLink = false;
             bIsCalFilter = false;
             bIsEmailFilter = false;
             bIsTaskFilter = false;

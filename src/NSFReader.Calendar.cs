@@ -1432,7 +1432,7 @@ namespace TORTEZA.NSFReader
                                 if (listAttachments == null || listAttachments.Count == 0)
                                 {
                                     ReadDXLClass oDXLReader = new ReadDXLClass();
-                                    listAttachments = oDXLReader.SaveAttachment(m_lotesNotesSession, p_objCalendarDoc, p_strAttachPath, objCalendarData.Subject);
+                                    listAttachments = oDXLReader.SaveAttachment(m_lotusNotesSession, p_objCalendarDoc, p_strAttachPath, objCalendarData.Subject);
                                 }
                             }
                         }

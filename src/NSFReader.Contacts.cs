@@ -177,7 +177,7 @@ namespace TORTEZA.NSFReader
                     if (fileObjectStr == null || fileObjectStr.Count == 0)
                     {
                         ReadDXLClass readDXLClass = new ReadDXLClass();
-                        fileObjectStr = readDXLClass.SaveAttachment(NSFReader.m_lotesNotesSession, p_objContactDoc, p_strAttachPath, "");
+                        fileObjectStr = readDXLClass.SaveAttachment(NSFReader.m_lotusNotesSession, p_objContactDoc, p_strAttachPath, "");
                     }
 
                     #endregion

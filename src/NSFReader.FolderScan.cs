@@ -424,7 +424,7 @@ namespace TORTEZA.NSFReader
                         Marshal.ReleaseComObject(objItemDocTmp);
                         objItemDocTmp = null;
                     }
-                    m_lotesNotesSession.ConvertMime = false;
+                    m_lotusNotesSession.ConvertMime = false;
                     objItemDoc = folderView.GetFirstDocument();
                     #region [ Main Loop ]
                     for (int i = 0; i < iFolderItems; i++)
@@ -671,7 +671,7 @@ namespace TORTEZA.NSFReader
                         return;
                 }
 
-                Mail objNoteMail = GetMailObject(p_strAttachPath, p_objDoc, m_lotesNotesSession, p_objFilter, p_objFolderId, p_AttachFilterObj);
+                Mail objNoteMail = GetMailObject(p_strAttachPath, p_objDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilterObj);
                 string strUniqueID = objNoteMail.m_objMail_ID.GetUniqueID();
                 Mail objMail = new Conversion(m_strNSFName, m_strEmlFolder).EMlToMailObject(objNoteMail.m_strEMLFilePath, strUniqueID, p_AttachFilterObj);
                 GetMessageDateTime(p_objDoc, ref objMail);

@@ -406,7 +406,7 @@ namespace TORTEZA.NSFReader
                         if (attch_colln == null || attch_colln.Count == 0)
                         {
                             ReadDXLClass m_objdxl = new ReadDXLClass();
-                            attch_colln = m_objdxl.SaveAttachment(m_lotesNotesSession, p_objJournalDoc, p_strAttachPath,"");
+                            attch_colln = m_objdxl.SaveAttachment(m_lotusNotesSession, p_objJournalDoc, p_strAttachPath,"");
                         }
                     }
                     _with6.Attachments = attch_colln;
@@ -590,7 +590,7 @@ namespace TORTEZA.NSFReader
         static NSFReader()
         {
             m_objLogFile = new ExceptionLogger("NsfReader");
-            m_lotesNotesSession=null;
+            m_lotusNotesSession=null;
         }
     }
 }

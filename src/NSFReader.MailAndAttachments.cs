@@ -555,7 +555,7 @@ namespace TORTEZA.NSFReader
         /// AddMailTableData(ref SysMessagingItems.Mail f_objMailItems,
         ///                     String p_strAttachPath,
         ///                     Domino.NotesDocument p_objCurrentDoc,
-        ///                     Domino.NotesSession p_objLotesSession,
+        ///                     Domino.NotesSession p_objLotusSession,
         ///                     Filter p_objFilter,
         ///                     SysMessagingItems.FolderID p_objFolderId,
         ///                     TORTEZA.MailExaminerCommon.AttachFilterOptions p_AttachFilter,
@@ -564,7 +564,7 @@ namespace TORTEZA.NSFReader
         /// <param name="f_objMailItems"></param>
         /// <param name="p_strAttachPath"></param>
         /// <param name="p_objCurrentDoc"></param>
-        /// <param name="p_objLotesSession"></param>
+        /// <param name="p_objLotusSession"></param>
         /// <param name="p_objFilter"></param>
         /// <param name="p_objFolderId"></param>
         /// <param name="p_AttachFilter"></param>
@@ -574,7 +574,7 @@ namespace TORTEZA.NSFReader
         private SysMessagingItems.Mail AddMailTableData(ref SysMessagingItems.Mail f_objMailItems,
                                                         String p_strAttachPath,
                                                         Domino.NotesDocument p_objCurrentDoc,
-                                                        Domino.NotesSession p_objLotesSession,
+                                                        Domino.NotesSession p_objLotusSession,
                                                         Filter p_objFilter,
                                                         SysMessagingItems.FolderID p_objFolderId,
                                                         MailExaminerCommon.AttachFilterOptions p_AttachFilter,
@@ -883,7 +883,7 @@ namespace TORTEZA.NSFReader
 
                 #region DOC LINKS
 
-                if ((p_objFilter.bIsDockLink) && (!_bIs_EML_NeedAttachParsing))
+                if ((p_objFilter.bIsDocLink) && (!_bIs_EML_NeedAttachParsing))
                 {
                     if (p_objCurrentDoc.HasItem("$Links"))
                     {

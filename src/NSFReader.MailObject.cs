@@ -477,12 +477,12 @@ namespace TORTEZA.NSFReader
         /// </summary>
         /// <param name="p_strAttachPath">Attachment Save Path</param>
         /// <param name="p_objCurrentDoc">NSF Note Document</param>
-        /// <param name="p_objLotesSession">Notes Session Object</param>
+        /// <param name="p_objLotusSession">Notes Session Object</param>
         /// <returns>Returns a CDO Object</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Mail GetMailObject(string p_strAttachPath
                                     , NotesDocument p_objCurrentDoc
-                                    , NotesSession p_objLotesSession
+                                    , NotesSession p_objLotusSession
                                     , Filter p_objFilter
                                     , FolderID p_objFolderId
                                     , AttachFilterOptions p_AttachFilter)
@@ -503,7 +503,7 @@ namespace TORTEZA.NSFReader
                 // Return receipts
                 if (readAttribute(p_objCurrentDoc, "Form").ToUpper().Equals("RETURN RECEIPT"))
                 {
-                    Object_Cdo = AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotesNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
+                    Object_Cdo = AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
                 }
                 else
                 {
@@ -511,7 +511,7 @@ namespace TORTEZA.NSFReader
                     Object_Cdo.m_strEMLFilePath = ConvertNoteToEML(p_objCurrentDoc, p_strAttachPath, ref Object_ChilkatEmail, p_objFilter, true);
 
                     if (!string.IsNullOrEmpty(Object_Cdo.m_strEMLFilePath) && !File.Exists(Object_Cdo.m_strEMLFilePath))
-                        AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotesNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
+                        AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
                 }
 
                 try

@@ -258,7 +258,7 @@ namespace TORTEZA.NSFReader
 
                 if (m_objTempNotesDB == null)
                 {
-                    var objDbDir = m_lotesNotesSession.GetDbDirectory("");
+                    var objDbDir = m_lotusNotesSession.GetDbDirectory("");
                     strTempPath = m_strEmlFolder + Path.DirectorySeparatorChar + "TempDB";
 
                     try
@@ -315,7 +315,7 @@ namespace TORTEZA.NSFReader
                 if (!String.IsNullOrEmpty(strDuplicateNoteID))
                     _dictionary_DupeNoteIds.Add(p_objNotesDoc.NoteID, strDuplicateNoteID);
 
-                m_lotesNotesSession.UpdateProcessedDoc(objTempNotesDoc);
+                m_lotusNotesSession.UpdateProcessedDoc(objTempNotesDoc);
 
                 Marshal.ReleaseComObject(objTempNotesDoc);
                 objTempNotesDoc = null;
@@ -477,7 +477,7 @@ namespace TORTEZA.NSFReader
 
             try
             {
-                m_lotesNotesSession.ConvertMime = false;
+                m_lotusNotesSession.ConvertMime = false;
 
                 if (_dictionary_DupeNoteIds.TryGetValue(object_OriginalNoteDoc.NoteID, out strTempNoteID))
                 {
@@ -489,7 +489,7 @@ namespace TORTEZA.NSFReader
 
                 try
                 {
-                    m_lotesNotesSession.ConvertMime = false;
+                    m_lotusNotesSession.ConvertMime = false;
 
                     //Get NotesMIMEEntity reference
                     try
@@ -531,7 +531,7 @@ namespace TORTEZA.NSFReader
                                 {
                                     if (objItem.type == IT_TYPE.MIME_PART)
                                         objMIMEEntity = objItem.GetMIMEEntity();
-                                    else if (objItem.type == IT_TYPE.RICHTEXT || objItem.type == IT_TYPE.Text)
+                                    else if (objItem.type == IT_TYPE.RICHTEXT || objItem.type == IT_TYPE.TEXT)
                                     {
                                         strMimeContent = objItem.Text;
                                     }
@@ -545,7 +545,7 @@ namespace TORTEZA.NSFReader
                                         NotesStream objBodyStream = null;
                                         try
                                         {
-                                            objBodyStream = m_lotesNotesSession.CreateStream();
+                                            objBodyStream = m_lotusNotesSession.CreateStream();
                                             objBodyStream.WriteText(strMimeContent, EOL_TYPE.EOL_NONE);
                                             objMIMEEntity.SetContentFromText(objBodyStream, "text/plain;charset=UTF-8", MIME_ENCODING.ENC_NONE);
                                             objNoteDoc.Save(true, false, false);
@@ -647,7 +647,7 @@ namespace TORTEZA.NSFReader
                             }
                         }
 
-                        if ((p_objFilter != null && p_objFilter.bIsDockLink) || p_objFilter == null)
+                        if ((p_objFilter != null && p_objFilter.bIsDocLink) || p_objFilter == null)
                         {
                             if (!string.IsNullOrEmpty(strTempNoteID))
                             {
@@ -679,7 +679,7 @@ namespace TORTEZA.NSFReader
                 if (objSW != null)
                     objSW.Close();
 
-                m_lotesNotesSession.ConvertMime = false;
+                m_lotusNotesSession.ConvertMime = false;
             }
 
             return strEmlPath;

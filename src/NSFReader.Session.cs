@@ -114,24 +114,24 @@ namespace TORTEZA.NSFReader
             string strMethodName = "LoadDominoAssembly()";
             try
             {
-                if (m_lotesNotesSession == null)
+                if (m_lotusNotesSession == null)
                 {
-                    m_lotesNotesSession = new Domino.NotesSession();
+                    m_lotusNotesSession = new Domino.NotesSession();
 
                     if (m_ISDominoServer || !string.IsNullOrEmpty(m_strDominoClientPassword))
-                        m_lotesNotesSession.Initialize(m_strDominoClientPassword);
+                        m_lotusNotesSession.Initialize(m_strDominoClientPassword);
                     else
-                        m_lotesNotesSession.Initialize(null);
+                        m_lotusNotesSession.Initialize(null);
 
-                    m_lotesNotesSession.ConvertMime = false;
+                    m_lotusNotesSession.ConvertMime = false;
                 }
             }
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, strMethodName, ex);
-                m_lotesNotesSession = null;
+                m_lotusNotesSession = null;
             }
-            return m_lotesNotesSession;
+            return m_lotusNotesSession;
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -247,11 +247,11 @@ namespace TORTEZA.NSFReader
                 }
                 try
                 {
-                    if (m_lotesNotesSession != null)
+                    if (m_lotusNotesSession != null)
                     {
-                        m_lotesNotesSession.ConvertMime = true;
-                        Marshal.ReleaseComObject(m_lotesNotesSession);
-                        m_lotesNotesSession = null;
+                        m_lotusNotesSession.ConvertMime = true;
+                        Marshal.ReleaseComObject(m_lotusNotesSession);
+                        m_lotusNotesSession = null;
                     }
                     if (!string.IsNullOrEmpty(tempFilePath) && File.Exists(tempFilePath))
                         File.Delete(tempFilePath);
@@ -285,23 +285,23 @@ namespace TORTEZA.NSFReader
             string strMethodName = "initialiseNotesDB()";
             try
             {
-                if (m_lotesNotesSession != null)
+                if (m_lotusNotesSession != null)
                 {
                     if (m_ISDominoServer)
                     {
-                        m_objNotesDB = m_lotesNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
+                        m_objNotesDB = m_lotusNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
                         m_objLogFile.LogError(CLASS_NAME, strMethodName, " Online Mailbox.  ");
                     }
                     else
                     {
-                        m_objNotesDB = m_lotesNotesSession.GetDatabase("", p_strFilePath, false);
+                        m_objNotesDB = m_lotusNotesSession.GetDatabase("", p_strFilePath, false);
                         m_objLogFile.LogError(CLASS_NAME, strMethodName, "Offline NSF file. ");
                     }
                     if (!m_objNotesDB.IsOpen)
                     {
                         m_objNotesDB.Open();
                     }
-                    m_lotesNotesSession.ConvertMime = false;
+                    m_lotusNotesSession.ConvertMime = false;
                 }
 
                 UInt16 IwError = 0;
@@ -339,23 +339,23 @@ namespace TORTEZA.NSFReader
             {
                 if (string.IsNullOrEmpty(p_strFilePath))
                     return false;
-                if (m_lotesNotesSession != null)
+                if (m_lotusNotesSession != null)
                 {
                     if (m_ISDominoServer)
                     {
-                        m_objTempNotesDB = m_lotesNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
+                        m_objTempNotesDB = m_lotusNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
                         m_objLogFile.LogError(CLASS_NAME, strMethodName, " Online Mailbox.  ");
                     }
                     else
                     {
-                        m_objTempNotesDB = m_lotesNotesSession.GetDatabase("", p_strFilePath, false);
+                        m_objTempNotesDB = m_lotusNotesSession.GetDatabase("", p_strFilePath, false);
                         m_objLogFile.LogError(CLASS_NAME, strMethodName, "Offline NSF file. ");
                     }
                     if (!m_objTempNotesDB.IsOpen)
                     {
                         m_objTempNotesDB.Open();
                     }
-                    m_lotesNotesSession.ConvertMime = false;
+                    m_lotusNotesSession.ConvertMime = false;
                 }
 
                 UInt16 IwError = 0;
@@ -394,7 +394,7 @@ namespace TORTEZA.NSFReader
                 if (!initialiseNotesDB(m_strNSFName))
                 { m_objNotesDB = null; }
 
-                Domino.NotesDateTime objDate = (Domino.NotesDateTime)m_lotesNotesSession.CreateDateTime("14-01-2019 04:02:06");
+                Domino.NotesDateTime objDate = (Domino.NotesDateTime)m_lotusNotesSession.CreateDateTime("14-01-2019 04:02:06");
                 string oTest = "{Form = 'Note' & (PostedDate<='15-01-2019 04:02:06 PM') & (PostedDate>'15-01-2018 04:02:06 PM')}";
 
                 Domino.NotesDocumentCollection objColl2 = m_objNotesDB.Search(oTest, objDate, 1);

@@ -497,7 +497,7 @@ namespace TORTEZA.NSFReader
                         if (objAttachments == null || objAttachments.Count == 0)
                         {
                             ReadDXLClass objReadDXLCls = new ReadDXLClass();
-                            objAttachments = objReadDXLCls.SaveAttachment(m_lotesNotesSession, p_objTodoDoc, p_strAttachPath, "");
+                            objAttachments = objReadDXLCls.SaveAttachment(m_lotusNotesSession, p_objTodoDoc, p_strAttachPath, "");
                         }
                     }
                     objTaskItem.Attachments = objAttachments;

@@ -102,7 +102,7 @@ namespace TORTEZA.NSFReader
 
 		public static Logger.ExceptionLogger m_objLogFile;
 		public string CLASS_NAME = "NsfReader Class -> ";
-		public static Domino.NotesSession m_lotesNotesSession;
+		public static Domino.NotesSession m_lotusNotesSession;
 		public Domino.NotesDatabase m_objNotesDB = null;
 		public Domino.NotesDatabase m_objTempNotesDB = null;
 		private Hashtable m_objHashTimeZone = new Hashtable();

@@ -29,7 +29,7 @@ namespace TORTEZA.NSFReader
         public string m_strXMLFormat;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList SaveAttachment(NotesSession lotesNotesSession, NotesDocument CurDocInbox, string p_AttachmentPath, string Subject)
+        public ArrayList SaveAttachment(NotesSession lotusNotesSession, NotesDocument CurDocInbox, string p_AttachmentPath, string Subject)
         {
             string FUNCTION_NAME = "SaveAttachment()";
             NotesDXLExporter nde = null;
@@ -39,7 +39,7 @@ namespace TORTEZA.NSFReader
 
             try
             {
-                nde = lotesNotesSession.CreateDXLExporter();
+                nde = lotusNotesSession.CreateDXLExporter();
                 nde.ConvertNotesbitmapsToGIF = true;
                 nde.OutputDOCTYPE = false;
                 dxl = nde.Export(CurDocInbox);
@@ -121,7 +121,7 @@ namespace TORTEZA.NSFReader
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList createDXL(string OutputDirectory, NotesSession m_lotesNotesSession, NotesDocument CurDocInbox, out List<BodyStructure> objBodyList)
+        public ArrayList createDXL(string OutputDirectory, NotesSession m_lotusNotesSession, NotesDocument CurDocInbox, out List<BodyStructure> objBodyList)
         {
             string FUNCTION_NAME = "createDXL()";
             objBodyList = null;
@@ -131,7 +131,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 m_tempIndex++;
-                nde = m_lotesNotesSession.CreateDXLExporter();
+                nde = m_lotusNotesSession.CreateDXLExporter();
                 nde.ConvertNotesbitmapsToGIF = true;
                 nde.OutputDOCTYPE = false;
                 dxl = nde.Export(CurDocInbox);
@@ -540,7 +540,7 @@ namespace TORTEZA.NSFReader
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList GetInlineImages(NotesSession p_objLotesNotesSession, NotesDocument docMailDoc, string p_AttachmentPath)
+        public ArrayList GetInlineImages(NotesSession p_objLotusNotesSession, NotesDocument docMailDoc, string p_AttachmentPath)
         {
             string FUNCTION_NAME = "GetInlineImages()";
             NotesDXLExporter nde = null;
@@ -549,7 +549,7 @@ namespace TORTEZA.NSFReader
 
             try
             {
-                nde = p_objLotesNotesSession.CreateDXLExporter();
+                nde = p_objLotusNotesSession.CreateDXLExporter();
                 nde.ConvertNotesbitmapsToGIF = true;
                 nde.OutputDOCTYPE = false;
                 dxl = nde.Export(docMailDoc);

@@ -404,7 +404,7 @@ namespace TORTEZA.NSFReader
                     objFilter.bIsHTML = p_objFilterOption.bIsHTML;
                     objFilter.bInternetHeader = p_objFilterOption.bInternetHeader;
                     objFilter.bIsEncryption = p_objFilterOption.bIsEncryption;
-                    objFilter.bIsDockLink = p_objFilterOption.bIsDockLink;
+                    objFilter.bIsDocLink = p_objFilterOption.bIsDockLink;
                     objFilter.bExcludeDelItem = p_objFilterOption.bExcludeDelItem;
                     objFilter.bExcludeSentItem = p_objFilterOption.bExcludeSentItem;
                     objFilter.bIsEmailFilter = p_objFilterOption.bIsEmailFilter;

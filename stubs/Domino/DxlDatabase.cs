@@ -331,7 +331,7 @@ namespace Domino
         {
             XElement v = ValueElement(item);
             if (v == null)
-                return IT_TYPE.Text;
+                return IT_TYPE.TEXT;
             switch (v.Name.LocalName)
             {
                 case "number":
@@ -347,7 +347,7 @@ namespace Domino
                 case "mime":
                     return IT_TYPE.MIME_PART;
                 default:
-                    return IT_TYPE.Text;
+                    return IT_TYPE.TEXT;
             }
         }
 
