@@ -16,7 +16,7 @@ namespace TORTEZA.NSFReader
     public partial class NSFReader
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private AppointmentItem addCalendarTableData_new(NotesDocument p_objCalendarDoc, string p_strAttachPath, FolderID p_objFolderID, Mode p_objMode, ref uint calendarDuplicatecount)
+        private AppointmentItem addCalendarTableData(NotesDocument p_objCalendarDoc, string p_strAttachPath, FolderID p_objFolderID, Mode p_objMode, ref uint calendarDuplicatecount)
         {
 
             string m_errorSource = "addCalendarTableData_new";

@@ -42,7 +42,7 @@ namespace TORTEZA.NSFReader
         {          
             NotesView objView = null;
           
-            bool bResOutlook = false;
+            bool bResult = false;
             try
             {
                 try
@@ -79,12 +79,12 @@ namespace TORTEZA.NSFReader
                     //Folder Mapping will be handled here
                     if (p_objFilter != null && p_objFilter.bIsFolderMapping)
                     {
-                        string strTempName = objFolder.m_strFolderName.ToUpper();
-                        string strTempName1 = "";
-                        if (p_objFilter.objMapFoldDictionary.ContainsKey(strTempName))
-                            strTempName1 = p_objFilter.objMapFoldDictionary[strTempName];
+                        string strUpperName = objFolder.m_strFolderName.ToUpper();
+                        string strMappedName = "";
+                        if (p_objFilter.objMapFoldDictionary.ContainsKey(strUpperName))
+                            strMappedName = p_objFilter.objMapFoldDictionary[strUpperName];
                         else
-                            strTempName1 = objFolder.m_strFolderName;
+                            strMappedName = objFolder.m_strFolderName;
 
                         string[] arrFolders = objFolder.m_folderPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
                         string strPath = string.Empty;
@@ -98,7 +98,7 @@ namespace TORTEZA.NSFReader
                                 strPath += arrFolders[i] + @"\";
                         }
                         strPath = strPath.TrimEnd(new[] { '\\' });
-                        objFolder.m_strFolderName = strTempName1;
+                        objFolder.m_strFolderName = strMappedName;
                         objFolder.m_folderPath = strPath;
                     }
                 }
@@ -169,8 +169,8 @@ namespace TORTEZA.NSFReader
 
                 string folderID = objFolder.m_objFolderID.m_strFolderID;
 
-                MailItem temp_MailItem = new MailItem();
-                temp_MailItem.FolderObj = objFolder;
+                MailItem objMailItem = new MailItem();
+                objMailItem.FolderObj = objFolder;
 
                 //Create a property for folder names with path
                 objFolder.m_folderPath = @"\\" + p_MailboxName + @"\" + objFolder.m_folderPath + @"\";
@@ -178,7 +178,7 @@ namespace TORTEZA.NSFReader
                 m_objLogFile.LogInformation("folder id-----" + folderID + "  Name= " + StrView);
 
                 if (!m_FolderObjDict.ContainsKey(folderID))
-                    m_FolderObjDict.Add(folderID, temp_MailItem);
+                    m_FolderObjDict.Add(folderID, objMailItem);
 
                 objFolder.FolderItemCount = this.m_FolderDict.Count - 1;
                 if (e_FolderFound != null)
@@ -216,11 +216,11 @@ namespace TORTEZA.NSFReader
                     e_FolderFound(objFolder, p_objFilter, StrView);
                 }
 
-                bResOutlook = true;
+                bResult = true;
             }
             catch (Exception ex)
             {
-                bResOutlook = false;
+                bResult = false;
                 m_objLogFile.LogError(CLASS_NAME, " WorkOnFolder [For Loop] :", ex);
             }
             finally
@@ -231,7 +231,7 @@ namespace TORTEZA.NSFReader
                 }
                 objView = null;
             }
-            return bResOutlook;
+            return bResult;
         }
 
         /// <summary>
@@ -385,9 +385,9 @@ namespace TORTEZA.NSFReader
             NotesDocument objItemDoc = null;
             NotesDocument objItemDocTmp = null;
             uint uiProcessedItemsCnt = 0;
-            string stregTempEmails = string.Empty;
-            NotesDocument docCalendar_TEMP = null;
-            NotesDocument docCalendar = null; string NOdaTA = string.Empty;
+            string strAttachPath = string.Empty;
+            NotesDocument objNextItemDoc = null;
+            NotesDocument objPrevItemDoc = null;
             int iMailCnt = 0;
             int iApptCnt = 0;
             int iContactCnt = 0;
@@ -400,12 +400,11 @@ namespace TORTEZA.NSFReader
             {
                 m_objMode = p_objMode;
                 // Create attachments Folder for Extraction Process
-                stregTempEmails = m_strEmlFolder + Path.DirectorySeparatorChar.ToString() + "AttachFolder";
-                NOdaTA = m_strEmlFolder + Path.DirectorySeparatorChar.ToString() + "TempDB";
-                if (Directory.Exists(stregTempEmails))
-                    Directory.Delete(stregTempEmails, true);
-                if (!Directory.Exists(stregTempEmails))
-                    Directory.CreateDirectory(stregTempEmails);
+                strAttachPath = m_strEmlFolder + Path.DirectorySeparatorChar.ToString() + "AttachFolder";
+                if (Directory.Exists(strAttachPath))
+                    Directory.Delete(strAttachPath, true);
+                if (!Directory.Exists(strAttachPath))
+                    Directory.CreateDirectory(strAttachPath);
                 // Create Lotus view
                 folderView = m_objNotesDB.GetView(p_FolderPath);
                 if (folderView == null)
@@ -420,7 +419,7 @@ namespace TORTEZA.NSFReader
                     if (IsMailDocument(objItemDocTmp))
                     {
                         ProcessMIME(objItemDocTmp);
-                        docCalendar_TEMP = folderView.GetNextDocument(objItemDocTmp);
+                        objNextItemDoc = folderView.GetNextDocument(objItemDocTmp);
                         Marshal.ReleaseComObject(objItemDocTmp);
                         objItemDocTmp = null;
                     }
@@ -434,7 +433,7 @@ namespace TORTEZA.NSFReader
                         {
                             if (m_bStopFlag)
                             {
-                                m_bIsScanStopped = false;
+                                m_bIsScanCompleted = false;
                                 break;
                             }
 
@@ -455,19 +454,19 @@ namespace TORTEZA.NSFReader
                                         strMsgClass = strMsgClass.ToUpper();
                                     else
                                         strMsgClass = "";
-                                    if (docCalendar_TEMP == null)
-                                        docCalendar_TEMP = folderView.GetNextDocument(objItemDoc);
-                                    if (docCalendar_TEMP != null)
+                                    if (objNextItemDoc == null)
+                                        objNextItemDoc = folderView.GetNextDocument(objItemDoc);
+                                    if (objNextItemDoc != null)
                                     {
-                                        if (IsMailDocument(docCalendar_TEMP))
+                                        if (IsMailDocument(objNextItemDoc))
                                         {
-                                            ProcessMIME(docCalendar_TEMP);
+                                            ProcessMIME(objNextItemDoc);
                                         }
                                     }
-                                    if (docCalendar_TEMP != null)
+                                    if (objNextItemDoc != null)
                                     {
-                                        Marshal.ReleaseComObject(docCalendar_TEMP);
-                                        docCalendar_TEMP = null;
+                                        Marshal.ReleaseComObject(objNextItemDoc);
+                                        objNextItemDoc = null;
                                     }
                                 }
                                 catch (Exception ex)
@@ -492,7 +491,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iMailCnt++;
                                             ProcessMAIL(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj,p_FolderPath,ref  uiProcessedItemsCnt,stregTempEmails);
+                                                p_AttachFilterObj,p_FolderPath,ref  uiProcessedItemsCnt,strAttachPath);
                                             break;
                                         }
 
@@ -501,7 +500,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iContactCnt++;
                                             ProcessContact(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, strAttachPath);
                                             break;
                                         }
 
@@ -510,7 +509,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iContactCnt++;
                                             ProcessContactgroup(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, strAttachPath);
                                             break;
                                         }
 
@@ -519,7 +518,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iApptCnt++;
                                             ProcessAppointment(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails, ref uiApptDuplicateCnt);
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, strAttachPath, ref uiApptDuplicateCnt);
                                             break;
                                         }
 
@@ -528,7 +527,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iJournalCnt++;
                                             ProcessJournal(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, strAttachPath);
                                             break;
                                         }
 
@@ -537,7 +536,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             iTaskCnt++;
                                             ProcessTask(p_objFilter, objItemDoc, p_objFolderId,
-                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, stregTempEmails);
+                                                p_AttachFilterObj, p_FolderPath, ref uiProcessedItemsCnt, strAttachPath);
                                             break;
                                         }
                                     default:
@@ -553,12 +552,12 @@ namespace TORTEZA.NSFReader
                              if (eGetPercent != null)
                                eGetPercent(iCurrentPercent);
                             
-                            docCalendar = objItemDoc;
+                            objPrevItemDoc = objItemDoc;
                             objItemDoc = folderView.GetNextDocument(objItemDoc);
-                            if (docCalendar != null)
+                            if (objPrevItemDoc != null)
                             {
-                                Marshal.ReleaseComObject(docCalendar);
-                                docCalendar = null;
+                                Marshal.ReleaseComObject(objPrevItemDoc);
+                                objPrevItemDoc = null;
                             }
 
                             #region [ Memory Management ]
@@ -599,10 +598,10 @@ namespace TORTEZA.NSFReader
                     folderView = null;
                 }
 
-                if (docCalendar != null)
+                if (objPrevItemDoc != null)
                 {
-                    Marshal.ReleaseComObject(docCalendar);
-                    docCalendar = null;
+                    Marshal.ReleaseComObject(objPrevItemDoc);
+                    objPrevItemDoc = null;
                 }
                 #region [ Release COM object ]
                 if (objItemDoc != null)
@@ -610,10 +609,10 @@ namespace TORTEZA.NSFReader
                     Marshal.ReleaseComObject(objItemDoc);
                     objItemDoc = null;
                 }
-                if (docCalendar_TEMP != null)
+                if (objNextItemDoc != null)
                 {
-                    Marshal.ReleaseComObject(docCalendar_TEMP);
-                    docCalendar_TEMP = null;
+                    Marshal.ReleaseComObject(objNextItemDoc);
+                    objNextItemDoc = null;
                 }
                 if (objItemDocTmp != null)
                 {
@@ -758,7 +757,7 @@ namespace TORTEZA.NSFReader
                 if (p_objFilter != null && !IsInDateRange(p_objFilter.bIsCalFilter, readDates(p_objDoc, "StartDateTime"), p_objFilter.ObjDateCalFrom, p_objFilter.ObjDateCalTo))
                     return;
 
-                AppointmentItem objAppointment = addCalendarTableData_new(p_objDoc, p_strAttachPath, p_objFolderId, m_objMode, ref p_uiApptDuplicateCnt);
+                AppointmentItem objAppointment = addCalendarTableData(p_objDoc, p_strAttachPath, p_objFolderId, m_objMode, ref p_uiApptDuplicateCnt);
                 if (objAppointment == null)
                     return;
                 if (eCalendarFound != null)

@@ -451,7 +451,7 @@ namespace TORTEZA.NSFReader
                 {
                     uint uiDuplicateCnt = 0;
                     m_objListOfAppt.Clear();
-                    functionReturnValue = addCalendarTableData_new(objCalDoc, (strAttachPath), objFolderID, p_objMode, ref uiDuplicateCnt);
+                    functionReturnValue = addCalendarTableData(objCalDoc, (strAttachPath), objFolderID, p_objMode, ref uiDuplicateCnt);
 
                 }
 

@@ -411,14 +411,14 @@ namespace TORTEZA.NSFReader
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal Dictionary<string, TORTEZA.SysMessagingItems.FolderID> GetAllFolder(
-            TORTEZA.SysMessagingItems.MailboxID p_objMailBoxID, ref bool p_Ierr, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
+            TORTEZA.SysMessagingItems.MailboxID p_objMailBoxID, ref bool p_bSuccess, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
         {
             try
             {
                 InitNoteDB();
                 if (m_objNotesDB == null)
                 {
-                    p_Ierr = false;
+                    p_bSuccess = false;
                     m_objLogFile.LogDebug("\n\n************************ " + CLASS_NAME + " InitNoteDB  [Database object is null] **********************:\n");
                     return null;
                 }
@@ -426,7 +426,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                p_Ierr = false;
+                p_bSuccess = false;
                 m_objLogFile.LogError(CLASS_NAME, " GetAllFolder ", ex);
             }
             return m_FolderDict;
@@ -449,7 +449,7 @@ namespace TORTEZA.NSFReader
 
         [System.Runtime.CompilerServices.MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal Dictionary<string, TORTEZA.SysMessagingItems.FolderID> getFolders
-                (TORTEZA.SysMessagingItems.MailboxID p_objMailBoxID, ref bool p_Ierr, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
+                (TORTEZA.SysMessagingItems.MailboxID p_objMailBoxID, ref bool p_bSuccess, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
         {
             string strMethodName = "getFolders()";
             TORTEZA.SysMessagingItems.FolderID p_objFolderID = null;
@@ -460,7 +460,7 @@ namespace TORTEZA.NSFReader
                 InitNoteDB();
                 if (m_objNotesDB == null)
                 {
-                    p_Ierr = false;
+                    p_bSuccess = false;
                     m_objLogFile.LogDebug("\n\n************************ " + CLASS_NAME + " InitNoteDB  [Database object is null] **********************:\n");
                     return null;
                 }
@@ -526,7 +526,7 @@ namespace TORTEZA.NSFReader
                                 m_objLogFile.LogError("************************* ", strMethodName, ex1.Message);
                                 if (ex1.Message.Contains("External component has thrown an exception."))
                                 {
-                                    p_Ierr = false;
+                                    p_bSuccess = false;
                                     break;
                                 }
                             }
@@ -538,7 +538,7 @@ namespace TORTEZA.NSFReader
                         }
                         catch (Exception exInnner)
                         {
-                            p_Ierr = false;
+                            p_bSuccess = false;
                             m_objLogFile.LogDebug("Inside catch block 1");
                             if (m_objNotesDB != null)
                                 Marshal.ReleaseComObject(m_objNotesDB);
@@ -552,7 +552,7 @@ namespace TORTEZA.NSFReader
 
             catch (Exception ex)
             {
-                p_Ierr = false;
+                p_bSuccess = false;
                 m_objLogFile.LogDebug("Inside catch block 2");
                 m_objLogFile.LogError(CLASS_NAME, strMethodName, ex);
             }

@@ -117,7 +117,7 @@ namespace TORTEZA.NSFReader
 		internal int m_intTotalItemCount;
 		internal int m_CurrentItemCount;
 		public volatile bool m_bStopFlag = false;
-		public bool m_bIsScanStopped = true;
+		public bool m_bIsScanCompleted = true;
 		public bool m_blIsAddCSV = false;
 		private bool m_IsDemoVersion = false;
 		public string m_strAttachmentPath = null;

@@ -269,7 +269,7 @@ namespace TORTEZA.NSFReader
                 m_objNsfReader.OnAttachmentFound += new NSFReader.AttachmentFound(m_objNsfReader_OnAttachmentFound);
                 m_objNsfReader.OnFolderCompletion -= new NSFReader.FolderCompletion(m_objNsfReader_OnFolderCompletion);
                 m_objNsfReader.OnFolderCompletion += new NSFReader.FolderCompletion(m_objNsfReader_OnFolderCompletion);
-                m_objNsfReader.e_FolderFound += new NSFReader.FolderFound(M_objNsfReader_e_FolderFound1);
+                m_objNsfReader.e_FolderFound += new NSFReader.FolderFound(ObjNsfReader_eFolderFound);
 
 
             }
@@ -279,7 +279,7 @@ namespace TORTEZA.NSFReader
             }
         }
 
-        private void M_objNsfReader_e_FolderFound1(object p_obj, Filter p_objFilter, String strView)
+        private void ObjNsfReader_eFolderFound(object p_obj, Filter p_objFilter, String strView)
         {
             try
             {
@@ -552,7 +552,7 @@ namespace TORTEZA.NSFReader
                 {
                     Directory.CreateDirectory(strDir);
                 }
-                strNewFilePath = Path.GetFileNameWithoutExtension(p_strNsfFileName) + "_" + this.getNextSequence() + ".nsf";
+                strNewFilePath = Path.GetFileNameWithoutExtension(p_strNsfFileName) + "_" + this.getTimestampSuffix() + ".nsf";
                 strTargetPath = strDir + "\\" + strNewFilePath;
                 checkFreeSpace(p_strNsfFileName, out bCanCopy, out strDrive);
                 if (bCanCopy)
@@ -626,7 +626,7 @@ namespace TORTEZA.NSFReader
 
         }
 
-        private string getNextSequence()
+        private string getTimestampSuffix()
         {
             string MethodName = "getNextSequence";
             string strReplace = null;
@@ -659,17 +659,17 @@ namespace TORTEZA.NSFReader
         public bool getNSFFolders(MailboxID p_objMailBoxId, string p_MailboxName,
             String p_operation, Filter p_objFilter, bool journalTemplate = false)
         {
-            bool blIsFolderFilterFailed = true;
+            bool blIsFolderListRead = true;
             string strLogMethod = "getNSFFolders()";
             try
             {
                 m_objLogFile.LogError(CLASS_NAME, strLogMethod, "getFolders() calling");
                 if (journalTemplate)
-                    m_FolderDict = m_objNsfReader.GetAllFolder(p_objMailBoxId, ref blIsFolderFilterFailed, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
+                    m_FolderDict = m_objNsfReader.GetAllFolder(p_objMailBoxId, ref blIsFolderListRead, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
 
                 else
                 {
-                    m_FolderDict = m_objNsfReader.getFolders(p_objMailBoxId, ref blIsFolderFilterFailed, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
+                    m_FolderDict = m_objNsfReader.getFolders(p_objMailBoxId, ref blIsFolderListRead, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
                 }
                 if (m_FolderDict == null || (m_FolderDict.Count == 0 && p_operation == "Join"))
                 {
@@ -679,11 +679,11 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception e)
             {
-                blIsFolderFilterFailed = false;
+                blIsFolderListRead = false;
                 m_objLogFile.LogError(CLASS_NAME, strLogMethod, e);
             }
 
-            return blIsFolderFilterFailed;
+            return blIsFolderListRead;
         }
 
 
@@ -1207,7 +1207,7 @@ namespace TORTEZA.NSFReader
                             MailItem objMailItem = m_FolderObjDict[key];
                             Folder objFolder = objMailItem.FolderObj;
                             string FolderPath = string.Empty;
-                            FolderPath = GetKeyFromDictonary(p_objFolderID);
+                            FolderPath = GetFolderPathFromID(p_objFolderID);
                             if (String.IsNullOrEmpty(FolderPath))
                             {
                                 FolderPath = objFolder.m_folderPath;
@@ -1235,7 +1235,7 @@ namespace TORTEZA.NSFReader
 
         }
 
-        private string GetKeyFromDictonary(FolderID p_objFolderID)
+        private string GetFolderPathFromID(FolderID p_objFolderID)
         {
             try
             {
@@ -1292,7 +1292,7 @@ namespace TORTEZA.NSFReader
                                 mailObject = ObjConverObj.EMlToMailObject(strEmlPath, uniqmailId, objAttach);
                                 if (eGetMail != null)
                                 {
-                                    eGetMail((object)mailObject);
+                                    eGetMail(mailObject);
                                     IntTotalCount++;
                                 }
                             }
@@ -1406,8 +1406,8 @@ namespace TORTEZA.NSFReader
             try
             {
                 attachUid = p_objAttachmentID.m_strAttachmentID;
-                MailID p_objMailServerID = (MailID)p_objAttachmentID.m_objItemID;
-                Emailid = p_objMailServerID.GetUniqueID();
+                MailID objMailID = (MailID)p_objAttachmentID.m_objItemID;
+                Emailid = objMailID.GetUniqueID();
                 emlPath = getEmlPathFromMailId(Emailid);
                 Conversion ObjConvObj = new Conversion(m_strNSFFile, m_strEmlFolder);
                 if (!string.IsNullOrEmpty(emlPath))
@@ -1504,7 +1504,7 @@ namespace TORTEZA.NSFReader
                     {
                         MailItem objMailItem = m_FolderObjDict[key];
                         Folder objFolder = objMailItem.FolderObj;
-                        string FolderPath = GetKeyFromDictonary(p_objFolderID) ?? objFolder.m_folderPath;
+                        string FolderPath = GetFolderPathFromID(p_objFolderID) ?? objFolder.m_folderPath;
                         Dictionary<string, MailItem> dictionary = new Dictionary<string, MailItem>();
                         if (!m_IsAdvancedScan)
                             count = m_objNsfReader.GetFolderItems(p_objFolderID, SetFilter(null), m_Mode, FolderPath, ref dictionary, null);
@@ -1739,7 +1739,7 @@ namespace TORTEZA.NSFReader
 
                                     if (m_objNsfReader.m_bStopFlag)
                                     {
-                                        m_objNsfReader.m_bIsScanStopped = false;
+                                        m_objNsfReader.m_bIsScanCompleted = false;
                                         break;
                                     }
                                     if (p_objScanParams.m_objGetParams != null)
@@ -1798,7 +1798,7 @@ namespace TORTEZA.NSFReader
                         
                         }
 
-                        retval = m_objNsfReader.m_bIsScanStopped;
+                        retval = m_objNsfReader.m_bIsScanCompleted;
                     }
                     if (!retval)
                     {   m_objLogFile.LogDebug("returnning " + retval.ToString());

@@ -193,7 +193,7 @@ namespace TORTEZA.NSFReader
         /// </summary>
         /// <param name="p_objMailBoxID"></param>
         /// <returns></returns>
-        public Dictionary<string, FolderID> getFolders(MailboxID p_objMailBoxID, ref bool p_Ierr)
+        public Dictionary<string, FolderID> getFolders(MailboxID p_objMailBoxID, ref bool p_bSuccess)
         {
             string METHOD_NAME = "getFolders()";
             Dictionary<string, FolderID> l_objFoldDic = new Dictionary<string, FolderID>();
@@ -219,7 +219,7 @@ namespace TORTEZA.NSFReader
 
                 if (m_TempNotesDBobj == null)
                 {
-                    p_Ierr = false;
+                    p_bSuccess = false;
                     m_objLogFile.LogDebug("\n\n************************ " + CLASS_NAME + METHOD_NAME + " [Database object is null] **********************:\n");
                     return null;
                 }
@@ -287,7 +287,7 @@ namespace TORTEZA.NSFReader
                                     m_objLogFile.LogError("************************* ", METHOD_NAME, e.Message);
                                     if (e.Message.Contains("External component has thrown an exception."))
                                     {
-                                        p_Ierr = false;
+                                        p_bSuccess = false;
                                         l_objFoldDic = null;
                                         break;
                                     }
@@ -302,7 +302,7 @@ namespace TORTEZA.NSFReader
                         }
                         catch (Exception e)
                         {
-                            p_Ierr = false;
+                            p_bSuccess = false;
                             m_objLogFile.LogDebug("Inside catch block 1");
                             if (m_TempNotesDBobj != null)
                                 Marshal.ReleaseComObject(m_TempNotesDBobj);
@@ -318,7 +318,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception exp)
             {
-                p_Ierr = false;
+                p_bSuccess = false;
                 m_objLogFile.LogDebug("Inside catch block 2");
                 m_objLogFile.LogError(CLASS_NAME, METHOD_NAME, exp);
             }
