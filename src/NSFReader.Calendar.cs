@@ -648,9 +648,9 @@ namespace TORTEZA.NSFReader
                                 string strTimeZoneName = System.TimeZone.CurrentTimeZone.StandardName;
                                 StructTimeZone Results = TimezoneConversion(strTimeZoneName);
                                 objCalendarData.StartTimeZone = Results.f_strdisplayname;
-                                objCalendarData.StartTimeZoneOffset = Results.f_strofsetname;
+                                objCalendarData.StartTimeZoneOffset = Results.f_stroffset;
                                 objCalendarData.EndTimeZone = Results.f_strdisplayname;
-                                objCalendarData.EndTimeZoneOffset = Results.f_strofsetname;
+                                objCalendarData.EndTimeZoneOffset = Results.f_stroffset;
                             }
                             catch (Exception ex)
                             {

@@ -31,7 +31,7 @@ namespace TORTEZA.NSFReader
             public string f_strdisplayname;
             public string f_strstandardname;
             public string f_stroffsetsign;
-            public string f_strofsetname;
+            public string f_stroffset;
             public void getoffset()
             {
                 try
@@ -42,15 +42,15 @@ namespace TORTEZA.NSFReader
                         {
                             string[] strSplit = { "(", "GMT" , ")" };
                             string[] strSplitGMT = f_strdisplayname.Split(strSplit, StringSplitOptions.RemoveEmptyEntries);
-                            f_strofsetname = strSplitGMT[0].ToString();
-                            int pos = f_strofsetname.IndexOf(':');
+                            f_stroffset = strSplitGMT[0].ToString();
+                            int pos = f_stroffset.IndexOf(':');
                             char[] splitchars = { '+', '-' };
                             int spchar = f_strdisplayname.IndexOfAny(splitchars);
                             f_stroffsetsign = f_strdisplayname[spchar].ToString();
                             string[] strPlit = { ")" };
                             string[] strOffset = f_strdisplayname.Split(strPlit, StringSplitOptions.RemoveEmptyEntries)[0].Split(new char[] { '+', '-' });
                              string[] arrTempOffset = strOffset[strOffset.Length -1].Split(new char[] { ':' });
-                             f_strofsetname = f_stroffsetsign + arrTempOffset[0] + arrTempOffset[1];
+                             f_stroffset = f_stroffsetsign + arrTempOffset[0] + arrTempOffset[1];
 
                             if (!string.IsNullOrEmpty(arrTempOffset[0]) && !string.IsNullOrEmpty(arrTempOffset[1]))
                             {
@@ -62,7 +62,7 @@ namespace TORTEZA.NSFReader
                         {
                             f_inthroffset = 0;
                             f_intminoffset = 0;
-                            f_strofsetname = "0000";
+                            f_stroffset = "0000";
                     }
                 }
                 else
@@ -145,9 +145,9 @@ namespace TORTEZA.NSFReader
                     arrZones[i].getoffset();
                 }
                 p_objAppointment.StartTimeZone = arrZones[0].f_strdisplayname;
-                p_objAppointment.StartTimeZoneOffset = arrZones[0].f_strofsetname;
+                p_objAppointment.StartTimeZoneOffset = arrZones[0].f_stroffset;
                 p_objAppointment.EndTimeZone = arrZones[1].f_strdisplayname;
-                p_objAppointment.EndTimeZoneOffset = arrZones[1].f_strofsetname;
+                p_objAppointment.EndTimeZoneOffset = arrZones[1].f_stroffset;
             }
             catch (Exception ex)
             {
@@ -157,7 +157,6 @@ namespace TORTEZA.NSFReader
        
         [MethodImpl(MethodImplOptions.NoInlining)] private string GetToFieldForTask(NotesDocument p_objCurrentDoc)
         {
-            string functionReturnValue = string.Empty;
             string strEachItem = string.Empty;
             string strCompleteFld = string.Empty;
             string strEmailID = string.Empty;
@@ -206,7 +205,6 @@ namespace TORTEZA.NSFReader
 
         [MethodImpl(MethodImplOptions.NoInlining)] private string GetBccFieldForTask(NotesDocument p_objCurrentDoc)
         {
-            string functionReturnValue = string.Empty;
             string strEachItem = string.Empty;
             string strCompleteFld = string.Empty;
             string strEmailID = string.Empty;
@@ -254,7 +252,6 @@ namespace TORTEZA.NSFReader
 
         [MethodImpl(MethodImplOptions.NoInlining)] private string GetCcFieldForTask(NotesDocument p_objCurrentDoc)
         {
-            string functionReturnValue = string.Empty;
             string strEachItem = string.Empty;
             string strCompleteFld = string.Empty;
             string strEmailID = string.Empty;
@@ -305,27 +302,26 @@ namespace TORTEZA.NSFReader
 
         [MethodImpl(MethodImplOptions.NoInlining)] private JournalItem addJournalTableData(NotesDocument p_objJournalDoc, string p_strAttachPath, FolderID p_objFolderID)
         {
-            string _with5 = "addJournalTableData()";
-            JournalItem functionReturnValue = null;
-            JournalID m_objJournalId = null;
+            string strMethodName = "addJournalTableData()";
+            JournalItem objJournal = null;
+            JournalID objJournalId = null;
             try
             {
 
                 {
-                    var _with6 = new JournalItem();
-                    functionReturnValue = _with6;
-                    m_objJournalId = new JournalID();
-                    m_objJournalId.m_objFolderID = p_objFolderID;
-                    m_objJournalId.strJournalID = p_objJournalDoc.NoteID;
+                    objJournal = new JournalItem();
+                    objJournalId = new JournalID();
+                    objJournalId.m_objFolderID = p_objFolderID;
+                    objJournalId.strJournalID = p_objJournalDoc.NoteID;
 
-                    _with6.Journal_ID = m_objJournalId;
+                    objJournal.Journal_ID = objJournalId;
 
-                    _with6.m_objIPMClassType = IPMClassType.Journal;
-                    _with6.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + (p_objJournalDoc.ParentView != null ? p_objJournalDoc.ParentView.Name : p_objFolderID.m_strFolderID);
+                    objJournal.m_objIPMClassType = IPMClassType.Journal;
+                    objJournal.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + (p_objJournalDoc.ParentView != null ? p_objJournalDoc.ParentView.Name : p_objFolderID.m_strFolderID);
 
                     string strappt = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
-                    _with6.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
-                    _with6.Body = ((object[])p_objJournalDoc.GetItemValue("Body"))[0] as string;
+                    objJournal.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
+                    objJournal.Body = ((object[])p_objJournalDoc.GetItemValue("Body"))[0] as string;
 
 
 
@@ -334,16 +330,16 @@ namespace TORTEZA.NSFReader
                     DateTime dtTimeDate = readDates(p_objJournalDoc, "DiaryDate");
                   
                     if (dtTimeCreated != DateTime.MinValue)
-                        _with6.CreationTime = dtTimeCreated;
+                        objJournal.CreationTime = dtTimeCreated;
 
 
                     if (dtTimeCreated != DateTime.MinValue)
                     {
-                        _with6.Start = dtTimeCreated;
+                        objJournal.Start = dtTimeCreated;
                     }
                     else if (dtTimeDate != DateTime.MinValue)
                     {
-                        _with6.Start = dtTimeDate;
+                        objJournal.Start = dtTimeDate;
                     }
 
 
@@ -351,7 +347,7 @@ namespace TORTEZA.NSFReader
                     DateTime dtTimeModified = DateTime.MinValue;
                     dtTimeModified = readDates(p_objJournalDoc, "TimeModified");
                     if (dtTimeModified != DateTime.MinValue)
-                        _with6.LastModificationTime = dtTimeModified;
+                        objJournal.LastModificationTime = dtTimeModified;
 
                     String strCatName = String.Empty;
                     String strItem = String.Empty;
@@ -389,39 +385,39 @@ namespace TORTEZA.NSFReader
                             strCatName = ((object[])p_objJournalDoc.GetItemValue("Categories"))[0] as string;
                         }
                     }
-                    _with6.Categories = strCatName;
+                    objJournal.Categories = strCatName;
 
 
-                    System.Collections.ArrayList attch_colln = new ArrayList();
+                    System.Collections.ArrayList objAttachments = new ArrayList();
 
                     object[] items;
                     items = p_objJournalDoc.Items as object[];
                     Domino.NotesItem obj = items[0] as Domino.NotesItem;
                     if (obj != null)
                     {
-                        attch_colln = getAttachments(p_objJournalDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, m_objJournalId.strJournalID,  IPMClassType.Journal);
+                        objAttachments = getAttachments(p_objJournalDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objJournalId.strJournalID,  IPMClassType.Journal);
                     }
                     else
                     {
-                        if (attch_colln == null || attch_colln.Count == 0)
+                        if (objAttachments == null || objAttachments.Count == 0)
                         {
-                            ReadDXLClass m_objdxl = new ReadDXLClass();
-                            attch_colln = m_objdxl.SaveAttachment(m_lotusNotesSession, p_objJournalDoc, p_strAttachPath,"");
+                            ReadDXLClass objDxl = new ReadDXLClass();
+                            objAttachments = objDxl.SaveAttachment(m_lotusNotesSession, p_objJournalDoc, p_strAttachPath,"");
                         }
                     }
-                    _with6.Attachments = attch_colln;
+                    objJournal.Attachments = objAttachments;
 
-                    _with6.Size = p_objJournalDoc.Size;
+                    objJournal.Size = p_objJournalDoc.Size;
                 }
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, _with5 + " [Main Method] :", ex);
+                m_objLogFile.LogError(CLASS_NAME, strMethodName + " [Main Method] :", ex);
             }
             finally
             {
             }
-            return functionReturnValue;
+            return objJournal;
         }
 
 
@@ -430,8 +426,8 @@ namespace TORTEZA.NSFReader
 
         [MethodImpl(MethodImplOptions.NoInlining)] internal AppointmentItem GetCalendarFromID(AppointmentID p_objAppointId, bool p_bRaiseEvent,TORTEZA.MailExaminerCommon.Mode p_objMode )
         {
-            string _with9 = "GetCalendarFromID";
-            AppointmentItem functionReturnValue = null;
+            string strMethodName = "GetCalendarFromID";
+            AppointmentItem objAppointment = null;
             NotesDocument objCalDoc = null;
             FolderID objFolderID = null;
 
@@ -451,28 +447,28 @@ namespace TORTEZA.NSFReader
                 {
                     uint uiDuplicateCnt = 0;
                     m_objListOfAppt.Clear();
-                    functionReturnValue = addCalendarTableData(objCalDoc, (strAttachPath), objFolderID, p_objMode, ref uiDuplicateCnt);
+                    objAppointment = addCalendarTableData(objCalDoc, (strAttachPath), objFolderID, p_objMode, ref uiDuplicateCnt);
 
                 }
 
                 if (p_bRaiseEvent)
                 {
                     if (object.ReferenceEquals(eCalendarFound, null) == false)
-                        eCalendarFound(functionReturnValue);
+                        eCalendarFound(objAppointment);
                 }
 
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, _with9 , ex);
+                m_objLogFile.LogError(CLASS_NAME, strMethodName , ex);
             }
 
-            return functionReturnValue;
+            return objAppointment;
         }
         [MethodImpl(MethodImplOptions.NoInlining)] internal ContactItem GetContactFromID(ContactID p_objContactId, bool p_bRaiseEvent, TORTEZA.MailExaminerCommon.Mode p_objMode)
         {
-            string _with10 = " GetContactFromID()";
-            ContactItem functionReturnValue = null;
+            string strMethodName = " GetContactFromID()";
+            ContactItem objContact = null;
             NotesDocument objContactDoc = null;
             FolderID objFolderID = null;
 
@@ -489,30 +485,30 @@ namespace TORTEZA.NSFReader
 
                 if (objContactDoc != null)
                 {
-                    functionReturnValue = addContactTableData(objContactDoc, (strAttachPath), objFolderID, p_objMode);
+                    objContact = addContactTableData(objContactDoc, (strAttachPath), objFolderID, p_objMode);
 
                 }
 
                 if (p_bRaiseEvent)
                 {
                     if (object.ReferenceEquals(eContactFound, null) == false)
-                        eContactFound(functionReturnValue);
+                        eContactFound(objContact);
                 }
 
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, _with10, ex);
+                m_objLogFile.LogError(CLASS_NAME, strMethodName, ex);
             }
 
-            return functionReturnValue;
+            return objContact;
         }
        
         [MethodImpl(MethodImplOptions.NoInlining)]
          internal TaskItem GetTaskFromID(TaskID p_objTaskId, bool p_bRaiseEvent)
         {
-            string _with11 = "GetTaskFromID()";
-            TaskItem functionReturnValue = null;
+            string strMethodName = "GetTaskFromID()";
+            TaskItem objTask = null;
             NotesDocument objTaskDoc = null;
             FolderID objFolderID = null;
 
@@ -529,30 +525,30 @@ namespace TORTEZA.NSFReader
 
                 if (objTaskDoc != null)
                 {
-                    functionReturnValue = addToDoTableData(objTaskDoc, (strAttachPath), objFolderID);
+                    objTask = addToDoTableData(objTaskDoc, (strAttachPath), objFolderID);
 
                 }
 
                 if (p_bRaiseEvent)
                 {
                     if (object.ReferenceEquals(eTaskFound, null) == false)
-                        eTaskFound(functionReturnValue);
+                        eTaskFound(objTask);
                 }
 
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, _with11, ex);
+                m_objLogFile.LogError(CLASS_NAME, strMethodName, ex);
             }
 
-            return functionReturnValue;
+            return objTask;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal JournalItem GetJournalFromID(JournalID p_objJournalId, bool p_bRaiseEvent)
         {
-            string _with12 = "GetJournalFromID";
-            JournalItem functionReturnValue = null;
+            string strMethodName = "GetJournalFromID";
+            JournalItem objJournal = null;
             NotesDocument objJournalDoc = null;
             FolderID objFolderID = null;
 
@@ -569,23 +565,23 @@ namespace TORTEZA.NSFReader
 
                 if (objJournalDoc != null)
                 {
-                    functionReturnValue = addJournalTableData(objJournalDoc, (strAttachPath), objFolderID);
+                    objJournal = addJournalTableData(objJournalDoc, (strAttachPath), objFolderID);
 
                 }
 
                 if (p_bRaiseEvent)
                 {
                     if (object.ReferenceEquals(eJournalFound, null) == false)
-                        eJournalFound(functionReturnValue);
+                        eJournalFound(objJournal);
                 }
 
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, _with12, ex);
+                m_objLogFile.LogError(CLASS_NAME, strMethodName, ex);
             }
 
-            return functionReturnValue;
+            return objJournal;
         }
         static NSFReader()
         {
