@@ -126,11 +126,11 @@ namespace TORTEZA.NSFReader
                                                         {
                                                             m_siAttachCnt = m_siAttachCnt + 1;
 
-                                                            String _strDupestFile = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
-                                                            if (!Directory.Exists(_strDupestFile))
-                                                                Directory.CreateDirectory(_strDupestFile);
+                                                            String _strDupFolder = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
+                                                            if (!Directory.Exists(_strDupFolder))
+                                                                Directory.CreateDirectory(_strDupFolder);
 
-                                                            _strAttachFileName = System.IO.Path.Combine(_strDupestFile, _strFileName);
+                                                            _strAttachFileName = System.IO.Path.Combine(_strDupFolder, _strFileName);
                                                             try
                                                             {
                                                                 _objNotesEmbeddedObject.ExtractFile(_strAttachFileName);
@@ -301,11 +301,11 @@ namespace TORTEZA.NSFReader
                                                             {
                                                                 m_siAttachCnt = m_siAttachCnt + 1;
 
-                                                                String _strDupestFile = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
-                                                                if (!Directory.Exists(_strDupestFile))
-                                                                    Directory.CreateDirectory(_strDupestFile);
+                                                                String _strDupFolder = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
+                                                                if (!Directory.Exists(_strDupFolder))
+                                                                    Directory.CreateDirectory(_strDupFolder);
 
-                                                                _strAttachFileName = System.IO.Path.Combine(_strDupestFile, _strFileName);
+                                                                _strAttachFileName = System.IO.Path.Combine(_strDupFolder, _strFileName);
                                                                 try
                                                                 {
                                                                     _objNotesEmbeddedObject.ExtractFile(_strAttachFileName);
@@ -379,10 +379,10 @@ namespace TORTEZA.NSFReader
 
         #endregion
 
-        #region getAttachments_() -- For Ics, Used in readDocLinkMails()
+        #region getDocLinkAttachments() -- For Ics, Used in readDocLinkMails()
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void getAttachments_(Domino.NotesDocument p_objDocAttachment,
+        private void getDocLinkAttachments(Domino.NotesDocument p_objDocAttachment,
                                      String p_strAttachmentPath,
                                      String p_strFolderId,
                                      String p_strMailBoxId,
@@ -473,11 +473,11 @@ namespace TORTEZA.NSFReader
                                                             {
                                                                 m_siAttachCnt = m_siAttachCnt + 1;
 
-                                                                String _strDupestFile = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
-                                                                if (!Directory.Exists(_strDupestFile))
-                                                                    Directory.CreateDirectory(_strDupestFile);
+                                                                String _strDupFolder = System.IO.Path.Combine(p_strAttachmentPath, "Dup_" + m_siAttachCnt.ToString());
+                                                                if (!Directory.Exists(_strDupFolder))
+                                                                    Directory.CreateDirectory(_strDupFolder);
 
-                                                                _strAttachFileName = System.IO.Path.Combine(_strDupestFile, _strFileName);
+                                                                _strAttachFileName = System.IO.Path.Combine(_strDupFolder, _strFileName);
                                                                 try
                                                                 {
                                                                     _objNotesEmbeddedObject.ExtractFile(_strAttachFileName);
@@ -943,7 +943,7 @@ namespace TORTEZA.NSFReader
 
         /// <summary>
         /// readDocLinkMails: follows the doc links of the document's Body and adds the file attachments
-        /// of each linked document to the mail (through getAttachments_()).
+        /// of each linked document to the mail (through getDocLinkAttachments()).
         /// </summary>
         /// <param name="p_objCurrentDoc"></param>
         /// <param name="p_strAttachPath"></param>
@@ -966,7 +966,7 @@ namespace TORTEZA.NSFReader
                     Domino.NotesDocument _objLinkedDoc = m_objNotesDB.GetDocumentByUNID(_objDocLink.DocUnID);
                     if (_objLinkedDoc != null)
                     {
-                        getAttachments_(_objLinkedDoc, p_strAttachPath, String.Empty, String.Empty, _objLinkedDoc.NoteID, SysMessagingItems.IPMClassType.Eml, ref _strEMLFilePath, ref p_Object_ChilkatEmail);
+                        getDocLinkAttachments(_objLinkedDoc, p_strAttachPath, String.Empty, String.Empty, _objLinkedDoc.NoteID, SysMessagingItems.IPMClassType.Eml, ref _strEMLFilePath, ref p_Object_ChilkatEmail);
                         Marshal.ReleaseComObject(_objLinkedDoc);
                     }
                     _objDocLink = _objNavigator.GetNextElement(Domino.RT_ELEM.RTELEM_TYPE_DOCLINK) as Domino.NotesRichTextDocLink;

@@ -330,10 +330,10 @@ namespace TORTEZA.NSFReader
 
         #region "Read From"
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetFromFieldFromNoteDoc(NotesDocument p_objCurrentDoc, ref Email p_Object_ChilkatEmail)
+        private void SetFromFieldFromNoteDoc(NotesDocument p_objCurrentDoc, ref Email p_Object_ChilkatEmail)
         {
             string strFrom = null;
-            string strFrom1 = null;
+            string strAltFrom = null;
 
             try
             {
@@ -343,19 +343,19 @@ namespace TORTEZA.NSFReader
                 if (string.IsNullOrEmpty(strFrom) || (!string.IsNullOrEmpty(strFrom) && strFrom.Contains("%")))
                 {
                     // "INet From"
-                    strFrom1 = readAttribute(p_objCurrentDoc, "INetFrom");
+                    strAltFrom = readAttribute(p_objCurrentDoc, "INetFrom");
 
-                    if (!string.IsNullOrEmpty(strFrom1) && ((strFrom1.Contains("CN=") && m_blIsAddCSV) || string.IsNullOrEmpty(strFrom)))
-                        strFrom = strFrom1;
+                    if (!string.IsNullOrEmpty(strAltFrom) && ((strAltFrom.Contains("CN=") && m_blIsAddCSV) || string.IsNullOrEmpty(strFrom)))
+                        strFrom = strAltFrom;
                 }
 
                 if (string.IsNullOrEmpty(strFrom) || (!string.IsNullOrEmpty(strFrom) && strFrom.Contains("%")))
                 {
                     // "Alt From"
-                    strFrom1 = readAttribute(p_objCurrentDoc, "AltFrom");
+                    strAltFrom = readAttribute(p_objCurrentDoc, "AltFrom");
 
-                    if (!string.IsNullOrEmpty(strFrom1) && ((strFrom1.Contains("CN=") && m_blIsAddCSV) || string.IsNullOrEmpty(strFrom)))
-                        strFrom = strFrom1;
+                    if (!string.IsNullOrEmpty(strAltFrom) && ((strAltFrom.Contains("CN=") && m_blIsAddCSV) || string.IsNullOrEmpty(strFrom)))
+                        strFrom = strAltFrom;
                 }
 
                 if (!string.IsNullOrEmpty(strFrom))
@@ -473,12 +473,12 @@ namespace TORTEZA.NSFReader
         #endregion
 
         /// <summary>
-        /// Method to read the source NSF file and returns a Cdo Object
+        /// Method to read the source NSF file and returns a Mail object
         /// </summary>
         /// <param name="p_strAttachPath">Attachment Save Path</param>
         /// <param name="p_objCurrentDoc">NSF Note Document</param>
         /// <param name="p_objLotusSession">Notes Session Object</param>
-        /// <returns>Returns a CDO Object</returns>
+        /// <returns>Returns a Mail object</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Mail GetMailObject(string p_strAttachPath
                                     , NotesDocument p_objCurrentDoc
@@ -487,7 +487,7 @@ namespace TORTEZA.NSFReader
                                     , FolderID p_objFolderId
                                     , AttachFilterOptions p_AttachFilter)
         {
-            Mail Object_Cdo = new Mail();
+            Mail objMail = new Mail();
             Email Object_ChilkatEmail = null;
             string strFormAttribute = string.Empty;
 
@@ -499,24 +499,24 @@ namespace TORTEZA.NSFReader
                     p_objFolderId.m_strFolderID,
                     Guid.NewGuid().ToString());
 
-                Object_Cdo.m_objMail_ID = objAddMailId;
+                objMail.m_objMail_ID = objAddMailId;
                 // Return receipts
                 if (readAttribute(p_objCurrentDoc, "Form").ToUpper().Equals("RETURN RECEIPT"))
                 {
-                    Object_Cdo = AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
+                    objMail = AddMailTableData(ref objMail, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
                 }
                 else
                 {
                     // Convert the note to an EML file
-                    Object_Cdo.m_strEMLFilePath = ConvertNoteToEML(p_objCurrentDoc, p_strAttachPath, ref Object_ChilkatEmail, p_objFilter, true);
+                    objMail.m_strEMLFilePath = ConvertNoteToEML(p_objCurrentDoc, p_strAttachPath, ref Object_ChilkatEmail, p_objFilter, true);
 
-                    if (!string.IsNullOrEmpty(Object_Cdo.m_strEMLFilePath) && !File.Exists(Object_Cdo.m_strEMLFilePath))
-                        AddMailTableData(ref Object_Cdo, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
+                    if (!string.IsNullOrEmpty(objMail.m_strEMLFilePath) && !File.Exists(objMail.m_strEMLFilePath))
+                        AddMailTableData(ref objMail, p_strAttachPath, p_objCurrentDoc, m_lotusNotesSession, p_objFilter, p_objFolderId, p_AttachFilter, ref Object_ChilkatEmail);
                 }
 
                 try
                 {
-                    Object_Cdo.Size = p_objCurrentDoc.Size;
+                    objMail.Size = p_objCurrentDoc.Size;
                 }
                 catch (Exception ex)
                 {
@@ -524,7 +524,7 @@ namespace TORTEZA.NSFReader
                 }
                 try
                 {
-                    Object_Cdo.UnRead = GetUnReadStatus(p_objCurrentDoc.NoteID);
+                    objMail.UnRead = GetUnReadStatus(p_objCurrentDoc.NoteID);
                 }
                 catch (COMException ex)
                 {
@@ -533,16 +533,16 @@ namespace TORTEZA.NSFReader
                 #region "Subject"
                 try
                 {
-                    Object_Cdo.Subject = readAttribute(p_objCurrentDoc, "Subject");
+                    objMail.Subject = readAttribute(p_objCurrentDoc, "Subject");
                 }
                 catch (Exception ex)
                 {
                     m_objLogFile.LogError(CLASS_NAME, "GetMailObject [Read Subject] :", ex);
                 }
                 #endregion
-                Object_Cdo.MessageClass = "IPM.Note";
-                Object_Cdo.IPMClass = "IPM.Note";
-                Object_Cdo.m_objIPMClassType = IPMClassType.Mail;
+                objMail.MessageClass = "IPM.Note";
+                objMail.IPMClass = "IPM.Note";
+                objMail.m_objIPMClassType = IPMClassType.Mail;
                 #region "Importance"
 
                 try
@@ -552,7 +552,7 @@ namespace TORTEZA.NSFReader
                     if (!string.IsNullOrEmpty(((Object[])p_objCurrentDoc.GetItemValue("Importance"))[0].ToString()))
                         strFieldImportance = (string)((Object[])p_objCurrentDoc.GetItemValue("Importance"))[0];
 
-                    Object_Cdo.Importance = 1;
+                    objMail.Importance = 1;
 
                     if (!string.IsNullOrEmpty(strFieldImportance))
                     {
@@ -560,17 +560,17 @@ namespace TORTEZA.NSFReader
                         {
                             case "high":
                             case "1":
-                                Object_Cdo.Importance = 2;
+                                objMail.Importance = 2;
                                 break;
                             case "normal":
-                                Object_Cdo.Importance = 1;
+                                objMail.Importance = 1;
                                 break;
                             case "low":
                             case "3":
-                                Object_Cdo.Importance = 0;
+                                objMail.Importance = 0;
                                 break;
                             default:
-                                Object_Cdo.Importance = 1;
+                                objMail.Importance = 1;
                                 break;
                         }
                     }
@@ -594,7 +594,7 @@ namespace TORTEZA.NSFReader
                 }
             }
 
-            return Object_Cdo;
+            return objMail;
         }
 
         #region "Recipients"

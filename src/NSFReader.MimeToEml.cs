@@ -146,7 +146,7 @@ namespace TORTEZA.NSFReader
 
                             if (blSealed)
                             {
-                                UInt16 iFlags = Convert.ToUInt16(1);
+                                UInt16 iFlags = 1;
                                 iDecryptStatus = NSFNoteDecrypt(objHandle, iFlags, ref objDecryptContext);
                             }
 
@@ -167,25 +167,25 @@ namespace TORTEZA.NSFReader
                                    
                                     MMSetMessageContentEncoding(objConvControls, 2);
 
-                                    bool blUnusedArg1 = false;
-                                    bool blUnusedArg2 = false;
+                                    bool blCanonical = false;
+                                    bool blIsMIME = false;
 
 
 
-                                    iError = MIMEConvertCDParts(objHandle, blUnusedArg1, blUnusedArg2, objConvControls);
+                                    iError = MIMEConvertCDParts(objHandle, blCanonical, blIsMIME, objConvControls);
 
                                     if (iError != 0)
                                     {
                                         MMSetMessageContentEncoding(objConvControls, 1);
 
-                                        iError = MIMEConvertCDParts(objHandle, blUnusedArg1, blUnusedArg2, objConvControls);
+                                        iError = MIMEConvertCDParts(objHandle, blCanonical, blIsMIME, objConvControls);
                                     }
 
 
                                     if (iError == 0)
                                     {
 
-                                        UInt16 iflag = Convert.ToUInt16(1);
+                                        UInt16 iflag = 1;
                                         iError = NSFNoteUpdate(objHandle, iflag);
 
                                     }
@@ -333,15 +333,15 @@ namespace TORTEZA.NSFReader
         /************************************************************************************
         * Method name  : GetUnReadStatus
         * Description  : This method returns the unread status of a document
-        * Arguments    : (i) p_lNoteId : Document Id
+        * Arguments    : (i) p_strNoteId : Document Id
         * Return Value : bool 
         ***************************************************************************************/
-        private bool GetUnReadStatus(string p_lNoteId)
+        private bool GetUnReadStatus(string p_strNoteId)
         {
 
 
             bool blUnread = false;
-            uint nUnid = uint.Parse(p_lNoteId, System.Globalization.NumberStyles.HexNumber);
+            uint uiNoteId = uint.Parse(p_strNoteId, System.Globalization.NumberStyles.HexNumber);
 
 
             StringBuilder stbUserName = null;
@@ -364,8 +364,8 @@ namespace TORTEZA.NSFReader
                             return false;
                         }
 
-                        string stVal = (stbUserName.ToString());
-                        iErr = NSFDbGetUnreadNoteTable(m_dbHandle, stVal, (UInt16)stVal.Length, blGetUnreadNote, ref rethUnreadList);
+                        string strUserName = (stbUserName.ToString());
+                        iErr = NSFDbGetUnreadNoteTable(m_dbHandle, strUserName, (UInt16)strUserName.Length, blGetUnreadNote, ref rethUnreadList);
 
                         if (iErr != 0)
                         {
@@ -381,12 +381,12 @@ namespace TORTEZA.NSFReader
                             return false;
                         }
 
-                        blUnread = IDIsPresent(m_thUnreadList, nUnid);
+                        blUnread = IDIsPresent(m_thUnreadList, uiNoteId);
                         return blUnread;
                     }
                     else
                     {
-                        blUnread = IDIsPresent(m_thUnreadList, nUnid);
+                        blUnread = IDIsPresent(m_thUnreadList, uiNoteId);
                         return blUnread;
                     }
                 }
@@ -423,7 +423,7 @@ namespace TORTEZA.NSFReader
             string strToFieldValue = string.Empty;
             try
             {
-                GetFromFieldFromNoteDoc(p_objNoteDoc, ref p_Object_ChilkatEmail);
+                SetFromFieldFromNoteDoc(p_objNoteDoc, ref p_Object_ChilkatEmail);
                 SetSenderFieldFromNoteDoc(p_objNoteDoc, ref p_Object_ChilkatEmail);
 
                 strToFieldValue = GetToFieldFromNoteDoc(p_objNoteDoc);

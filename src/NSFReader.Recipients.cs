@@ -9,7 +9,7 @@ namespace TORTEZA.NSFReader
         private string GetToFieldFromNoteDoc(Domino.NotesDocument p_objCurrentDoc)
         {
             string strReturnValue = string.Empty;
-            string newVar = string.Empty;
+            string strAddress = string.Empty;
             string struserEmail = string.Empty;
             string varNodeEmailID = string.Empty;
             string strReceipentList = string.Empty;
@@ -22,8 +22,8 @@ namespace TORTEZA.NSFReader
                 varNodeEmailID = string.Empty;
                 if (((object[])(p_objCurrentDoc.GetItemValue("SendTo"))).Length > 0)
                 {
-                    newVar = (((object[])(p_objCurrentDoc.GetItemValue("SendTo")))[0] as string);
-                    if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                    strAddress = (((object[])(p_objCurrentDoc.GetItemValue("SendTo")))[0] as string);
+                    if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                     {
                         for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("SendTo"))).Length; i++)
                         {
@@ -121,15 +121,15 @@ namespace TORTEZA.NSFReader
                         }
                         else if (string.IsNullOrEmpty(strReturnValue))
                         {
-                            newVar = readAttribute(p_objCurrentDoc, "AltSendTo");
+                            strAddress = readAttribute(p_objCurrentDoc, "AltSendTo");
                             if (ReadNSF.m_objSMTPAddrCls != null)
                             {
-                                newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                             }
 
-                            newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                            if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                            strReturnValue = newVar;
+                            strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                            if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                            strReturnValue = strAddress;
                         }
                     }
                 }
@@ -176,15 +176,15 @@ namespace TORTEZA.NSFReader
                         }
                         else if (string.IsNullOrEmpty(strReturnValue))
                         {
-                            newVar = readAttribute(p_objCurrentDoc, "EnterSendTo");
+                            strAddress = readAttribute(p_objCurrentDoc, "EnterSendTo");
                             if (ReadNSF.m_objSMTPAddrCls != null)
                             {
-                                newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                             }
 
-                            newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                            if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                            strReturnValue = newVar;
+                            strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                            if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                            strReturnValue = strAddress;
                         }
                     }
                 }
@@ -254,7 +254,7 @@ namespace TORTEZA.NSFReader
         private string GetBCcFieldFromNoteDoc(Domino.NotesDocument p_objCurrentDoc)
         {
             string strReturnValue = string.Empty;
-            string newVar = string.Empty;
+            string strAddress = string.Empty;
             string struserEmail = string.Empty;
             string varNodeEmailID = string.Empty;
             string strReceipentList = string.Empty;
@@ -267,35 +267,35 @@ namespace TORTEZA.NSFReader
                 {
                     for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo"))).Length; i++)
                     {
-                        newVar = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[i] as string;
-                        if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                        strAddress = ((object[])(p_objCurrentDoc.GetItemValue("AltBlindCopyTo")))[i] as string;
+                        if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                         {
-                            if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                            if (!strAddress.Contains("CN=") && strAddress.Contains("<") && strAddress.Contains(">"))
                             {
-                                if (newVar.Contains("%"))
+                                if (strAddress.Contains("%"))
                                 {
-                                    string[] arr_Email = newVar.Split('<');
-                                    newVar = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
-                                    newVar = arr_Email[0] + "<" + newVar;
+                                    string[] arr_Email = strAddress.Split('<');
+                                    strAddress = m_objSetSMTPFormat.checkLDAPAddress(arr_Email[1]);
+                                    strAddress = arr_Email[0] + "<" + strAddress;
                                 }
-                                strReceipentList += newVar + ";";
+                                strReceipentList += strAddress + ";";
                             }
                             else
                             {
-                                newVar = getFormattedID(newVar);
+                                strAddress = getFormattedID(strAddress);
                                 if (ReadNSF.m_objSMTPAddrCls != null)
                                 {
-                                    newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                    strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                                 }
 
-                                if (newVar.Contains("CN=")) blnCheckCN = true;
+                                if (strAddress.Contains("CN=")) blnCheckCN = true;
 
-                                newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                                if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                                strReceipentList += newVar + ";";
+                                strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                                if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                                strReceipentList += strAddress + ";";
                             }
                         }
-                        newVar = null;
+                        strAddress = null;
                     }
                     if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                     {
@@ -315,29 +315,29 @@ namespace TORTEZA.NSFReader
                     {
                         for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).Length; i++)
                         {
-                            newVar = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[i] as string;
-                            if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                            strAddress = ((object[])(p_objCurrentDoc.GetItemValue("BlindCopyTo")))[i] as string;
+                            if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                             {
-                                if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                if (!strAddress.Contains("CN=") && strAddress.Contains("<") && strAddress.Contains(">"))
                                 {
-                                    strReceipentList += newVar + ";";
+                                    strReceipentList += strAddress + ";";
                                 }
                                 else
                                 {
-                                    newVar = getFormattedID(newVar);
+                                    strAddress = getFormattedID(strAddress);
                                     if (ReadNSF.m_objSMTPAddrCls != null)
                                     {
-                                        newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                        strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                                     }
 
-                                    if (newVar.Contains("CN=")) blnCheckCN = true;
+                                    if (strAddress.Contains("CN=")) blnCheckCN = true;
 
-                                    newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                                    if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                                    strReceipentList += newVar + ";";
+                                    strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                                    if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                                    strReceipentList += strAddress + ";";
                                 }
                             }
-                            newVar = null;
+                            strAddress = null;
                         }
 
                         if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
@@ -360,29 +360,29 @@ namespace TORTEZA.NSFReader
                             strReturnValue = "";
                             for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("EnterBlindCopyTo"))).Length; i++)
                             {
-                                newVar = ((object[])(p_objCurrentDoc.GetItemValue("EnterBlindCopyTo")))[i] as string;
-                                if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                                strAddress = ((object[])(p_objCurrentDoc.GetItemValue("EnterBlindCopyTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                                 {
-                                    if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                    if (!strAddress.Contains("CN=") && strAddress.Contains("<") && strAddress.Contains(">"))
                                     {
-                                        strReceipentList += newVar + ";";
+                                        strReceipentList += strAddress + ";";
                                     }
                                     else
                                     {
-                                        newVar = getFormattedID(newVar);
+                                        strAddress = getFormattedID(strAddress);
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
-                                            newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                            strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                                         }
 
-                                        if (newVar.Contains("CN=")) blnCheckCN = true;
+                                        if (strAddress.Contains("CN=")) blnCheckCN = true;
 
-                                        newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                                        if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                                        strReceipentList += newVar + ";";
+                                        strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                                        if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                                        strReceipentList += strAddress + ";";
                                     }
                                 }
-                                newVar = null;
+                                strAddress = null;
                             }
 
                             if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
@@ -402,34 +402,34 @@ namespace TORTEZA.NSFReader
                     strReceipentList = string.Empty;
                     if (((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo"))).Length != 0)
                     {
-                        newVar = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[0] as string;
-                        if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                        strAddress = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[0] as string;
+                        if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                         {
                             for (int i = 0; i < ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo"))).Length; i++)
                             {
-                                newVar = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[i] as string;
-                                if (!string.IsNullOrEmpty(newVar) && newVar != ".")
+                                strAddress = ((object[])(p_objCurrentDoc.GetItemValue("InetBlindCopyTo")))[i] as string;
+                                if (!string.IsNullOrEmpty(strAddress) && strAddress != ".")
                                 {
-                                    if (!newVar.Contains("CN=") && newVar.Contains("<") && newVar.Contains(">"))
+                                    if (!strAddress.Contains("CN=") && strAddress.Contains("<") && strAddress.Contains(">"))
                                     {
-                                        strReceipentList += newVar + ";";
+                                        strReceipentList += strAddress + ";";
                                     }
                                     else
                                     {
-                                        newVar = getFormattedID(newVar);
+                                        strAddress = getFormattedID(strAddress);
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
-                                            newVar = ReadNSF.m_objSMTPAddrCls.getContactSMTP(newVar);
+                                            strAddress = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strAddress);
                                         }
 
-                                        if (newVar.Contains("CN=")) blnCheckCN = true;
+                                        if (strAddress.Contains("CN=")) blnCheckCN = true;
 
-                                        newVar = m_objSetSMTPFormat.checkLDAPAddress(newVar);
-                                        if (newVar.Contains("CN=") && newVar.Contains("@")) newVar = CheckForAlternateCNValue(newVar);
-                                        strReceipentList += newVar + ";";
+                                        strAddress = m_objSetSMTPFormat.checkLDAPAddress(strAddress);
+                                        if (strAddress.Contains("CN=") && strAddress.Contains("@")) strAddress = CheckForAlternateCNValue(strAddress);
+                                        strReceipentList += strAddress + ";";
                                     }
                                 }
-                                newVar = null;
+                                strAddress = null;
                             }
                             if (!string.IsNullOrEmpty(strReceipentList) && (blnCheckCN && m_blIsAddCSV || string.IsNullOrEmpty(strReturnValue)))
                             {
