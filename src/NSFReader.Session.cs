@@ -205,7 +205,7 @@ namespace TORTEZA.NSFReader
         [System.Runtime.CompilerServices.MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal bool CloseSession()
         {
-            UInt16 IwError = 0;
+            UInt16 iError = 0;
             string tempFilePath = string.Empty;
             try
             {
@@ -213,7 +213,7 @@ namespace TORTEZA.NSFReader
                 {
                     unsafe
                     {
-                        IwError = NSFDbClose(m_dbHandle);
+                        iError = NSFDbClose(m_dbHandle);
                         m_dbHandle = UIntPtr.Zero;
                     }
                     if (m_objNotesDB != null)
@@ -304,7 +304,7 @@ namespace TORTEZA.NSFReader
                     m_lotusNotesSession.ConvertMime = false;
                 }
 
-                UInt16 IwError = 0;
+                UInt16 iError = 0;
                 if (m_ISDominoServer)
                 {
                     StringBuilder sbPathName = new StringBuilder(256);
@@ -313,9 +313,9 @@ namespace TORTEZA.NSFReader
                 }
                 unsafe
                 {
-                    IwError = NSFDbOpen(p_strFilePath, ref m_dbHandle);
+                    iError = NSFDbOpen(p_strFilePath, ref m_dbHandle);
                 }
-                if (IwError != 0)
+                if (iError != 0)
                 {
                     m_objLogFile.LogError(CLASS_NAME, strMethodName, "NSFDbOpen-> Failed to open database using CAPI");
                 }
@@ -358,7 +358,7 @@ namespace TORTEZA.NSFReader
                     m_lotusNotesSession.ConvertMime = false;
                 }
 
-                UInt16 IwError = 0;
+                UInt16 iError = 0;
                 if (m_ISDominoServer)
                 {
                     StringBuilder sbPathName = new StringBuilder(256);
@@ -367,9 +367,9 @@ namespace TORTEZA.NSFReader
                 }
                 unsafe
                 {
-                    IwError = NSFDbOpen(p_strFilePath, ref m_dbTempHandle);
+                    iError = NSFDbOpen(p_strFilePath, ref m_dbTempHandle);
                 }
-                if (IwError != 0)
+                if (iError != 0)
                 {
                     m_objLogFile.LogError(CLASS_NAME, strMethodName, "NSFDbOpen-> Failed to open database using CAPI");
                 }
@@ -394,7 +394,7 @@ namespace TORTEZA.NSFReader
                 if (!initialiseNotesDB(m_strNSFName))
                 { m_objNotesDB = null; }
 
-                Domino.NotesDateTime objDate = (Domino.NotesDateTime)m_lotusNotesSession.CreateDateTime("14-01-2019 04:02:06");
+                Domino.NotesDateTime objDate = m_lotusNotesSession.CreateDateTime("14-01-2019 04:02:06");
                 string oTest = "{Form = 'Note' & (PostedDate<='15-01-2019 04:02:06 PM') & (PostedDate>'15-01-2018 04:02:06 PM')}";
 
                 Domino.NotesDocumentCollection objColl2 = m_objNotesDB.Search(oTest, objDate, 1);
@@ -465,11 +465,11 @@ namespace TORTEZA.NSFReader
                     return null;
                 }
 
-                object[] docColl = null;
+                object[] arrViews = null;
 
                 if (m_objNotesDB != null)
                 {
-                    docColl = m_objNotesDB.Views as object[];
+                    arrViews = m_objNotesDB.Views as object[];
                 }
 
                 m_objLogFile.LogDebug("getting Default Folder");
@@ -485,7 +485,7 @@ namespace TORTEZA.NSFReader
                 ReturnFolderID("($People)", p_objMailBoxID, TORTEZA.SysMessagingItems.FolderType.CONTACT, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
                 ReturnFolderID("($ToDo)", p_objMailBoxID, TORTEZA.SysMessagingItems.FolderType.SHARED_NOTES, p_MailboxName, p_operation, p_objFilter, ref m_FolderObjDict);
                 m_objLogFile.LogDebug("getting Default Folder Complete");
-                if (docColl == null)
+                if (arrViews == null)
                 {
                     if (!m_FolderDict.ContainsKey("($All)"))
                         m_FolderDict.Add("($All)", null);
@@ -493,12 +493,12 @@ namespace TORTEZA.NSFReader
                 }
                 else
                 {
-                    for (int i = 0; i < docColl.Length; i++)
+                    for (int i = 0; i < arrViews.Length; i++)
                     {
                         Domino.NotesView objCurrentView = null;
                         try
                         {
-                            objCurrentView = docColl[i] as Domino.NotesView;
+                            objCurrentView = arrViews[i] as Domino.NotesView;
 
                             try
                             {

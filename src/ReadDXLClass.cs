@@ -121,7 +121,7 @@ namespace TORTEZA.NSFReader
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList createDXL(string OutputDirectory, NotesSession m_lotusNotesSession, NotesDocument CurDocInbox, out List<BodyStructure> objBodyList)
+        public ArrayList createDXL(string OutputDirectory, NotesSession p_objNotesSession, NotesDocument CurDocInbox, out List<BodyStructure> objBodyList)
         {
             string FUNCTION_NAME = "createDXL()";
             objBodyList = null;
@@ -131,7 +131,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 m_tempIndex++;
-                nde = m_lotusNotesSession.CreateDXLExporter();
+                nde = p_objNotesSession.CreateDXLExporter();
                 nde.ConvertNotesbitmapsToGIF = true;
                 nde.OutputDOCTYPE = false;
                 dxl = nde.Export(CurDocInbox);
@@ -526,9 +526,9 @@ namespace TORTEZA.NSFReader
                     f_strPartialBodyType = "HTML";
                 }
 
-                int intBodyLength = objMatch.Index;
-                intBodyLength = intBodyLength + objMatch.Length;
-                f_strPartialBody = strSourceBody.Substring(intBodyLength);
+                int intBodyStart = objMatch.Index;
+                intBodyStart = intBodyStart + objMatch.Length;
+                f_strPartialBody = strSourceBody.Substring(intBodyStart);
                 f_strPartialBody = f_strPartialBody.Replace("=20", " ");
                 f_strPartialBody = f_strPartialBody.Replace("= ", "");
                 f_strPartialBody = f_strPartialBody.Replace("=09", "");
@@ -685,11 +685,11 @@ namespace TORTEZA.NSFReader
                     }
                 }
 
-                foreach (XmlNode gifItems in objJPEGInlineImgs)
+                foreach (XmlNode jpegItem in objJPEGInlineImgs)
                 {
                     m_InlineImgCnt++;
                     string strInlineImgName = "InlineImage" + m_InlineImgCnt.ToString() + ".jpeg";
-                    strInlineImgBase64 = gifItems.InnerText;
+                    strInlineImgBase64 = jpegItem.InnerText;
                     Image objInlineImg = Base64ToImage(strInlineImgBase64);
                     try
                     {
