@@ -72,14 +72,14 @@ namespace TORTEZA.NSFReader
                     if (!string.IsNullOrEmpty(ListDescription))
                         f_objContactItem.Body += "\n Description : " + ListDescription;
                 }
-                catch (Exception p_objExcp)
+                catch (Exception ex)
                 {
-                    NSFReader.m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", p_objExcp);
+                    NSFReader.m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", ex);
                 }
             }
-            catch (Exception p_objExcp)
+            catch (Exception ex)
             {
-                NSFReader.m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", p_objExcp);
+                NSFReader.m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", ex);
             }
         }
     }

@@ -26,8 +26,8 @@ namespace TORTEZA.NSFReader
                 var sbCustomMapped = new StringBuilder(1024);
                 // get phone numbers and associated labels
 
-                string p = sourceContact.GetItemValue("dspPager")[0] as string;
-                if (String.IsNullOrEmpty(p))
+                string strPager = sourceContact.GetItemValue("dspPager")[0] as string;
+                if (String.IsNullOrEmpty(strPager))
                 {
                     // for current NSF design - look for other fields that may contain hiiden values..
                     f_objContactItem.PagerNumber = sourceContact.GetItemValue("phone_4")[0] as string;
@@ -35,8 +35,8 @@ namespace TORTEZA.NSFReader
                 }
                 if (String.IsNullOrEmpty(f_objContactItem.PagerNumber))
                 {
-                    p = sourceContact.GetItemValue("PhoneNumber_6")[0] as string;
-                    f_objContactItem.PagerNumber = p;
+                    strPager = sourceContact.GetItemValue("PhoneNumber_6")[0] as string;
+                    f_objContactItem.PagerNumber = strPager;
                 }
                 f_objContactItem.Phone1Number = sourceContact.GetItemValue("phone_1")[0] as string;
                 f_objContactItem.Phone1LabelName = sourceContact.GetItemValue("PhLabel_1")[0] as string;

@@ -23,8 +23,8 @@ namespace TORTEZA.NSFReader
             ContactID l_objContactId = new ContactID();
 
             string strCategories = null;
-            string strCatgArray = null;
-            string strElement = null;
+            string strFirstCategory = null;
+            string strCategory = null;
 
             try
             {
@@ -54,13 +54,12 @@ namespace TORTEZA.NSFReader
                     l_objContact.Body = l_objContact.Body.Replace("®", "R");
                     l_objContact.Body = l_objContact.Body.Replace("—", "-");
 
-                    string[] l_strBody = l_objContact.Body.Split('\n');
-                    string[] l_strBody1 = l_objContact.Body.Split('\r');
-                    for (int j = 0; j < l_strBody1.Length; j++)
+                    string[] l_strBody = l_objContact.Body.Split('\r');
+                    for (int j = 0; j < l_strBody.Length; j++)
                     {
-                        l_strBody1[j] = l_strBody1[j].TrimEnd(new char[1]) + "=0D=0A=";
+                        l_strBody[j] = l_strBody[j].TrimEnd(new char[1]) + "=0D=0A=";
                     }
-                    l_objContact.Body = String.Join("", l_strBody1);
+                    l_objContact.Body = String.Join("", l_strBody);
 
                     string assistant = ((object[])p_objContactDoc.GetItemValue("Assistant"))[0] as string;
                     if (string.IsNullOrEmpty(assistant))
@@ -97,15 +96,15 @@ namespace TORTEZA.NSFReader
                     {
                         if (((object[])p_objContactDoc.GetItemValue("Categories"))[0].ToString().Length > 0)
                         {
-                            strCatgArray = ((object[])p_objContactDoc.GetItemValue("Categories"))[0] as string;
-                            if (strCatgArray != null)
+                            strFirstCategory = ((object[])p_objContactDoc.GetItemValue("Categories"))[0] as string;
+                            if (strFirstCategory != null)
                             {
                                 for (int i = 0; i < ((object[])p_objContactDoc.GetItemValue("Categories")).Length; i++)
                                 {
-                                    strElement = ((object[])p_objContactDoc.GetItemValue("Categories"))[i] as string;
-                                    if (!String.IsNullOrEmpty(strElement))
+                                    strCategory = ((object[])p_objContactDoc.GetItemValue("Categories"))[i] as string;
+                                    if (!String.IsNullOrEmpty(strCategory))
                                     {
-                                        strCategories = strCategories + strElement + ";";
+                                        strCategories = strCategories + strCategory + ";";
                                     }
                                 }
 
@@ -166,18 +165,18 @@ namespace TORTEZA.NSFReader
 
                     #region "Attachment"
                     Object[] l_objDocItems = p_objContactDoc.Items as Object[];
-                    NotesItem body = l_objDocItems[0] as NotesItem;
+                    NotesItem l_objFirstItem = l_objDocItems[0] as NotesItem;
 
-                    ArrayList fileObjectStr = null;
+                    ArrayList l_objAttachments = null;
 
-                    if (body != null)
+                    if (l_objFirstItem != null)
                     {
-                        fileObjectStr = getAttachments(p_objContactDoc, p_strAttachPath, p_objFolderId.m_strFolderID, p_objFolderId.m_objMailboxId.m_strMailboxID, l_objContactId.strContactID, IPMClassType.ContactClass);
+                        l_objAttachments = getAttachments(p_objContactDoc, p_strAttachPath, p_objFolderId.m_strFolderID, p_objFolderId.m_objMailboxId.m_strMailboxID, l_objContactId.strContactID, IPMClassType.ContactClass);
                     }
-                    if (fileObjectStr == null || fileObjectStr.Count == 0)
+                    if (l_objAttachments == null || l_objAttachments.Count == 0)
                     {
                         ReadDXLClass readDXLClass = new ReadDXLClass();
-                        fileObjectStr = readDXLClass.SaveAttachment(NSFReader.m_lotusNotesSession, p_objContactDoc, p_strAttachPath, "");
+                        l_objAttachments = readDXLClass.SaveAttachment(NSFReader.m_lotusNotesSession, p_objContactDoc, p_strAttachPath, "");
                     }
 
                     #endregion
@@ -187,9 +186,9 @@ namespace TORTEZA.NSFReader
                     if (l_objContact.Attachments == null)
                         l_objContact.Attachments = new ArrayList();
 
-                    if (fileObjectStr != null && fileObjectStr.Count > 0)
+                    if (l_objAttachments != null && l_objAttachments.Count > 0)
                     {
-                        l_objContact.Attachments = fileObjectStr;
+                        l_objContact.Attachments = l_objAttachments;
                     }
 
                     l_objContact.Size = p_objContactDoc.Size;

@@ -33,10 +33,10 @@ namespace TORTEZA.NSFReader
             DistributionListID l_objDistID = new DistributionListID();
             DistListEntry l_objEntry = null;
 
-            string temp1 = null;
-            string temp2 = null;
+            string l_firstCategory = null;
+            string l_category = null;
             //Now fill in Distribution List Data.
-            string l_categories = null, l_member1 = null, l_member2 = null, l_members = null;
+            string l_categories = null, l_firstMember = null, l_memberName = null, l_members = null;
             try
             {
                 l_objDistList.DistList_ID = new DistributionListID();
@@ -56,15 +56,15 @@ namespace TORTEZA.NSFReader
                 }
                 if (((object[])p_objGroupDoc.GetItemValue("Categories")).Length != 0)
                 {
-                    temp1 = ((object[])p_objGroupDoc.GetItemValue("Categories"))[0] as string;
-                    if (temp1 != null)
+                    l_firstCategory = ((object[])p_objGroupDoc.GetItemValue("Categories"))[0] as string;
+                    if (l_firstCategory != null)
                     {
                         for (int i = 0; i < ((object[])p_objGroupDoc.GetItemValue("Categories")).Length ; i++)
                         {
-                            temp2 = ((object[])p_objGroupDoc.GetItemValue("Categories"))[i] as string;
-                            if (temp2 != null && temp2 != "")
+                            l_category = ((object[])p_objGroupDoc.GetItemValue("Categories"))[i] as string;
+                            if (l_category != null && l_category != "")
                             {
-                                l_categories = l_categories + temp2 + ";";
+                                l_categories = l_categories + l_category + ";";
                             }
                         }
                         if (l_categories != null && l_categories != "")
@@ -96,22 +96,22 @@ namespace TORTEZA.NSFReader
                 {
                     l_objDistList.Body = l_objDistList.Body + "\n Description : " + ((object[])p_objGroupDoc.GetItemValue("ListDescription"))[0]?.ToString();
                 }
-                catch (Exception reque)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", reque);
+                    m_objLogFile.LogError(CLASS_NAME, " PersonalDetails :", ex);
                 }
 
                 if (((object[])p_objGroupDoc.GetItemValue("Members")).Length != 0)
                 {
-                    l_member1 = ((object[])p_objGroupDoc.GetItemValue("Members"))[0] as string;
-                    if (l_member1 != null)
+                    l_firstMember = ((object[])p_objGroupDoc.GetItemValue("Members"))[0] as string;
+                    if (l_firstMember != null)
                     {
                         for (int i = 0; i < ((object[])p_objGroupDoc.GetItemValue("Members")).Length; i++)
                         {
-                            l_member2 = ((object[])p_objGroupDoc.GetItemValue("Members"))[i] as string;
-                            if (l_member2 != null && l_member2 != "")
+                            l_memberName = ((object[])p_objGroupDoc.GetItemValue("Members"))[i] as string;
+                            if (l_memberName != null && l_memberName != "")
                             {
-                                l_members = l_members + l_member2 + ";";
+                                l_members = l_members + l_memberName + ";";
                             }
                         }
                         if (l_members != null && l_members != "")
@@ -163,9 +163,9 @@ namespace TORTEZA.NSFReader
                 }
                 l_objDistList.Size = p_objGroupDoc.Size;
             }
-            catch (Exception le)
+            catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [Main Method] :", le);
+                m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [Main Method] :", ex);
             }
             return l_objDistList;
         }

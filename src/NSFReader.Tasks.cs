@@ -162,39 +162,39 @@ namespace TORTEZA.NSFReader
 
                     if (p_objTodoDoc.GetItemValue("Categories").Length > 0)
                     {
-                        string strcategory = p_objTodoDoc.GetItemValue("Categories")[0] as string;
-                        string lblCategory = string.Empty;
-                        if (!string.IsNullOrEmpty(strcategory))
+                        string strFirstCategory = p_objTodoDoc.GetItemValue("Categories")[0] as string;
+                        string strCategory = string.Empty;
+                        if (!string.IsNullOrEmpty(strFirstCategory))
                         {
                             for (int intList = 0; intList < p_objTodoDoc.GetItemValue("Categories").Length; intList++)
                             {
-                                lblCategory = p_objTodoDoc.GetItemValue("Categories")[intList] as string;
-                                if (!string.IsNullOrEmpty(lblCategory))
+                                strCategory = p_objTodoDoc.GetItemValue("Categories")[intList] as string;
+                                if (!string.IsNullOrEmpty(strCategory))
                                 {
-                                    switch (lblCategory)
+                                    switch (strCategory)
                                     {
                                         case "H":
-                                            lblCategory = "Holiday";
+                                            strCategory = "Holiday";
                                             break;
                                         case "V":
-                                            lblCategory = "Vacation";
+                                            strCategory = "Vacation";
                                             break;
                                         case "P":
-                                            lblCategory = "Projects";
+                                            strCategory = "Projects";
                                             break;
                                         case "C":
-                                            lblCategory = "Clients";
+                                            strCategory = "Clients";
                                             break;
                                         case "PC":
-                                            lblCategory = "Phone Calls";
+                                            strCategory = "Phone Calls";
                                             break;
                                         case "T":
-                                            lblCategory = "Travel";
+                                            strCategory = "Travel";
                                             break;
                                         default:
                                             break;
                                     }
-                                    strCategories = strCategories + lblCategory + ",";
+                                    strCategories = strCategories + strCategory + ",";
                                 }
                             }
                             if (!string.IsNullOrEmpty(strCategories))
@@ -486,10 +486,10 @@ namespace TORTEZA.NSFReader
 
                     if (p_objTodoDoc.HasItem("$File"))
                     {
-                        object[] attachObjectArray = p_objTodoDoc.Items as object[];
-                        NotesItem attachmentObject = attachObjectArray[0] as NotesItem;
+                        object[] objDocItems = p_objTodoDoc.Items as object[];
+                        NotesItem objFirstItem = objDocItems[0] as NotesItem;
 
-                        if (attachmentObject != null)
+                        if (objFirstItem != null)
                         {
 
                             objAttachments = getAttachments(p_objTodoDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objTaskID.strTaskID, IPMClassType.Task);
