@@ -22,7 +22,7 @@ namespace TORTEZA.NSFReader
             string m_errorSource = "addCalendarTableData_new";
 
             AppointmentItem objCalendarData = null;
-            AppointmentID p_strEntryID = null;
+            AppointmentID objCalendarID = null;
             Recurrence util_obj_recurrence = null;
             ConvertToICS objICSConversions = null;
 
@@ -33,25 +33,25 @@ namespace TORTEZA.NSFReader
             string strPersonName = null;
             string strNoticeType = null;
 
-            string strTopic1 = null;
-            string strTopic2 = null;
+            string strBusyPriority = null;
+            string strPublicAccess = null;
             string strTemp = null;
 
-            string strTemp1 = string.Empty;
-            string strTemp2 = string.Empty;
+            string strCategories = string.Empty;
+            string strCategory = string.Empty;
 
-            string strTemp9 = null;
+            string strFrom = null;
 
-            string strTemp10 = null;
+            string strSendToEntry = null;
             string strBCC = string.Empty;
-            string strTemp11 = string.Empty;
-            string strTemp12 = string.Empty;
+            string strFirstBcc = string.Empty;
+            string strBccEntry = string.Empty;
             string strOptional = string.Empty;
-            string strTemp13 = string.Empty;
-            string strTemp14 = string.Empty;
+            string strFirstOptional = string.Empty;
+            string strOptionalEntry = string.Empty;
             string strRequired = string.Empty;
-            string strTemp16 = string.Empty;
-            string strTemp17 = string.Empty;
+            string strFirstRequired = string.Empty;
+            string strRequiredEntry = string.Empty;
             string strRepeats = string.Empty;
 
             string apptUnid = null;
@@ -77,7 +77,7 @@ namespace TORTEZA.NSFReader
                         return null;
                     }
 
-                    p_strEntryID = new AppointmentID { m_objFolderID = p_objFolderID, strCalendarID = p_objCalendarDoc.NoteID };
+                    objCalendarID = new AppointmentID { m_objFolderID = p_objFolderID, strCalendarID = p_objCalendarDoc.NoteID };
 
                     try
                     {
@@ -93,7 +93,7 @@ namespace TORTEZA.NSFReader
 
                     try
                     {
-                        objCalendarData.Appointment_ID = p_strEntryID;
+                        objCalendarData.Appointment_ID = objCalendarID;
                         objCalendarData.m_objIPMClassType = IPMClassType.ipmAppointment;
                         string strViewName = p_objCalendarDoc.ParentView != null ? p_objCalendarDoc.ParentView.Name : p_objFolderID.m_strFolderID;
                         if (strViewName == "($Meetings)")
@@ -130,8 +130,8 @@ namespace TORTEZA.NSFReader
                         objCalendarData.Location = readAttribute(p_objCalendarDoc, "Location");
                         objCalendarData.Location = objCalendarData.Location.Replace("\r\n", "    ");
 
-                        strTopic1 = readAttribute(p_objCalendarDoc, "$BusyPriority");
-                        strTopic2 = readAttribute(p_objCalendarDoc, "$PublicAccess");
+                        strBusyPriority = readAttribute(p_objCalendarDoc, "$BusyPriority");
+                        strPublicAccess = readAttribute(p_objCalendarDoc, "$PublicAccess");
                     }
                     catch (System.Exception exp)
                     {
@@ -149,10 +149,10 @@ namespace TORTEZA.NSFReader
 
                     try
                     {
-                        if (!string.IsNullOrEmpty(strTopic1))
-                            objCalendarData.BusyStatus = Convert.ToInt32(strTopic1);
-                        if (!string.IsNullOrEmpty(strTopic2))
-                            objCalendarData.Sensitivity = Convert.ToInt32(strTopic2);
+                        if (!string.IsNullOrEmpty(strBusyPriority))
+                            objCalendarData.BusyStatus = Convert.ToInt32(strBusyPriority);
+                        if (!string.IsNullOrEmpty(strPublicAccess))
+                            objCalendarData.Sensitivity = Convert.ToInt32(strPublicAccess);
 
                         if (string.IsNullOrEmpty(readAttribute(p_objCalendarDoc, "OnlineMeeting")))
                             objCalendarData.IsOnlineMeeting = false;
@@ -184,32 +184,32 @@ namespace TORTEZA.NSFReader
                     {
                         if (p_objCalendarDoc.GetItemValue("Categories").Length > 0)
                         {
-                            strTemp2 = p_objCalendarDoc.GetItemValue("Categories")[0] as string;
-                            if (!string.IsNullOrEmpty(strTemp2))
+                            strCategory = p_objCalendarDoc.GetItemValue("Categories")[0] as string;
+                            if (!string.IsNullOrEmpty(strCategory))
                             {
                                 for (int j = 0; j < p_objCalendarDoc.GetItemValue("Categories").Length; j++)
                                 {
-                                    strTemp2 = p_objCalendarDoc.GetItemValue("Categories")[j] as string;
-                                    if (!string.IsNullOrEmpty(strTemp2))
+                                    strCategory = p_objCalendarDoc.GetItemValue("Categories")[j] as string;
+                                    if (!string.IsNullOrEmpty(strCategory))
                                     {
-                                        strTemp1 = strTemp1 + strTemp2 + ",";
+                                        strCategories = strCategories + strCategory + ",";
                                     }
                                 }
-                                if (!string.IsNullOrEmpty(strTemp1))
+                                if (!string.IsNullOrEmpty(strCategories))
                                 {
-                                    strTemp1 = strTemp1.Remove(strTemp1.Length - 1);
+                                    strCategories = strCategories.Remove(strCategories.Length - 1);
                                 }
                                 else
                                 {
-                                    strTemp1 = "";
+                                    strCategories = "";
                                 }
                             }
                             else
                             {
-                                strTemp1 = p_objCalendarDoc.GetItemValue("Categories")[0] as string;
+                                strCategories = p_objCalendarDoc.GetItemValue("Categories")[0] as string;
                             }
                         }
-                        objCalendarData.Categories = strTemp1;
+                        objCalendarData.Categories = strCategories;
                     }
                     catch (System.Exception exp)
                     {
@@ -277,13 +277,13 @@ namespace TORTEZA.NSFReader
 
                     try
                     {
-                        strTemp9 = readAttribute(p_objCalendarDoc, "From");
+                        strFrom = readAttribute(p_objCalendarDoc, "From");
 
                         if (ReadNSF.m_objSMTPAddrCls != null)
                         {
-                            strTemp9 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp9);
+                            strFrom = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strFrom);
                         }
-                        objCalendarData.SenderName = m_objSetSMTPFormat.checkLDAPAddress(strTemp9);
+                        objCalendarData.SenderName = m_objSetSMTPFormat.checkLDAPAddress(strFrom);
                     }
                     catch (System.Exception exp)
                     {
@@ -294,23 +294,23 @@ namespace TORTEZA.NSFReader
                     {
                         if (p_objCalendarDoc.GetItemValue("SendTo").Length > 0)
                         {
-                            strTemp10 = p_objCalendarDoc.GetItemValue("SendTo")[0] as string;
-                            if (!string.IsNullOrEmpty(strTemp10) && strTemp10 != ".")
+                            strSendToEntry = p_objCalendarDoc.GetItemValue("SendTo")[0] as string;
+                            if (!string.IsNullOrEmpty(strSendToEntry) && strSendToEntry != ".")
                             {
                                 for (int j = 0; j < p_objCalendarDoc.GetItemValue("SendTo").Length; j++)
                                 {
-                                    strTemp10 = p_objCalendarDoc.GetItemValue("SendTo")[j] as string;
-                                    if (strTemp10 != null)
+                                    strSendToEntry = p_objCalendarDoc.GetItemValue("SendTo")[j] as string;
+                                    if (strSendToEntry != null)
                                     {
-                                        strTemp10 = getFormattedID(strTemp10);
+                                        strSendToEntry = getFormattedID(strSendToEntry);
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
-                                            strTemp10 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp10);
+                                            strSendToEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strSendToEntry);
                                         }
-                                        strTemp10 = m_objSetSMTPFormat.checkLDAPAddress(strTemp10);
-                                        strTemp = strTemp + strTemp10 + ";";
+                                        strSendToEntry = m_objSetSMTPFormat.checkLDAPAddress(strSendToEntry);
+                                        strTemp = strTemp + strSendToEntry + ";";
                                     }
-                                    strTemp10 = null;
+                                    strSendToEntry = null;
                                 }
                             }
                             else
@@ -337,20 +337,20 @@ namespace TORTEZA.NSFReader
 
                     try
                     {
-                        strTemp11 = p_objCalendarDoc.GetItemValue("AltFYINames")[0] as string;
-                        if (!string.IsNullOrEmpty(strTemp11))
+                        strFirstBcc = p_objCalendarDoc.GetItemValue("AltFYINames")[0] as string;
+                        if (!string.IsNullOrEmpty(strFirstBcc))
                         {
                             for (int j = 0; j < p_objCalendarDoc.GetItemValue("AltFYINames").Length; j++)
                             {
-                                strTemp12 = p_objCalendarDoc.GetItemValue("AltFYINames")[j] as string;
+                                strBccEntry = p_objCalendarDoc.GetItemValue("AltFYINames")[j] as string;
                                 if (ReadNSF.m_objSMTPAddrCls != null)
                                 {
-                                    strTemp12 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp12);
+                                    strBccEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strBccEntry);
                                 }
-                                strTemp12 = m_objSetSMTPFormat.checkLDAPAddress(strTemp12);
-                                if (!string.IsNullOrEmpty(strTemp12))
+                                strBccEntry = m_objSetSMTPFormat.checkLDAPAddress(strBccEntry);
+                                if (!string.IsNullOrEmpty(strBccEntry))
                                 {
-                                    strBCC = strBCC + strTemp12 + ";";
+                                    strBCC = strBCC + strBccEntry + ";";
                                 }
                             }
                             if (!string.IsNullOrEmpty(strBCC))
@@ -364,20 +364,20 @@ namespace TORTEZA.NSFReader
                         }
                         else
                         {
-                            strTemp11 = p_objCalendarDoc.GetItemValue("BlindCopyTo")[0] as string;
-                            if (!string.IsNullOrEmpty(strTemp11))
+                            strFirstBcc = p_objCalendarDoc.GetItemValue("BlindCopyTo")[0] as string;
+                            if (!string.IsNullOrEmpty(strFirstBcc))
                             {
                                 for (int j = 0; j < p_objCalendarDoc.GetItemValue("BlindCopyTo").Length; j++)
                                 {
-                                    strTemp12 = p_objCalendarDoc.GetItemValue("BlindCopyTo")[j] as string;
+                                    strBccEntry = p_objCalendarDoc.GetItemValue("BlindCopyTo")[j] as string;
                                     if (ReadNSF.m_objSMTPAddrCls != null)
                                     {
-                                        strTemp12 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp12);
+                                        strBccEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strBccEntry);
                                     }
-                                    strTemp12 = m_objSetSMTPFormat.checkLDAPAddress(strTemp12);
-                                    if (!string.IsNullOrEmpty(strTemp12))
+                                    strBccEntry = m_objSetSMTPFormat.checkLDAPAddress(strBccEntry);
+                                    if (!string.IsNullOrEmpty(strBccEntry))
                                     {
-                                        strBCC = strBCC + strTemp12 + ";";
+                                        strBCC = strBCC + strBccEntry + ";";
                                     }
                                 }
                                 if (!string.IsNullOrEmpty(strBCC))
@@ -402,16 +402,16 @@ namespace TORTEZA.NSFReader
                         {
                             if (p_objCalendarDoc.GetItemValue("FYIAttendees").Length > 0)
                             {
-                                strTemp11 = p_objCalendarDoc.GetItemValue("FYIAttendees")[0] as string;
-                                if (!string.IsNullOrEmpty(strTemp11))
+                                strFirstBcc = p_objCalendarDoc.GetItemValue("FYIAttendees")[0] as string;
+                                if (!string.IsNullOrEmpty(strFirstBcc))
                                 {
                                     for (int j = 0; j < p_objCalendarDoc.GetItemValue("FYIAttendees").Length; j++)
                                     {
-                                        strTemp12 = p_objCalendarDoc.GetItemValue("FYIAttendees")[j] as string;
-                                        strTemp12 = m_objSetSMTPFormat.checkLDAPAddress(strTemp12);
-                                        if (!string.IsNullOrEmpty(strTemp12))
+                                        strBccEntry = p_objCalendarDoc.GetItemValue("FYIAttendees")[j] as string;
+                                        strBccEntry = m_objSetSMTPFormat.checkLDAPAddress(strBccEntry);
+                                        if (!string.IsNullOrEmpty(strBccEntry))
                                         {
-                                            strBCC = strBCC + strTemp12 + ";";
+                                            strBCC = strBCC + strBccEntry + ";";
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(strBCC))
@@ -441,20 +441,20 @@ namespace TORTEZA.NSFReader
                     {
                         if (p_objCalendarDoc.GetItemValue("AltOptionalNames").Length > 0)
                         {
-                            strTemp13 = p_objCalendarDoc.GetItemValue("AltOptionalNames")[0] as string;
-                            if (!string.IsNullOrEmpty(strTemp13))
+                            strFirstOptional = p_objCalendarDoc.GetItemValue("AltOptionalNames")[0] as string;
+                            if (!string.IsNullOrEmpty(strFirstOptional))
                             {
                                 for (int j = 0; j < p_objCalendarDoc.GetItemValue("AltOptionalNames").Length; j++)
                                 {
-                                    strTemp14 = p_objCalendarDoc.GetItemValue("AltOptionalNames")[j] as string;
+                                    strOptionalEntry = p_objCalendarDoc.GetItemValue("AltOptionalNames")[j] as string;
                                     if (ReadNSF.m_objSMTPAddrCls != null)
                                     {
-                                        strTemp14 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp14);
+                                        strOptionalEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strOptionalEntry);
                                     }
-                                    strTemp14 = m_objSetSMTPFormat.checkLDAPAddress(strTemp14);
-                                    if (!string.IsNullOrEmpty(strTemp14))
+                                    strOptionalEntry = m_objSetSMTPFormat.checkLDAPAddress(strOptionalEntry);
+                                    if (!string.IsNullOrEmpty(strOptionalEntry))
                                     {
-                                        strOptional = strOptional + strTemp14 + ";";
+                                        strOptional = strOptional + strOptionalEntry + ";";
                                     }
                                 }
                                 if (!string.IsNullOrEmpty(strOptional))
@@ -484,21 +484,21 @@ namespace TORTEZA.NSFReader
                         {
                             if (p_objCalendarDoc.GetItemValue("OptionalAttendees").Length > 0)
                             {
-                                strTemp13 = p_objCalendarDoc.GetItemValue("OptionalAttendees")[0] as string;
-                                if (!string.IsNullOrEmpty(strTemp13))
+                                strFirstOptional = p_objCalendarDoc.GetItemValue("OptionalAttendees")[0] as string;
+                                if (!string.IsNullOrEmpty(strFirstOptional))
                                 {
                                     for (int j = 0; j < p_objCalendarDoc.GetItemValue("OptionalAttendees").Length; j++)
                                     {
 
-                                        strTemp14 = p_objCalendarDoc.GetItemValue("OptionalAttendees")[j] as string;
+                                        strOptionalEntry = p_objCalendarDoc.GetItemValue("OptionalAttendees")[j] as string;
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
-                                            strTemp14 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp14);
+                                            strOptionalEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strOptionalEntry);
                                         }
-                                        strTemp14 = m_objSetSMTPFormat.checkLDAPAddress(strTemp14);
-                                        if (!string.IsNullOrEmpty(strTemp14))
+                                        strOptionalEntry = m_objSetSMTPFormat.checkLDAPAddress(strOptionalEntry);
+                                        if (!string.IsNullOrEmpty(strOptionalEntry))
                                         {
-                                            strOptional = strOptional + strTemp14 + ";";
+                                            strOptional = strOptional + strOptionalEntry + ";";
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(strOptional))
@@ -529,20 +529,20 @@ namespace TORTEZA.NSFReader
                         if (p_objCalendarDoc.GetItemValue("AltRequiredNames").Length > 0)
                         {
 
-                            strTemp16 = p_objCalendarDoc.GetItemValue("AltRequiredNames")[0] as string;
-                            if (!string.IsNullOrEmpty(strTemp16))
+                            strFirstRequired = p_objCalendarDoc.GetItemValue("AltRequiredNames")[0] as string;
+                            if (!string.IsNullOrEmpty(strFirstRequired))
                             {
                                 for (int j = 0; j < p_objCalendarDoc.GetItemValue("AltRequiredNames").Length; j++)
                                 {
-                                    strTemp17 = p_objCalendarDoc.GetItemValue("AltRequiredNames")[j] as string;
+                                    strRequiredEntry = p_objCalendarDoc.GetItemValue("AltRequiredNames")[j] as string;
                                     if (ReadNSF.m_objSMTPAddrCls != null)
                                     {
-                                        strTemp17 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp17);
+                                        strRequiredEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strRequiredEntry);
                                     }
-                                    strTemp17 = m_objSetSMTPFormat.checkLDAPAddress(strTemp17);
-                                    if (!string.IsNullOrEmpty(strTemp17))
+                                    strRequiredEntry = m_objSetSMTPFormat.checkLDAPAddress(strRequiredEntry);
+                                    if (!string.IsNullOrEmpty(strRequiredEntry))
                                     {
-                                        strRequired = strRequired + strTemp17 + ";";
+                                        strRequired = strRequired + strRequiredEntry + ";";
                                     }
                                 }
                                 if (!string.IsNullOrEmpty(strRequired))
@@ -574,20 +574,20 @@ namespace TORTEZA.NSFReader
                         {
                             if (p_objCalendarDoc.GetItemValue("RequiredAttendees").Length > 0)
                             {
-                                strTemp16 = p_objCalendarDoc.GetItemValue("RequiredAttendees")[0] as string;
-                                if (!string.IsNullOrEmpty(strTemp16))
+                                strFirstRequired = p_objCalendarDoc.GetItemValue("RequiredAttendees")[0] as string;
+                                if (!string.IsNullOrEmpty(strFirstRequired))
                                 {
                                     for (int j = 0; j < p_objCalendarDoc.GetItemValue("RequiredAttendees").Length; j++)
                                     {
-                                        strTemp17 = p_objCalendarDoc.GetItemValue("RequiredAttendees")[j] as string;
+                                        strRequiredEntry = p_objCalendarDoc.GetItemValue("RequiredAttendees")[j] as string;
                                         if (ReadNSF.m_objSMTPAddrCls != null)
                                         {
-                                            strTemp17 = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strTemp17);
+                                            strRequiredEntry = ReadNSF.m_objSMTPAddrCls.getContactSMTP(strRequiredEntry);
                                         }
-                                        strTemp17 = m_objSetSMTPFormat.checkLDAPAddress(strTemp17);
-                                        if (!string.IsNullOrEmpty(strTemp17))
+                                        strRequiredEntry = m_objSetSMTPFormat.checkLDAPAddress(strRequiredEntry);
+                                        if (!string.IsNullOrEmpty(strRequiredEntry))
                                         {
-                                            strRequired = strRequired + strTemp17 + ";";
+                                            strRequired = strRequired + strRequiredEntry + ";";
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(strRequired))
@@ -1424,7 +1424,7 @@ namespace TORTEZA.NSFReader
                             NotesItem attachmentcheck = itemValues[0] as NotesItem;
                             if (attachmentcheck != null)
                             {
-                                listAttachments = getAttachments(p_objCalendarDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, p_strEntryID.strCalendarID, IPMClassType.ipmAppointment);
+                                listAttachments = getAttachments(p_objCalendarDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objCalendarID.strCalendarID, IPMClassType.ipmAppointment);
 
                             }
                             else
