@@ -303,9 +303,9 @@ namespace TORTEZA.NSFReader
             AttachFilterOptions l_AttachFilterObj = null;
             try
             {
-                int l_iNur = f_objChilkatMail.NumRelatedItems;
+                int l_iRelatedCount = f_objChilkatMail.NumRelatedItems;
                 l_AttachFilterObj = p_AttachFilterObj;
-                for (int l_index = 0; l_index < l_iNur; l_index++)
+                for (int l_index = 0; l_index < l_iRelatedCount; l_index++)
                 {
                     try
                     {

@@ -65,13 +65,13 @@ namespace TORTEZA.NSFReader
                         Directory.CreateDirectory(p_strAttachmentPath);
                     }
 
-                    for (int _iAttachmentCount = 0; _iAttachmentCount < _aryItem.Length; _iAttachmentCount++)
+                    for (int _iItemIndex = 0; _iItemIndex < _aryItem.Length; _iItemIndex++)
                     {
                         String _strRandomAttachmentFile = Guid.NewGuid().ToString();
 
                         try
                         {
-                            Domino.NotesItem _objNotesItem = _aryItem[_iAttachmentCount] as Domino.NotesItem;
+                            Domino.NotesItem _objNotesItem = _aryItem[_iItemIndex] as Domino.NotesItem;
                             if (_objNotesItem != null)
                             {
                                 if (_objNotesItem.Name.ToUpper() == "$FILE")
@@ -244,13 +244,13 @@ namespace TORTEZA.NSFReader
                         Directory.CreateDirectory(p_strAttachmentPath);
                     }
 
-                    for (int _iAttachmentCount = 0; _iAttachmentCount < _aryItem.Length; _iAttachmentCount++)
+                    for (int _iItemIndex = 0; _iItemIndex < _aryItem.Length; _iItemIndex++)
                     {
                         string _strRandomAttachmentFile = System.Guid.NewGuid().ToString();
 
                         try
                         {
-                            Domino.NotesItem _objNotesItem = _aryItem[_iAttachmentCount] as Domino.NotesItem;
+                            Domino.NotesItem _objNotesItem = _aryItem[_iItemIndex] as Domino.NotesItem;
                             if (_objNotesItem != null)
                             {
                                 if (_objNotesItem.Name.ToUpper() == "$FILE")
@@ -416,13 +416,13 @@ namespace TORTEZA.NSFReader
                         Directory.CreateDirectory(p_strAttachmentPath);
                     }
 
-                    for (int _iAttachmentCount = 0; _iAttachmentCount < _aryItem.Length; _iAttachmentCount++)
+                    for (int _iItemIndex = 0; _iItemIndex < _aryItem.Length; _iItemIndex++)
                     {
                         string _strRandomAttachmentFile = System.Guid.NewGuid().ToString();
 
                         try
                         {
-                            Domino.NotesItem _objNotesItem = _aryItem[_iAttachmentCount] as Domino.NotesItem;
+                            Domino.NotesItem _objNotesItem = _aryItem[_iItemIndex] as Domino.NotesItem;
                             if (_objNotesItem != null)
                             {
                                 if (_objNotesItem.Name.ToUpper() == "$FILE")

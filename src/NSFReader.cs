@@ -51,7 +51,7 @@ namespace TORTEZA.NSFReader
 		public static extern ushort MIMEConvertCDParts(UIntPtr note_handle, bool bCanonical, bool bIsMIME, UIntPtr phCC);
 
 		[DllImport("nnotes.dll", CharSet = CharSet.Ansi)]
-		public static extern ushort NSFNoteUpdate(UIntPtr hNOte, ushort wMessageContentEncoding);
+		public static extern ushort NSFNoteUpdate(UIntPtr hNote, ushort wUpdateFlags);
 
 		[DllImport("nnotes.dll", CharSet = CharSet.Ansi)]
 		public static extern ushort MMDestroyConvControls(UIntPtr phCC);

@@ -517,12 +517,12 @@ namespace TORTEZA.NSFReader
         }
         #region Encryption
 
-        internal void RemoveEncryption(String p_objFileNames, string Password)
+        internal void RemoveEncryption(String p_strNsfFileName, string Password)
         {
             String strFile = null;
             try
             {
-                strFile = CopyNsfFiles(p_objFileNames);
+                strFile = CopyNsfFiles(p_strNsfFileName);
                 if (!File.Exists(strFile))
                     return;
                 m_strNSFFile = strFile;

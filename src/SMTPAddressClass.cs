@@ -370,9 +370,9 @@ namespace TORTEZA.NSFReader
             NotesView tempView = null;
             try
             {
-                string l_ClientDomino_Path = string.Empty;
-                l_ClientDomino_Path = m_objNsfReader.ReadRegistry();
-                m_objNotesSession = LoadDominoAssembly(l_ClientDomino_Path);
+                string l_strNotesVersion = string.Empty;
+                l_strNotesVersion = m_objNsfReader.ReadRegistry();
+                m_objNotesSession = LoadDominoAssembly(l_strNotesVersion);
                 m_TempNotesDBobj = m_objNotesSession.GetDatabase("", m_FilePath, false);
                 if (m_TempNotesDBobj == null)
                     return;
