@@ -14,8 +14,6 @@ using System.Windows.Forms;
 using System.Media;
 using TORTEZA.ICSWriter;
 
-#pragma warning disable CS8123, CS8600, CS8602, CS8603, CS8604
-
 namespace TORTEZA.NSFReader
 {
     public partial class NSFReader

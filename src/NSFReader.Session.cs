@@ -452,10 +452,8 @@ namespace TORTEZA.NSFReader
                 (TORTEZA.SysMessagingItems.MailboxID p_objMailBoxID, ref bool p_bSuccess, string p_MailboxName, string p_operation, Filter p_objFilter, ref Dictionary<string, MailItem> m_FolderObjDict)
         {
             string strMethodName = "getFolders()";
-            TORTEZA.SysMessagingItems.FolderID p_objFolderID = null;
             try
             {
-                p_objFolderID = new TORTEZA.SysMessagingItems.FolderID();
 
                 InitNoteDB();
                 if (m_objNotesDB == null)
