@@ -16,7 +16,7 @@ namespace TORTEZA.NSFReader
     {
         #region  METHODS [BELOW]
 
-        #region getAttachments() -- For Eml
+        #region getAttachments() -- For Ics
 
         /// <summary>
         /// getAttachments(Domino.NotesDocument p_objDocAttachment, 
@@ -212,7 +212,7 @@ namespace TORTEZA.NSFReader
 
         #endregion
 
-        #region getAttachments() -- For Ics
+        #region getAttachments() -- For Eml
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void getAttachments(Domino.NotesDocument p_objDocAttachment,
@@ -379,7 +379,7 @@ namespace TORTEZA.NSFReader
 
         #endregion
 
-        #region getDocLinkAttachments() -- For Ics, Used in readDocLinkMails()
+        #region getDocLinkAttachments() -- For Eml, Used in readDocLinkMails()
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void getDocLinkAttachments(Domino.NotesDocument p_objDocAttachment,

@@ -191,7 +191,7 @@ namespace TORTEZA.NSFReader
         private void readRichTextBodyContent(XmlDocument objXMLDoc, string XMLPathToSave, out List<BodyStructure> objBodyList)
         {
             string FUNCTION_NAME = "readRichTextBodyContent()";
-            int tempCounter = 0;
+            int iBodySequence = 0;
             int inlineImgCounter = 0;
             objBodyList = new List<BodyStructure>();
 
@@ -214,7 +214,7 @@ namespace TORTEZA.NSFReader
                 {
                     if (node.Attributes["name"].Value == "Body")
                     {
-                        iterateNodeRecc(node, ref objBodyList, ref tempCounter, ref inlineImgCounter);
+                        iterateNodeRecc(node, ref objBodyList, ref iBodySequence, ref inlineImgCounter);
                     }
                 }
 
@@ -223,8 +223,8 @@ namespace TORTEZA.NSFReader
                     BodyStructure objBodySrtuct = null;
                     m_strParagraph += "</p>";
                     m_objStackTags.Pop();
-                    tempCounter++;
-                    objBodySrtuct = AddRichTextBodyContent(tempCounter, "PARAGRAPH", m_strParagraph);
+                    iBodySequence++;
+                    objBodySrtuct = AddRichTextBodyContent(iBodySequence, "PARAGRAPH", m_strParagraph);
                     objBodyList.Add(objBodySrtuct);
                     m_strParagraph = null;
                 }

@@ -745,22 +745,22 @@ namespace TORTEZA.NSFReader
                         string[] FolderList = objFolder.m_folderPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
 
-                        string _Folder = "";
-                        string folder1 = string.Empty;
+                        string strMappedPath = "";
+                        string strPathPart = string.Empty;
 
                         for (int index = 0; index < FolderList.Length; index++)
                         {
-                            folder1 = FolderList[index].ToUpper();
-                            if (p_objFilter.objMapFoldDictionary.ContainsKey(folder1))
-                                _Folder = _Folder + p_objFilter.objMapFoldDictionary[folder1] + "\\";
+                            strPathPart = FolderList[index].ToUpper();
+                            if (p_objFilter.objMapFoldDictionary.ContainsKey(strPathPart))
+                                strMappedPath = strMappedPath + p_objFilter.objMapFoldDictionary[strPathPart] + "\\";
                             else
-                                _Folder = _Folder + FolderList[index] + "\\";
+                                strMappedPath = strMappedPath + FolderList[index] + "\\";
                         }
 
-                        _Folder = _Folder.TrimEnd('\\');
+                        strMappedPath = strMappedPath.TrimEnd('\\');
 
                         objFolder.m_strFolderName = MappedFolder;
-                        objFolder.m_folderPath = _Folder;
+                        objFolder.m_folderPath = strMappedPath;
                         #endregion
                     }
                 }
