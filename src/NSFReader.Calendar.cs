@@ -921,8 +921,8 @@ namespace TORTEZA.NSFReader
                     }
 
                     strRepeatDate = string.Empty;
-                    DateTime dupRecurrDt = DateTime.MinValue;
-                    DateTime RecurDate2 = DateTime.MinValue;
+                    DateTime latestRepeatDate = DateTime.MinValue;
+                    DateTime repeatDate = DateTime.MinValue;
 
                     try
                     {
@@ -938,15 +938,15 @@ namespace TORTEZA.NSFReader
                                     {
                                         if (!string.IsNullOrEmpty(p_objCalendarDoc.GetItemValue("RepeatInstanceDates")[0].ToString()))
                                         {
-                                            dupRecurrDt = (DateTime)p_objCalendarDoc.GetItemValue("RepeatInstanceDates")[0];
+                                            latestRepeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatInstanceDates")[0];
 
                                             for (int y = 0; y < p_objCalendarDoc.GetItemValue("RepeatInstanceDates").Length; y++)
                                             {
-                                                RecurDate2 = (DateTime)p_objCalendarDoc.GetItemValue("RepeatInstanceDates")[y];
+                                                repeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatInstanceDates")[y];
 
-                                                if (RecurDate2 != DateTime.MinValue)
+                                                if (repeatDate != DateTime.MinValue)
                                                 {
-                                                    strRepeatDate = strRepeatDate + RecurDate2.ToString() + ",";
+                                                    strRepeatDate = strRepeatDate + repeatDate.ToString() + ",";
                                                 }
                                             }
                                             if (!string.IsNullOrEmpty(strRepeatDate))
@@ -988,20 +988,20 @@ namespace TORTEZA.NSFReader
                                 {
                                     if (!string.IsNullOrEmpty(p_objCalendarDoc.GetItemValue("RepeatDates")[0].ToString()))
                                     {
-                                        dupRecurrDt = (DateTime)p_objCalendarDoc.GetItemValue("RepeatDates")[0];
+                                        latestRepeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatDates")[0];
                                         for (int y = 0; y < p_objCalendarDoc.GetItemValue("RepeatDates").Length; y++)
                                         {
-                                            RecurDate2 = (DateTime)p_objCalendarDoc.GetItemValue("RepeatDates")[y];
-                                            if (RecurDate2 > dupRecurrDt)
-                                                dupRecurrDt = RecurDate2;
-                                            if (RecurDate2 != DateTime.MinValue)
+                                            repeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatDates")[y];
+                                            if (repeatDate > latestRepeatDate)
+                                                latestRepeatDate = repeatDate;
+                                            if (repeatDate != DateTime.MinValue)
                                             {
-                                                strRepeatDate = strRepeatDate + RecurDate2.ToString() + ",";
+                                                strRepeatDate = strRepeatDate + repeatDate.ToString() + ",";
 
                                             }
                                         }
-                                        if (dupRecurrDt != DateTime.MinValue && util_obj_recurrence != null)
-                                            util_obj_recurrence.RecurrenceEndDate = dupRecurrDt;
+                                        if (latestRepeatDate != DateTime.MinValue && util_obj_recurrence != null)
+                                            util_obj_recurrence.RecurrenceEndDate = latestRepeatDate;
 
                                         if (!string.IsNullOrEmpty(strRepeatDate))
                                         {
@@ -1028,8 +1028,8 @@ namespace TORTEZA.NSFReader
                     }
 
                     string strRepeatEndDate = string.Empty;
-                    dupRecurrDt = DateTime.MinValue;
-                    RecurDate2 = DateTime.MinValue;
+                    latestRepeatDate = DateTime.MinValue;
+                    repeatDate = DateTime.MinValue;
                     try
                     {
                         if (p_objCalendarDoc.GetItemValue("RepeatEndDates").Length > 0)
@@ -1038,14 +1038,14 @@ namespace TORTEZA.NSFReader
                             {
                                 if (!string.IsNullOrEmpty(p_objCalendarDoc.GetItemValue("RepeatEndDates")[0].ToString()))
                                 {
-                                    dupRecurrDt = (DateTime)p_objCalendarDoc.GetItemValue("RepeatEndDates")[0];
+                                    latestRepeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatEndDates")[0];
 
                                     for (int y = 0; y < p_objCalendarDoc.GetItemValue("RepeatEndDates").Length; y++)
                                     {
-                                        RecurDate2 = (DateTime)p_objCalendarDoc.GetItemValue("RepeatEndDates")[y];
-                                        if (RecurDate2 != DateTime.MinValue)
+                                        repeatDate = (DateTime)p_objCalendarDoc.GetItemValue("RepeatEndDates")[y];
+                                        if (repeatDate != DateTime.MinValue)
                                         {
-                                            strRepeatEndDate = strRepeatEndDate + RecurDate2.ToString() + ",";
+                                            strRepeatEndDate = strRepeatEndDate + repeatDate.ToString() + ",";
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(strRepeatEndDate))

@@ -397,11 +397,11 @@ namespace TORTEZA.NSFReader
                 Domino.NotesDateTime objDate = m_lotusNotesSession.CreateDateTime("14-01-2019 04:02:06");
                 string oTest = "{Form = 'Note' & (PostedDate<='15-01-2019 04:02:06 PM') & (PostedDate>'15-01-2018 04:02:06 PM')}";
 
-                Domino.NotesDocumentCollection objColl2 = m_objNotesDB.Search(oTest, objDate, 1);
+                Domino.NotesDocumentCollection objColl = m_objNotesDB.Search(oTest, objDate, 1);
 
-                for (int i = 1; i <= objColl2.Count; i++)
+                for (int i = 1; i <= objColl.Count; i++)
                 {
-                    Domino.NotesDocument currDoc = objColl2.GetNthDocument(i);
+                    Domino.NotesDocument currDoc = objColl.GetNthDocument(i);
                     object strTemp = ((object[])currDoc.GetItemValue("Subject"))[0];
                 }
             }

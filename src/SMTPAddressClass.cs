@@ -252,32 +252,32 @@ namespace TORTEZA.NSFReader
                 {
                     foreach (object fold in Folders)
                     {
-                        NotesView tempView2 = null;
+                        NotesView objFolderView = null;
                         try
                         {
-                            tempView2 = fold as NotesView;
-                            string name = tempView2.Name;
-                            bool isFold = tempView2.IsFolder;
-                            if (tempView2 != null)
+                            objFolderView = fold as NotesView;
+                            string name = objFolderView.Name;
+                            bool isFold = objFolderView.IsFolder;
+                            if (objFolderView != null)
                             {
-                                if (tempView2.Name == "(Recent Contacts)" || tempView2.Name == "My Contacts")
+                                if (objFolderView.Name == "(Recent Contacts)" || objFolderView.Name == "My Contacts")
                                 {
-                                    if (!l_objFoldDic.ContainsKey(tempView2.Name))
+                                    if (!l_objFoldDic.ContainsKey(objFolderView.Name))
                                     {
-                                        ReturnFolderID(tempView2.Name, p_objMailBoxID, ref l_objFoldDic);
+                                        ReturnFolderID(objFolderView.Name, p_objMailBoxID, ref l_objFoldDic);
                                     }
                                     m_objLogFile.LogDebug("Recent Contacts complete");
                                 }
 
                                 try
                                 {
-                                    if (tempView2 != null && tempView2.IsFolder)
+                                    if (objFolderView != null && objFolderView.IsFolder)
                                     {
-                                        if (!tempView2.Name.StartsWith("($") && !(tempView2.Name.StartsWith("(") && tempView2.Name.EndsWith(")")))
+                                        if (!objFolderView.Name.StartsWith("($") && !(objFolderView.Name.StartsWith("(") && objFolderView.Name.EndsWith(")")))
                                         {
-                                            if (!l_objFoldDic.ContainsKey(tempView2.Name))
+                                            if (!l_objFoldDic.ContainsKey(objFolderView.Name))
                                             {
-                                                ReturnFolderID(tempView2.Name, p_objMailBoxID, ref l_objFoldDic);
+                                                ReturnFolderID(objFolderView.Name, p_objMailBoxID, ref l_objFoldDic);
                                             }
                                         }
                                     }
@@ -293,10 +293,10 @@ namespace TORTEZA.NSFReader
                                     }
                                 }
 
-                                if (tempView2 != null)
+                                if (objFolderView != null)
                                 {
-                                    Marshal.ReleaseComObject(tempView2);
-                                    tempView2 = null;
+                                    Marshal.ReleaseComObject(objFolderView);
+                                    objFolderView = null;
                                 }
                             }
                         }
